@@ -7,7 +7,7 @@ using com.adobe.mobile;
 /// </summary>
 public class AnalyticsModule
 {
-    public static void TrackState(string state, Dictionary<string, object> data)
+    public static void TrackState(string state, Dictionary<string, object> data = null)
     {
         ADBMobile.TrackState(state, data);
     }

@@ -60,7 +60,7 @@ public class GoalPart : MonoBehaviour {
 		AudioController.Play(audioName);
 	}
 
-	public void ResetToFloor(bool instant) {
+	public void ResetToFloor(bool instant = false) {
 		if (instant) {
 			transform.position = floorPos;
 			transform.rotation = floorRot;
@@ -74,7 +74,7 @@ public class GoalPart : MonoBehaviour {
 	}
 
 	// The stencil targetPos is the goalpart's position.
-	public void SnapToTarget(Vector3 targetPos, Vector3 targetRot, GoalPartStencil.StencilType stencilType, bool instant) {
+	public void SnapToTarget(Vector3 targetPos, Vector3 targetRot, GoalPartStencil.StencilType stencilType, bool instant = false) {
 		// The goalPart position will depend on stencil type (do before rotation)
 		Vector3 newPos = targetPos;
 		switch (stencilType) {
@@ -114,7 +114,7 @@ public class GoalPart : MonoBehaviour {
 		});
 	}
 
-	public void PlayRotateToTarget(Quaternion rot, float duration) {
+	public void PlayRotateToTarget(Quaternion rot, float duration = 0.5f) {
 		if (rotationTween != null && rotationTween.Status == Tween.TweenStatus.Running) {
 			rotationTween.Stop();
 		}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Pixelplacement;
+using Pixelplacement.TweenSystem;
 using System.Collections.Generic;
 
 public class HappoProp : PickerObject
@@ -27,7 +28,7 @@ public class HappoProp : PickerObject
 	public string sfxID = string.Empty;
 	public Collider resetCollider;
 
-	private TweenSystem.TweenBase scaleTween;
+	private TweenBase scaleTween;
 
 	protected PropState currentState;
 

@@ -171,7 +171,7 @@ public class MPInput
     }
 
     public static bool TouchingGameObject(Vector2 touchPos, Camera camera, GameObject gObject, 
-                                          bool ignoreOtherColliders, float rayDistance = Mathf.Infinity, int ignoreLayer = -1)
+                                          bool ignoreOtherColliders = false, float rayDistance = Mathf.Infinity, int ignoreLayer = -1)
     {
         if (camera == null)
             return false;

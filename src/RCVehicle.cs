@@ -1,5 +1,6 @@
 using UnityEngine;
 using Pixelplacement;
+using Pixelplacement.TweenSystem;
 using System;
 
 public class RCVehicle : MonoBehaviour
@@ -8,7 +9,7 @@ public class RCVehicle : MonoBehaviour
     public Spline[] splinePaths;
     public bool useLocalSplinePath;
 
-    private TweenSystem.TweenBase movementSpline;
+    private TweenBase movementSpline;
 
     private Action completeCallback;
 

@@ -224,13 +224,7 @@ public class RocketScreen : GameScreen
 
         switch (gameState)
         {
-            case GameState.TaskList:
-                break;
-
             case GameState.Task:
-                break;
-
-            case GameState.TaskComplete:
                 break;
 
             case GameState.PrePayoff:

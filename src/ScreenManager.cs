@@ -2,16 +2,6 @@ using System;
 using UnityEngine;
 using I2.Loc;
 
-public enum ScreenState
-{
-    IntroVideo,
-    GDPR,
-    Tutorial,
-    MainMenu,
-    Settings,
-    LevelSelect
-}
-
 // This class simply implements each of the above screens.
 // It can also be used to transition to each screen
 public class ScreenManager : MPStateMachine {

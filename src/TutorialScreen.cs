@@ -307,7 +307,7 @@ public class TutorialScreen : BaseScreen {
                 moveToCrossSpline.AlignTangentHeights();
 
                 //check state & state position
-                if(happo.currentState == Happo.State.Idle && IsHappoWithinCrossRadius(happo.transform.position)){
+                if(happo.currentState == Happo.HappoState.Idle && IsHappoWithinCrossRadius(happo.transform.position)){
                     UserDroppedHappoOnCross();
                 }
 

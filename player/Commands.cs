@@ -1,0 +1,158 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    // The player's command language, one command a line: wait, tap, drag, hold, key, tilt, shake, quit.
+    public class Commands
+    {
+        static float F(string s)
+        {
+            return float.Parse(s, CultureInfo.InvariantCulture);
+        }
+
+        public bool Run(string line)
+        {
+            string[] p = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (p.Length == 0 || p[0].StartsWith("#"))
+            {
+                return true;
+            }
+            EngineHost.Record("command", line.Trim());
+            switch (p[0])
+            {
+                case "wait":
+                    EngineHost.RunSeconds(F(p[1]));
+                    break;
+                case "tap":
+                    Tap(Point(p, 1, out _));
+                    break;
+                case "drag":
+                    Vector2 from = Point(p, 1, out int next);
+                    Vector2 to = Point(p, next, out next);
+                    Drag(from, to, p.Length > next ? F(p[next]) : 0.5f);
+                    break;
+                case "hold":
+                    Vector2 at = Point(p, 1, out next);
+                    Hold(at, F(p[next]));
+                    break;
+                case "key":
+                    EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), p[1], true));
+                    EngineHost.Step();
+                    break;
+                case "tilt":
+                    EngineHost.Acceleration = new Vector3(F(p[1]), F(p[2]), F(p[3]));
+                    EngineHost.Step();
+                    break;
+                case "shake":
+                    Shake();
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    EngineHost.Record("error", "unknown command: " + line.Trim());
+                    break;
+            }
+            return true;
+        }
+
+        public static void Tap(Vector2 at)
+        {
+            EngineHost.SetMouse(at, false);
+            EngineHost.Step();
+            EngineHost.SetMouse(at, true);
+            EngineHost.Step(2);
+            EngineHost.SetMouse(at, false);
+            EngineHost.Step(2);
+        }
+
+        public static void Hold(Vector2 at, float seconds)
+        {
+            EngineHost.SetMouse(at, false);
+            EngineHost.Step();
+            EngineHost.SetMouse(at, true);
+            EngineHost.RunSeconds(seconds);
+            EngineHost.SetMouse(at, false);
+            EngineHost.Step(2);
+        }
+
+        public static void Drag(Vector2 from, Vector2 to, float seconds)
+        {
+            EngineHost.SetMouse(from, false);
+            EngineHost.Step();
+            EngineHost.SetMouse(from, true);
+            EngineHost.Step();
+            int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / EngineHost.FrameStep));
+            for (int i = 1; i <= frames; i++)
+            {
+                EngineHost.SetMouse(Vector2.Lerp(from, to, i / (float)frames), true);
+                EngineHost.Step();
+            }
+            EngineHost.SetMouse(to, false);
+            EngineHost.Step(2);
+        }
+
+        public static void Shake()
+        {
+            Vector3 rest = EngineHost.Acceleration;
+            EngineHost.Acceleration = rest + new Vector3(0f, 2.5f, 0f);
+            EngineHost.Step();
+            EngineHost.Acceleration = rest;
+            EngineHost.Step(2);
+        }
+
+        // "X Y" as numbers, or the name of an active object: the centre of its UI rect or of its collider on screen.
+        static Vector2 Point(string[] p, int index, out int next)
+        {
+            if (index + 1 < p.Length && float.TryParse(p[index], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                && float.TryParse(p[index + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+            {
+                next = index + 2;
+                return new Vector2(x, y);
+            }
+            next = index + 1;
+            return ScreenPointOf(p[index]);
+        }
+
+        public static Vector2 ScreenPointOf(string name)
+        {
+            GameObject go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).LastOrDefault(g => g.name == name);
+            if (go == null)
+            {
+                throw new ArgumentException("no active object named " + name);
+            }
+            if (go.transform is RectTransform rect)
+            {
+                var corners = new Vector3[4];
+                rect.GetWorldCorners(corners);
+                Vector3 centre = (corners[0] + corners[2]) * 0.5f;
+                Canvas canvas = go.GetComponentInParent<Canvas>();
+                if (canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay && canvas.worldCamera != null)
+                {
+                    return canvas.worldCamera.WorldToScreenPoint(centre);
+                }
+                return centre;
+            }
+            Collider collider = go.GetComponent<Collider>();
+            Vector3 world = collider != null ? collider.bounds.center : go.transform.position;
+            Camera camera = CameraFor(go);
+            return camera.WorldToScreenPoint(world);
+        }
+
+        static Camera CameraFor(GameObject go)
+        {
+            Camera best = null;
+            foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>())
+            {
+                if (c.enabled && (c.cullingMask & (1 << go.layer)) != 0 && (best == null || c.depth > best.depth))
+                {
+                    best = c;
+                }
+            }
+            return best ?? Camera.main;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace VeltaNor
+{
+    /// <summary>
+    /// Which text boxes a font applies to: the headings or the body text.
+    /// </summary>
+    public enum FontGroup
+    {
+        HEADER,
+        BODY,
+    }
+}
