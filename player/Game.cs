@@ -23,6 +23,13 @@ namespace Player
             EngineHost.FrameEnded += ReportStates;
             EngineHost.RegisterScene("Main", MainScene.Build);
             EngineHost.RegisterScene("LoadScene", LoadScene.Build);
+            EngineHost.RegisterScene("Football", FootballScene.Build);
+            EngineHost.RegisterScene("Party", PartyScene.Build);
+            EngineHost.RegisterScene("Performance", PerformanceScene.Build);
+            EngineHost.RegisterScene("Rocket", RocketScene.Build);
+            EngineHost.RegisterScene("Science", ScienceScene.Build);
+            EngineHost.RegisterScene("Ship", ShipScene.Build);
+            EngineHost.RegisterScene("Cinema", CinemaScene.Build);
             SceneManager.LoadScene("Main");
             EngineHost.Step();
         }

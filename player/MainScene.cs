@@ -7,7 +7,7 @@ using VeltaNor;
 namespace Player
 {
     // The Main scene: the menu flow under ScreenManager, as the inspector had wired it.
-    public static class MainScene
+    public static partial class MainScene
     {
         public static float IntroVideoLength = 5f;
 
@@ -31,13 +31,11 @@ namespace Player
             gdpr.gdprPageManager = PrivacyPopup(gdpr.gdprPopupCanvas.transform);
 
             TutorialScreen tutorial = Screen<TutorialScreen>("TutorialScreen", canvas);
-            tutorial.gameObject.SetActive(false);
             MainMenuScreen mainMenu = Screen<MainMenuScreen>("MainMenuScreen", canvas);
             mainMenu.gdprPopupCanvas = gdpr.gdprPopupCanvas;
             mainMenu.gdprPageManager = gdpr.gdprPageManager;
             SettingsScreen settings = Screen<SettingsScreen>("SettingsScreen", canvas);
             LevelSelectScreen levelSelect = Screen<LevelSelectScreen>("LevelSelectScreen", canvas);
-            levelSelect.gameObject.SetActive(false);
             KeypadPopup keypad = Player.Build.Fill(Player.Build.Stretch("KeypadPopup", canvas).gameObject.AddComponent<KeypadPopup>());
 
             var manager = Player.Build.Add<ScreenManager>("ScreenManager");
@@ -49,6 +47,8 @@ namespace Player
             manager.levelSelectScreen = levelSelect;
             manager.keypadPopup = keypad;
             manager.squareTransition = Squares(canvas);
+            Tutorial(tutorial);
+            LevelSelect(levelSelect);
             foreach (BaseScreen screen in new BaseScreen[] { intro, gdpr, tutorial, mainMenu, settings, levelSelect })
             {
                 Player.Build.Fill(screen, 3);

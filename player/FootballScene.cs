@@ -1,0 +1,11 @@
+namespace Player
+{
+    // The Football location scene.
+    public static class FootballScene
+    {
+        public static void Build()
+        {
+            Location.Build<FootballScreen>("football");
+        }
+    }
+}
