@@ -18,6 +18,8 @@ namespace Player
             ResetStatics();
             EngineHost.PrefsPath = prefsPath;
             EngineHost.Seed(seed);
+            LocalServer.Reset();
+            EngineHost.UrlHostOverride = LocalServer.Host;
             lastStates.Clear();
             EngineHost.FrameEnded -= ReportStates;
             EngineHost.FrameEnded += ReportStates;

@@ -55,6 +55,7 @@ public class CinemaScreen : MonoBehaviour {
         HideErrorMessage();
         refreshButton.SetActive(false);
         cameraDefaultPos = viewCamera.transform.localPosition;
+        cameraDefaultRot = viewCamera.transform.localRotation;
     }
 
     private void OnEnable() {
@@ -253,8 +254,6 @@ public class CinemaScreen : MonoBehaviour {
         isFullScreenTransitioning = true;
 
         Tween.LocalPosition(viewCamera.transform, cameraDefaultPos, 1.0f, 0.0f, Tween.EaseInOut, Tween.LoopType.None, null, ExitFullScreenTranstionComplete);
-        // cameraDefaultRot is never assigned in the shown code, so the return rotation is whatever
-        // value the field holds.
         Tween.LocalRotation(viewCamera.transform, cameraDefaultRot, 1.0f, 0.0f, Tween.EaseLinear, Tween.LoopType.None);
 
         Color blackBarColour = Color.black;

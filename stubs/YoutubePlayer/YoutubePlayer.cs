@@ -7,6 +7,7 @@ public class YoutubePlayer : MonoBehaviour
     public VideoPlayer videoPlayer;
 
     public string videoUrl { get; private set; }
+    string loadingUrl;
 
     public virtual void FixedUpdate()
     {
@@ -24,10 +25,21 @@ public class YoutubePlayer : MonoBehaviour
                 videoPlayer = gameObject.AddComponent<VideoPlayer>();
             }
         }
-        videoPlayer.url = videoUrl;
+        videoPlayer.url = loadingUrl = videoUrl;
+        videoPlayer.prepareCompleted -= Prepared;
+        videoPlayer.prepareCompleted += Prepared;
         videoPlayer.Prepare();
         videoPlayer.Play();
-        UrlsLoaded();
+    }
+
+    // UrlsLoaded follows once the VideoPlayer has prepared this video's URL (not another URL set on it since).
+    void Prepared(VideoPlayer source)
+    {
+        if (source.url == loadingUrl)
+        {
+            loadingUrl = null;
+            UrlsLoaded();
+        }
     }
 
     public virtual void UrlsLoaded()

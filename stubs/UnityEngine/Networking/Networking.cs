@@ -110,6 +110,7 @@ namespace UnityEngine.Networking
         int sentFrame;
         UnityWebRequestAsyncOperation operation;
         bool finished;
+        bool waited;
 
         public string url;
         public string method = "GET";
@@ -156,7 +157,11 @@ namespace UnityEngine.Networking
         internal bool Poll()
         {
             if (finished) return true;
-            if (task == null || !task.IsCompleted || Time.frameCount <= sentFrame) return false;
+            if (task == null || Time.frameCount <= sentFrame) return false;
+            // The host's frames outrun the clock: the first poll after the sending frame waits for the fetch (up to
+            // 10 s), so a request to a local stand-in completes on the same frame in every run.
+            if (!waited) { waited = true; task.Wait(TimeSpan.FromSeconds(10)); }
+            if (!task.IsCompleted) return false;
             WebResult r = task.Result;
             finished = true;
             responseCode = r.code;
