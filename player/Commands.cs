@@ -50,6 +50,16 @@ namespace Player
                 case "shake":
                     Shake();
                     break;
+                case "server":
+                    if (p[1] == "stop")
+                    {
+                        CinemaServer.LocalServer.Stop();
+                    }
+                    else
+                    {
+                        CinemaServer.LocalServer.Start();
+                    }
+                    break;
                 case "quit":
                     return false;
                 default:

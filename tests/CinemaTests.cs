@@ -3,6 +3,7 @@ using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Video;
+using CinemaServer;
 using Xunit;
 
 namespace Tests

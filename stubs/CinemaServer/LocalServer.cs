@@ -1,3 +1,4 @@
+// Stand-in for the servers the Cinema scene calls (country lookup and playlist): a local HTTP server.
 using System;
 using System.IO;
 using System.Net;
@@ -5,14 +6,14 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
 
-namespace Player
+namespace CinemaServer
 {
-    // Local stand-in for the servers the Cinema scene calls (the country lookup and the playlist host): serves the
+    // Stand-in for the servers the Cinema scene calls (the country lookup and the playlist host): serves the
     // files under Root by their URL path on 127.0.0.1 (the web-request stand-in sends every URL's host here). The
     // lookup's answer (Root/geo) gets its "country" from the Country setting when that is set.
     public static class LocalServer
     {
-        static readonly string DefaultRoot = Path.Combine(AppContext.BaseDirectory, "Server");
+        static readonly string DefaultRoot = Path.Combine(AppContext.BaseDirectory, "CinemaServer", "Data");
         public static string Root = DefaultRoot;
         public static string Country;
         static HttpListener listener;
