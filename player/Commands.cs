@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace Player
 {
-    // The player's command language, one command a line: wait, tap, drag, hold, key, tilt, shake, quit.
+    // The player's command language, one command a line: wait, tap, drag, hold, key, tilt, shake, scene, show, quit.
     public class Commands
     {
         static float F(string s)
@@ -49,6 +49,13 @@ namespace Player
                     break;
                 case "shake":
                     Shake();
+                    break;
+                case "scene":
+                    UnityEngine.SceneManagement.SceneManager.LoadScene(p[1]);
+                    EngineHost.Step();
+                    break;
+                case "show":
+                    Show(p[1]);
                     break;
                 case "quit":
                     return false;
@@ -102,6 +109,33 @@ namespace Player
             EngineHost.Step();
             EngineHost.Acceleration = rest;
             EngineHost.Step(2);
+        }
+
+        // Logs the named object's state (active or not): parent, position, rotation, children, its texture.
+        static void Show(string name)
+        {
+            Transform t = Enumerable.Range(0, UnityEngine.SceneManagement.SceneManager.sceneCount)
+                .SelectMany(i => UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).GetRootGameObjects())
+                .SelectMany(g => g.GetComponentsInChildren<Transform>(true)).LastOrDefault(x => x.name == name);
+            if (t == null)
+            {
+                EngineHost.Record("show", name + " not found");
+                return;
+            }
+            string line = name + " active=" + t.gameObject.activeInHierarchy + " parent=" + (t.parent != null ? t.parent.name : "-")
+                + " position=" + t.position + " rotation=" + t.eulerAngles
+                + " children=[" + string.Join(",", Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name)) + "]";
+            Renderer renderer = t.GetComponent<Renderer>();
+            Texture texture = renderer != null ? renderer.material.mainTexture : null;
+            if (texture != null)
+            {
+                line += " texture=" + texture.GetType().Name + " " + texture.width + "x" + texture.height;
+                if (texture is Texture2D tex2d)
+                {
+                    line += " black=" + tex2d.GetPixels().Count(c => c == Color.black);
+                }
+            }
+            EngineHost.Record("show", line);
         }
 
         // "X Y" as numbers, or the name of an active object: the centre of its UI rect or of its collider on screen.

@@ -30,6 +30,10 @@ namespace Player
             EngineHost.RegisterScene("Science", ScienceScene.Build);
             EngineHost.RegisterScene("Ship", ShipScene.Build);
             EngineHost.RegisterScene("Cinema", CinemaScene.Build);
+            EngineHost.RegisterScene("TestPipes", TestScenes.Pipes);
+            EngineHost.RegisterScene("TestCutGrass3D", TestScenes.CutGrass3D);
+            EngineHost.RegisterScene("TestPaintCube", TestScenes.PaintCube);
+            EngineHost.RegisterScene("TestSpinBoard", TestScenes.SpinBoard);
             SceneManager.LoadScene("Main");
             EngineHost.Step();
         }

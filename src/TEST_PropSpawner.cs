@@ -41,9 +41,7 @@ public class TEST_PropSpawner : MonoBehaviour
         else if (MPInput.GetTouched() && touchStart != Vector3.zero)
         {
             Vector3 touch = (Vector3)MPInput.GetTouchLocation();
-            // This compares the difference of squared lengths of the screen positions, not the
-            // distance moved, so the result depends on drag direction.
-            if ((!board.IsPropSet()) && ((touch.sqrMagnitude - touchStart.sqrMagnitude) >= spawnDistance))
+            if ((!board.IsPropSet()) && ((touch - touchStart).sqrMagnitude >= spawnDistance))
             {
                 // A new prop is only made while the board holds none, so one drag spawns a single
                 // prop.
