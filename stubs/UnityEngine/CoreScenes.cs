@@ -80,10 +80,12 @@ namespace UnityEngine.SceneManagement
             public int handle;
             public string name;
             public bool loaded;
+            public bool removed;
         }
 
         class Pending
         {
+            public SceneData data;
             public string name;
             public LoadSceneMode mode;
             public bool unload;
@@ -102,7 +104,7 @@ namespace UnityEngine.SceneManagement
 
         internal static SceneData Find(int handle)
         {
-            return scenes.FirstOrDefault(s => s.handle == handle && s.loaded);
+            return scenes.FirstOrDefault(s => s.handle == handle && !s.removed);
         }
 
         internal static Scene SceneFromHandle(int handle)
@@ -124,12 +126,12 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount
         {
-            get { return scenes.Count(s => s.loaded); }
+            get { return scenes.Count(s => !s.removed); }
         }
 
         public static Scene GetSceneAt(int index)
         {
-            return SceneFromHandle(scenes.Where(s => s.loaded).ElementAt(index).handle);
+            return SceneFromHandle(scenes.Where(s => !s.removed).ElementAt(index).handle);
         }
 
         public static Scene GetActiveScene()
@@ -151,13 +153,13 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetSceneByName(string name)
         {
-            SceneData data = scenes.FirstOrDefault(s => s.loaded && s.name == name);
+            SceneData data = scenes.FirstOrDefault(s => !s.removed && s.name == name);
             return SceneFromHandle(data == null ? 0 : data.handle);
         }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
-            pending.Add(new Pending { name = sceneName, mode = mode, operation = new AsyncOperation(), frames = 99 });
+            pending.Add(new Pending { data = Begin(sceneName), name = sceneName, mode = mode, operation = new AsyncOperation(), frames = 99 });
         }
 
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
@@ -172,7 +174,7 @@ namespace UnityEngine.SceneManagement
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
                 return null;
             }
-            var p = new Pending { name = sceneName, mode = mode, operation = new AsyncOperation() };
+            var p = new Pending { data = Begin(sceneName), name = sceneName, mode = mode, operation = new AsyncOperation() };
             pending.Add(p);
             return p.operation;
         }
@@ -210,7 +212,7 @@ namespace UnityEngine.SceneManagement
                 if (p.frames >= 3 && p.operation.allowSceneActivation)
                 {
                     pending.Remove(p);
-                    Load(p.name, p.mode);
+                    Load(p.data, p.mode);
                     p.operation.SetDone();
                 }
             }
@@ -218,7 +220,7 @@ namespace UnityEngine.SceneManagement
 
         static void Unload(string name)
         {
-            SceneData data = scenes.FirstOrDefault(s => s.loaded && s.name == name);
+            SceneData data = scenes.FirstOrDefault(s => s.loaded && !s.removed && s.name == name);
             if (data == null)
             {
                 return;
@@ -232,30 +234,40 @@ namespace UnityEngine.SceneManagement
                 }
             }
             data.loaded = false;
+            data.removed = true;
             if (activeHandle == data.handle)
             {
-                SceneData next = scenes.FirstOrDefault(s => s.loaded);
+                SceneData next = scenes.FirstOrDefault(s => s.loaded && !s.removed);
                 activeHandle = next == null ? 0 : next.handle;
             }
             sceneUnloaded?.Invoke(SceneFromHandle(data.handle));
         }
 
-        static void Load(string name, LoadSceneMode mode)
+        // A scene counts as valid from the moment its load is asked for, as in Unity.
+        static SceneData Begin(string name)
         {
+            var data = new SceneData { handle = ++nextHandle, name = name };
+            scenes.Add(data);
+            return data;
+        }
+
+        static void Load(SceneData data, LoadSceneMode mode)
+        {
+            string name = data.name;
             if (!EngineHost.sceneBuilders.TryGetValue(name, out Action build))
             {
+                data.removed = true;
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
                 return;
             }
             if (mode == LoadSceneMode.Single)
             {
-                foreach (SceneData old in scenes.Where(s => s.loaded).ToList())
+                foreach (SceneData old in scenes.Where(s => s.loaded && !s.removed).ToList())
                 {
                     Unload(old.name);
                 }
             }
-            var data = new SceneData { handle = ++nextHandle, name = name, loaded = true };
-            scenes.Add(data);
+            data.loaded = true;
             if (mode == LoadSceneMode.Single || activeHandle == 0)
             {
                 activeHandle = data.handle;
