@@ -192,7 +192,7 @@ public class BalloonSpawner : MonoBehaviour
                     parentTask.ShowCompleteButton(true);
             }
 
-            cameraCanvasScroller.SetUserInputEnabled(true);
+            cameraCanvasScroller.SetEnableHorizontalMovement(true);
         }
         else if (MPInput.GetTouchBegan())
         {
@@ -209,7 +209,7 @@ public class BalloonSpawner : MonoBehaviour
                     currentlySelectedBalloon.SetIsTouched(true);
                     currentlySelectedBalloon.PlayBalloonGrabSFX();
 
-                    cameraCanvasScroller.SetUserInputEnabled(false);
+                    cameraCanvasScroller.SetEnableHorizontalMovement(false);
                     break;
                 }
             }
@@ -222,7 +222,7 @@ public class BalloonSpawner : MonoBehaviour
                     currentlySelectedBalloon = attachedBalloon;
                     currentlySelectedBalloon.SetIsTouched(true);
 
-                    cameraCanvasScroller.SetUserInputEnabled(false);
+                    cameraCanvasScroller.SetEnableHorizontalMovement(false);
                 }
             }
         }

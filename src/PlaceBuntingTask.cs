@@ -221,6 +221,9 @@ public class PlaceBuntingTask : Task {
 								CancelBuntingPlacement();
 							}
 						}
+						else {
+							CancelBuntingPlacement();
+						}
 					}
 					else if (snap == null || currentSelectedSnapPoint == null || snap.ContainsAnchor(currentBuntingSpline.startAnchor)) {
 						CancelBuntingPlacement();
