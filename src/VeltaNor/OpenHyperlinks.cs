@@ -38,10 +38,10 @@ namespace VeltaNor
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            // Clicks outside this rect are ignored. OpenURL receives the localised value of key.
+            // Clicks outside this rect are ignored. OpenURL looks up the localised value of key.
             if (RectTransformUtility.RectangleContainsScreenPoint(rectTransform, eventData.position))
             {
-                popUpManager.OpenURL(popUpManager.localisationManager.GetLocalisedValue(key));
+                popUpManager.OpenURL(key);
             }
         }
     }

@@ -62,8 +62,6 @@ namespace VeltaNor
             // The web view starts hidden, and the exit button is shown only together with it.
             exitWebView.gameObject.SetActive(false);
 
-            pageCount = pages.Count;
-
             // The first layout pass is delayed by 0.1 s, and the page list is collected during it.
             StartCoroutine(InitialPageRefresh());
         }
@@ -147,6 +145,7 @@ namespace VeltaNor
                 {
                     page3.SetActive(false);
                 }
+                pageCount = pages.Count;
             }
 
             for(int i = 0; i < pages.Count; i++)
@@ -162,7 +161,7 @@ namespace VeltaNor
         {
             string url = localisationManager.GetLocalisedValue(urlKey);
 
-            webViewManager.LoadURL(urlKey);
+            webViewManager.LoadURL(url);
             Debug.Log(url);
 
             webViewManager.SetVisibility(true);

@@ -14,6 +14,9 @@ namespace I2.Loc
         private static bool loaded;
         private static string currentLanguage;
 
+        public delegate void OnLocalizeCallback();
+        public static event OnLocalizeCallback OnLocalizeEvent;
+
         private static void Load()
         {
             if (loaded)
@@ -76,9 +79,10 @@ namespace I2.Loc
             {
                 Load();
                 int index = languageNames.FindIndex(n => string.Equals(n, value, StringComparison.OrdinalIgnoreCase));
-                if (index >= 0)
+                if (index >= 0 && currentLanguage != languageNames[index])
                 {
                     currentLanguage = languageNames[index];
+                    OnLocalizeEvent?.Invoke();
                 }
             }
         }

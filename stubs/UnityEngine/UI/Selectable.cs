@@ -224,10 +224,7 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            if (IsInteractable() && EventSystem.current != null)
-            {
-                EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            }
+            // The game's Unity has no Selected state: a press does not select the button.
             isPointerDown = true;
             EvaluateAndTransition();
         }
