@@ -188,7 +188,7 @@ namespace Player
             goalMouth.payoff = payoff;
             goalMouth.transform.position = new Vector3(0f, 0.8f, 8.5f);
             var trigger = goalMouth.gameObject.AddComponent<BoxCollider>();
-            trigger.size = new Vector3(3.6f, 1.6f, 0.6f);
+            trigger.size = new Vector3(4f, 1.6f, 0.6f);
             trigger.isTrigger = true;
             var bush = Player.Build.Add<FootballBushScaler>("Bush", t);
             bush.transform.position = new Vector3(3f, 0.5f, 8.6f);

@@ -157,9 +157,14 @@ namespace Player
 
         Happo SceneHappo(string name, Vector3 pos, HappoType type)
         {
-            HappoPrefabController controller = Character(name, null, pos, type, typeof(Rigidbody), typeof(CapsuleCollider), typeof(BoneLookAt));
+            // The first collider is the drop target (reaching in front of the prop plane), the capsule the body.
+            HappoPrefabController controller = Character(name, null, pos, type, typeof(Rigidbody), typeof(BoxCollider), typeof(CapsuleCollider), typeof(BoneLookAt));
             GameObject go = controller.gameObject;
             go.layer = LayerMask.NameToLayer("Happo");
+            var target = go.GetComponent<BoxCollider>();
+            target.isTrigger = true;
+            target.center = new Vector3(0f, 0.5f, -0.4f);
+            target.size = new Vector3(0.5f, 1f, 1.2f);
             var capsule = go.GetComponent<CapsuleCollider>();
             capsule.center = new Vector3(0f, 0.5f, 0f);
             capsule.height = 1f;
@@ -215,8 +220,8 @@ namespace Player
         {
             var floor = Player.Build.Add<BoxCollider>("Floor");
             floor.tag = "Floor";
-            floor.center = new Vector3(0f, -0.5f, 4f);
-            floor.size = new Vector3(40f, 1f, 20f);
+            floor.center = new Vector3(0f, -0.5f, 8f);
+            floor.size = new Vector3(40f, 1f, 40f);
             var walls = Player.Build.Add<SceneColliderController>("SceneColliders");
             walls.cameraCanvasScroller = Scroller;
             walls.leftWallCollider = Wall("LeftWall", walls.transform, new Vector3(1f, 20f, 4f));

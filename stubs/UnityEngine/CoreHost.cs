@@ -153,6 +153,8 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(PhaseUpdate);
             Broadcast("LateUpdate");
+            // Unity destroys objects before rendering, and WaitForEndOfFrame resumes after rendering.
+            RunDestroys();
             phase = PhaseEndOfFrame;
             ResumeCoroutines(PhaseEndOfFrame);
             phase = 0;
