@@ -19,6 +19,8 @@ namespace Player
             ResetStatics();
             EngineHost.PrefsPath = prefsPath;
             EngineHost.Seed(seed);
+            // The game's own shuffles (MPUtilities) draw from a System.Random of their own; the seed fixes them too.
+            typeof(MPUtilities).GetField("rng", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new System.Random(seed));
             LocalServer.Reset();
             EngineHost.UrlHostOverride = LocalServer.Host;
             lastStates.Clear();
