@@ -272,18 +272,27 @@ namespace Tests
         }
 
         [Fact]
-        public void NextInTheDebugPanelSkipsPouringAndThenTilting()
+        public void DocDroppedOnThePayoffGetsTheSpecialAnimatorAfterNextSkipsBothStages()
         {
             ScienceScreen screen = Unlocked();
             var payoff = (MixingPayoff)screen.payoff;
             EngineHost.RunSeconds(4.1f);
-            Begin<MixingPayoff>(screen);
+            // Scroll back left so that Doc (Happo1) and the trolley are both on screen, then drop Doc on it.
+            Commands.Drag(new Vector2(500f, 950f), new Vector2(1700f, 950f), 0.5f);
+            EngineHost.RunSeconds(1f);
+            Commands.Drag(At("Happo1"), At("MixingPayoff"), 1f);
+            EngineHost.RunSeconds(1.5f);
+            Assert.Same(payoff, screen.activeTask);
+            Assert.Equal(HappoType.Doc, payoff.taskHappoPrefabController.GetCurrentHappoType());
             Tap("PauseButton");
             Tap("DebugNextButton");
             Assert.True(payoff.tiltToRotateContainer.gameObject.activeSelf);
             Tap("DebugNextButton");
             EngineHost.RunSeconds(2.3f);
             Assert.True(Harness.Logged("[audio] play science_beaker_explode"));
+            Assert.True(payoff.frankieHappoAnimator.gameObject.activeSelf);
+            Assert.False(payoff.taskHappoPrefabController.gameObject.activeSelf);
+            Assert.True(Harness.Logged("[animator] Frankie examine_self"));
         }
     }
 }
