@@ -1,12 +1,13 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace Player
 {
-    // The player's command language, one command a line: wait, tap, drag, hold, key, tilt, shake, scene, show, quit.
+    // The player's command language, one command a line: wait, tap, drag, hold, key, tilt, shake, scene, show, menu, quit.
     public class Commands
     {
         static float F(string s)
@@ -67,6 +68,10 @@ namespace Player
                 case "show":
                     Show(p[1]);
                     break;
+                case "menu":
+                    Menu(p[1], string.Join(" ", p.Skip(2)));
+                    EngineHost.Step();
+                    break;
                 case "quit":
                     return false;
                 default:
@@ -121,19 +126,22 @@ namespace Player
             EngineHost.Step(2);
         }
 
-        // Logs the named object's state (active or not): parent, position, rotation, children, its texture.
+        // Logs the named object's state (active or not): parent, position, rotation, scale, children, its texture,
+        // animator and text mesh. "A/B/C" names C under B under an object named A.
         static void Show(string name)
         {
+            string[] path = name.Split('/');
             Transform t = Enumerable.Range(0, UnityEngine.SceneManagement.SceneManager.sceneCount)
                 .SelectMany(i => UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).GetRootGameObjects())
-                .SelectMany(g => g.GetComponentsInChildren<Transform>(true)).LastOrDefault(x => x.name == name);
+                .SelectMany(g => g.GetComponentsInChildren<Transform>(true)).LastOrDefault(x => x.name == path[0]);
+            t = t != null && path.Length > 1 ? t.Find(string.Join("/", path.Skip(1))) : t;
             if (t == null)
             {
                 EngineHost.Record("show", name + " not found");
                 return;
             }
             string line = name + " active=" + t.gameObject.activeInHierarchy + " parent=" + (t.parent != null ? t.parent.name : "-")
-                + " position=" + t.position + " rotation=" + t.eulerAngles
+                + " position=" + t.position + " rotation=" + t.eulerAngles + " scale=" + t.localScale
                 + " children=[" + string.Join(",", Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name)) + "]";
             Renderer renderer = t.GetComponent<Renderer>();
             Texture texture = renderer != null ? renderer.material.mainTexture : null;
@@ -145,7 +153,37 @@ namespace Player
                     line += " black=" + tex2d.GetPixels().Count(c => c == Color.black);
                 }
             }
+            Animator animator = t.GetComponent<Animator>();
+            if (animator != null && animator.isInitialized)
+            {
+                line += " animator=[" + string.Join(",", animator.parameters.Where(a => a.type == AnimatorControllerParameterType.Bool).Select(a => a.name + "=" + animator.GetBool(a.name))) + "]"
+                    + " state=" + (animator.currentStateName ?? "-") + " stepped=" + animator.steppedTime.ToString("0.00", CultureInfo.InvariantCulture);
+            }
+            TMPro.TMP_Text text = t.GetComponent<TMPro.TMP_Text>();
+            if (text != null && text.textInfo.meshInfo[0].mesh != null)
+            {
+                // The width of each glyph's quad in the text's mesh, as drawn.
+                Vector3[] v = text.textInfo.meshInfo[0].mesh.vertices;
+                line += " glyphs=[" + string.Join(",", Enumerable.Range(0, v.Length / 4).Select(i => (v[i * 4 + 2].x - v[i * 4].x).ToString("0.00", CultureInfo.InvariantCulture))) + "]";
+            }
             EngineHost.Record("show", line);
+        }
+
+        // Runs the [ContextMenu] action of that name on a component of the named object, as its inspector menu does.
+        static void Menu(string name, string action)
+        {
+            GameObject go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).LastOrDefault(g => g.name == name);
+            foreach (MonoBehaviour c in go != null ? go.GetComponents<MonoBehaviour>() : new MonoBehaviour[0])
+            {
+                MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .FirstOrDefault(x => x.GetParameters().Length == 0 && x.GetCustomAttribute<ContextMenu>()?.menuItem == action);
+                if (m != null)
+                {
+                    m.Invoke(c, null);
+                    return;
+                }
+            }
+            EngineHost.Record("error", "no menu action " + action + " on " + name);
         }
 
         // "X Y" as numbers, or the name of an active object: the centre of its UI rect or of its collider on screen.

@@ -37,6 +37,10 @@ namespace Player
             EngineHost.RegisterScene("TestCutGrass3D", TestScenes.CutGrass3D);
             EngineHost.RegisterScene("TestPaintCube", TestScenes.PaintCube);
             EngineHost.RegisterScene("TestSpinBoard", TestScenes.SpinBoard);
+            EngineHost.RegisterScene("TestPieTopping", TestScenes.PieTopping);
+            EngineHost.RegisterScene("TestRCVehicles", TestScenes.RCVehicles);
+            EngineHost.RegisterScene("TestPartyCutscene", TestScenes.PartyCutscene);
+            EngineHost.RegisterScene("TestTextShake", TestScenes.TextShake);
             SceneManager.LoadScene("Main");
             EngineHost.Step();
         }

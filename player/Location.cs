@@ -59,10 +59,11 @@ namespace Player
             screen.mainCamera = loc.Camera;
             screen.analyticsGameName = analyticsGameName;
             screen.cameraCanvasScroller = loc.Scroller;
-            screen.backButton = Player.Build.Button("BackButton", rect, new Vector2(-860f, 440f), screen.BackButtonPressed, 150f, 150f);
+            screen.backButton = Flourishes.IconButton("BackButton", rect, new Vector2(-860f, 440f), screen.BackButtonPressed, 150f, "Back");
             Player.Build.Button("PauseButton", rect, new Vector2(860f, 440f), screen.PauseButtonPressed, 150f, 150f);
             screen.nextButton = Player.Build.Button("NextButton", rect, new Vector2(660f, -440f), screen.NextButtonPressed, 150f, 150f);
             screen.completeButton = Player.Build.Button("CompleteButton", rect, new Vector2(860f, -440f), screen.CompleteButtonPressed, 150f, 150f);
+            screen.completeButton.gameObject.AddComponent<PulseButton>();
             screen.debugUIRoot = Player.Build.Stretch("DebugUI", rect).gameObject;
             screen.debugUIRoot.SetActive(false);
             screen.gestureDisplay = Player.Build.Rect("SwipeHint", rect, Vector2.zero, new Vector2(100f, 100f), typeof(Image)).gameObject.AddComponent<FingerSwipeGestureDisplay>();
@@ -306,7 +307,7 @@ namespace Player
         {
             var helper = Player.Build.Add<HappoHandHelper>("HandHelper", parent);
             helper.handAnimator = Player.Build.Add<Animator>("Hand", helper.transform);
-            helper.handAnimator.runtimeAnimatorController = Animator("hand", "scale_out", "press", "grab");
+            helper.handAnimator.runtimeAnimatorController = Animator("hand", "scale_out", "press", "grab").AddClip(Flourishes.Clip("scale_out", 0.5f, "ScaleOutComplete"));
             helper.handAnimator.gameObject.AddComponent<HappoHand>();
             Player.Build.Go("HandSprite", helper.handAnimator.transform, typeof(SpriteRenderer));
             helper.handAnimator.gameObject.SetActive(false);

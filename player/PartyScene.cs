@@ -196,6 +196,8 @@ namespace Player
             spotlight.viewCamera = cam;
             spotlight.bulbColours = new[] { Color.magenta, Color.cyan, Color.yellow };
             spotlight.GetComponent<Renderer>().sharedMaterials = new[] { new Material(Shader.Find("Standard")) { name = "Lamp" }, new Material(Shader.Find("Standard")) { name = "Bulb" } };
+            Flourishes.TapToScale("HangingPlant", room, new Vector3(1.2f, 3f, 2f), cam, "bush_tap");
+            Flourishes.TapToRotate("Globe", room, new Vector3(-1.2f, 3f, 2f), cam, "prop_tap", new Vector3(0f, 360f, 0f));
         }
 
         // A rope: spline with a start and an end anchor (tangent handles below them), its line and an inactive flag.
@@ -237,6 +239,7 @@ namespace Player
                 balloon.GetComponent<SphereCollider>().isTrigger = true;
                 EngineHost.MakePrefab(balloon);
                 pump.balloonPrefabs[i] = balloon.Add<PartyBalloon>();
+                Flourishes.RandomStart(balloon, "balloon_bob");
             }
             pump.balloonPopSplinePrefabs = new Spline[3];
             for (int i = 0; i < 3; i++)

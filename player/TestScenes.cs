@@ -121,5 +121,70 @@ namespace Player
             props.touchCamera = camera;
             props.dummyProp = Player.Build.Go("DummyProp", spawner.transform).transform;
         }
+
+        // The pie base (its pivot at the centre) seen from 0.5 above; blobs go under the holder.
+        public static void PieTopping()
+        {
+            Camera camera = Frame();
+            camera.transform.position = new Vector3(0f, 0.5f, 0f);
+            camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            var topping = Player.Build.Add<PieTopping>("PieTopping");
+            topping.touchCamera = camera;
+            topping.basePlane = Box("PieBase", Vector3.zero, new Vector3(0.4f, 0.01f, 0.4f)).GetComponent<Collider>();
+            topping.blobHolder = Player.Build.Go("BlobHolder").transform;
+            topping.dummyBlob = Player.Build.Go("Blob", null, typeof(MeshRenderer)).transform;
+        }
+
+        // A plane and a truck, each with its drive animator and one path; their context-menu action drives them.
+        public static void RCVehicles()
+        {
+            Camera camera = Frame();
+            camera.transform.position = new Vector3(0f, 6f, -8f);
+            camera.transform.rotation = Quaternion.Euler(35f, 0f, 0f);
+            var plane = Player.Build.Add<RCPlane>("RCPlane");
+            plane.animator = Drive(plane.gameObject);
+            plane.splinePaths = new[] { Path("PlanePath", new Vector3(-4f, 2f, 0f), new Vector3(0f, 3f, 3f), new Vector3(4f, 2f, 0f)) };
+            var truck = Player.Build.Add<RCTruck>("RCTruck");
+            truck.animator = Drive(truck.gameObject);
+            truck.splinePaths = new[] { Path("TruckPath", new Vector3(-3f, 0f, -2f), new Vector3(0f, 0f, -1f), new Vector3(3f, 0f, -2f)) };
+        }
+
+        static Animator Drive(GameObject go)
+        {
+            go.AddComponent<MeshRenderer>();
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController("rc_vehicle", "drive");
+            return animator;
+        }
+
+        static Spline Path(string name, params Vector3[] points)
+        {
+            var spline = Player.Build.Add<Spline>(name);
+            foreach (Vector3 p in points)
+            {
+                Player.Build.Add<SplineAnchor>("Anchor", spline.transform).transform.position = p;
+            }
+            return spline;
+        }
+
+        // The party cutscene's test scene: its back button.
+        public static void PartyCutscene()
+        {
+            Frame();
+            var test = Player.Build.Add<PartyCutsceneTest>("PartyCutsceneTest");
+            Transform canvas = Player.Build.Canvas("Canvas").transform;
+            Player.Build.Button("BackButton", canvas, new Vector2(-800f, 440f), test.BackButtonPressed);
+        }
+
+        // A line of TMP text in the middle of the screen that shakes.
+        public static void TextShake()
+        {
+            Frame();
+            Transform canvas = Player.Build.Canvas("Canvas").transform;
+            var text = Player.Build.Rect("ShakeText", canvas, Vector2.zero, new Vector2(1200f, 200f), typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>();
+            text.fontSize = 80f;
+            text.text = "Shake it up";
+            text.gameObject.AddComponent<TMPro.Examples.VertexShakeB>();
+        }
     }
 }

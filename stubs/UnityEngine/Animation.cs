@@ -38,6 +38,22 @@ namespace UnityEngine
             return this;
         }
 
+        // The clips of its states: a trigger or Play of a clip's name enters that clip's state.
+        [NonSerialized] List<AnimationClip> clips = new List<AnimationClip>();
+
+        public AnimationClip[] animationClips { get { return clips.ToArray(); } }
+
+        public RuntimeAnimatorController AddClip(AnimationClip clip)
+        {
+            clips.Add(clip);
+            return this;
+        }
+
+        internal AnimationClip Clip(string stateName)
+        {
+            return clips.Find(c => c.name == stateName);
+        }
+
         internal AnimatorControllerParameter Find(string parameterName)
         {
             foreach (var p in parameters)
@@ -48,10 +64,37 @@ namespace UnityEngine
         }
     }
 
+    public class AnimationEvent
+    {
+        public string functionName;
+        public float time;
+        public float floatParameter;
+    }
+
     public class AnimationClip : Object
     {
         public float length;
         public bool legacy;
+        public AnimationEvent[] events = new AnimationEvent[0];
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            var list = new List<AnimationEvent>(events) { evt };
+            events = list.ToArray();
+        }
+
+        // Sends each event the playing clip passed, from time `from` up to `to` (all the rest once `to` reaches the
+        // end), by name to the object's behaviours with its float argument.
+        internal void Fire(GameObject go, float from, float to, float end)
+        {
+            foreach (AnimationEvent e in events)
+            {
+                if (e.time >= from && (e.time < to || to >= end))
+                {
+                    EngineHost.SendMessage(go, e.functionName, e.floatParameter);
+                }
+            }
+        }
     }
 
     public class Animator : Behaviour
@@ -59,6 +102,8 @@ namespace UnityEngine
         RuntimeAnimatorController controller;
         [NonSerialized] Dictionary<string, float> values = new Dictionary<string, float>();
         [NonSerialized] List<string> triggers = new List<string>();
+        [NonSerialized] AnimationClip playingClip;
+        [NonSerialized] float clipTime;
 
         public float speed = 1f;
         public bool keepAnimatorControllerStateOnDisable;
@@ -169,6 +214,36 @@ namespace UnityEngine
             values[name] = 1f;
             triggers.Add(name);
             EngineHost.Record("animator", gameObject.name + " " + name);
+            Enter(name);
+        }
+
+        void Enter(string stateName)
+        {
+            AnimationClip clip = controller != null ? controller.Clip(stateName) : null;
+            if (clip != null)
+            {
+                playingClip = clip;
+                clipTime = 0f;
+                currentStateName = stateName;
+                stateTime = 0f;
+            }
+        }
+
+        void Advance(float deltaTime)
+        {
+            AnimationClip clip = playingClip;
+            if (clip == null || deltaTime <= 0f)
+            {
+                return;
+            }
+            float from = clipTime;
+            clipTime += deltaTime;
+            stateTime = clip.length > 0f ? clipTime / clip.length : 1f;
+            if (clipTime >= clip.length)
+            {
+                playingClip = null;
+            }
+            clip.Fire(gameObject, from, clipTime, clip.length);
         }
 
         public void ResetTrigger(string name)
@@ -183,6 +258,7 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
+            Enter(stateName);
             currentStateName = stateName;
             if (!float.IsNegativeInfinity(normalizedTime)) stateTime = normalizedTime;
         }
@@ -192,10 +268,15 @@ namespace UnityEngine
             Play(stateNameHash.ToString(), layer, normalizedTime);
         }
 
-        // The player loop also finds this as the Update message and calls it with 0 each frame.
         public void Update(float deltaTime)
         {
             steppedTime += deltaTime * speed;
+            Advance(deltaTime * speed);
+        }
+
+        private void Update()
+        {
+            Advance(Time.deltaTime * speed);
         }
 
         private void OnDisable()
@@ -204,6 +285,7 @@ namespace UnityEngine
             {
                 ResetParameters();
                 stateTime = 0f;
+                playingClip = null;
             }
         }
     }
@@ -306,10 +388,12 @@ namespace UnityEngine
 
         private void Update()
         {
-            foreach (var s in States())
+            foreach (var s in States().ToArray())
             {
                 if (!s.playing) continue;
+                float from = s.time;
                 s.time += Time.deltaTime * s.speed;
+                if (s.clip != null) s.clip.Fire(gameObject, from, s.time, s.length);
                 if (s.time >= s.length || s.time < 0f) Rewind(s);
             }
         }
