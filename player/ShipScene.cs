@@ -32,6 +32,9 @@ namespace Player
                 ripple.sprites[i] = Player.Build.Add<SpriteRenderer>("Ripple" + i, ripple.transform);
                 ripple.sprites[i].transform.localScale = Vector3.zero;
             }
+            var waves = ripple.gameObject.AddComponent<Animation>();
+            waves.clip = Flourishes.Clip("ripple_waves", 3f, "PlayRipple", 0.5f, 0f);
+            waves.Play();
 
             SailRepair(loc, loc.Task<SailRepairTask>("SailRepairTask", -2f, -2f, "sail_repair"));
             DeckRepair(loc, loc.Task<DeckRepairTask>("DeckRepairTask", 3f, 3f, "deck_repair", new Vector3(1.8f, 0f, 2.2f)));
