@@ -23,6 +23,19 @@ namespace Player
                 return true;
             }
             EngineHost.Record("command", line.Trim());
+            try
+            {
+                return Execute(p, line);
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
+            {
+                EngineHost.Record("error", e.Message);
+                return true;
+            }
+        }
+
+        bool Execute(string[] p, string line)
+        {
             switch (p[0])
             {
                 case "wait":
