@@ -37,6 +37,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TheRocketEntryShowsTheRocketColoursPaintedInThisRun()
+        {
+            Harness.Boot(1, ("seen_gdpr_popup", 1), ("seen_intro_tutorial", 1));
+            SettingsModule.Instance.rocketConeColour = Color.red;
+            EngineHost.RunSeconds(Player.MainScene.IntroVideoLength + 1f);
+            ScreenManager.Instance.SetState(ScreenState.LevelSelect, true);
+            EngineHost.RunSeconds(1.5f);
+            MeshRenderer[] rocket = ScreenManager.Instance.levelSelectScreen.rocketMeshRenderers;
+            Assert.Equal(Color.red, rocket[0].material.GetColor("_Color"));
+            Assert.Equal(SettingsModule.Instance.rocketDefaultColour, rocket[3].material.GetColor("_Color"));
+        }
+
+        [Fact]
         public void ADragOverAnEntryFlingsToTheNextWithoutPressingIt()
         {
             LevelSelectScreen map = OpenMap();
