@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Video;
 using CinemaServer;
 using Xunit;
+using static Tests.Harness;
 
 namespace Tests
 {
@@ -21,11 +22,6 @@ namespace Tests
             SceneManager.LoadScene("Cinema");
             EngineHost.Step(4);
             return Object.FindObjectOfType<CinemaScreen>();
-        }
-
-        static void Tap(string name)
-        {
-            Commands.Tap(Commands.ScreenPointOf(name));
         }
 
         static string Error(CinemaScreen cinema)

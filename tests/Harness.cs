@@ -18,6 +18,12 @@ namespace Tests
             return file;
         }
 
+        // A tap at the centre of the named active object, as the player's `tap NAME` does.
+        public static void Tap(string name)
+        {
+            Player.Commands.Tap(Player.Commands.ScreenPointOf(name));
+        }
+
         public static bool Logged(string line)
         {
             return EngineHost.Records.Contains(line);

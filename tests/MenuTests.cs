@@ -7,16 +7,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using VeltaNor;
 using Xunit;
+using static Tests.Harness;
 
 namespace Tests
 {
     public class MenuTests
     {
-        static void Tap(string name)
-        {
-            Commands.Tap(Commands.ScreenPointOf(name));
-        }
-
         static GameObject Find(string name)
         {
             GameObject[] roots = UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects();

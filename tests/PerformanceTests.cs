@@ -3,6 +3,7 @@ using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Tests.Harness;
 
 namespace Tests
 {
@@ -16,11 +17,6 @@ namespace Tests
             SceneManager.LoadScene("Performance");
             EngineHost.Step(2);
             return Object.FindObjectOfType<PerformanceScreen>();
-        }
-
-        static void Tap(string name)
-        {
-            Commands.Tap(Commands.ScreenPointOf(name));
         }
 
         static int Count(string record)
