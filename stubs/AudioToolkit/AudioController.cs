@@ -79,18 +79,6 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
         return c;
     }
 
-    public static AudioItem GetAudioItem(string audioID)
-    {
-        AudioController c = Controller();
-        return c != null && audioID != null && c.items.TryGetValue(audioID, out AudioItem item) ? item : null;
-    }
-
-    public static AudioCategory GetCategory(string name)
-    {
-        AudioController c = Controller();
-        return c != null && name != null && c.categories.TryGetValue(name, out AudioCategory cat) ? cat : null;
-    }
-
     public static AudioObject Play(string audioID)
     {
         return PlayItem(audioID, false, Vector3.zero, null, 1f, 0f, 0f);
@@ -181,14 +169,6 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
             ao.Stop(fadeOutLength);
         }
         return list.Count > 0;
-    }
-
-    public static void StopAll(float fadeOutLength = 0f)
-    {
-        foreach (AudioObject ao in Live(a => !a.IsStopping))
-        {
-            ao.Stop(fadeOutLength);
-        }
     }
 
     public static void StopCategory(string categoryName, float fadeOutLength = 0f)

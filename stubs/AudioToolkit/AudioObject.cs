@@ -20,7 +20,6 @@ public class AudioObject : MonoBehaviour
     public AudioItem audioItem { get; private set; }
     public AudioCategory category { get { return audioItem != null ? audioItem.category : null; } }
     public bool IsStopping { get { return stopAfterFade || finished; } }
-    public float audioTime { get { return elapsed; } }
 
     public float volume
     {

@@ -235,14 +235,6 @@ namespace Pixelplacement
             }
         }
 
-        public static void Stop(int targetInstanceID)
-        {
-            foreach (TweenBase tween in Matching(targetInstanceID))
-            {
-                tween.Stop();
-            }
-        }
-
         private static TweenBase[] Matching(int id)
         {
             return TweenEngine.tweens.FindAll(t => t.Active && id != 0 && (t.targetInstanceID == id || t.targetGameObjectID == id)).ToArray();

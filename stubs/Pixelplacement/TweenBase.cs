@@ -138,26 +138,6 @@ namespace Pixelplacement.TweenSystem
                 apply(0f);
             }
         }
-
-        public void Finish()
-        {
-            if (!Active)
-            {
-                return;
-            }
-            if (!TargetAlive)
-            {
-                Status = Tween.TweenStatus.Stopped;
-                return;
-            }
-            if (!started)
-            {
-                started = true;
-                capture?.Invoke();
-                startCallback?.Invoke();
-            }
-            Complete();
-        }
     }
 
     public class TweenEngine : MonoBehaviour

@@ -78,11 +78,6 @@ namespace SimpleJSON
             get { return 0; }
         }
 
-        public virtual IEnumerable<JSONNode> Children
-        {
-            get { yield break; }
-        }
-
         public virtual double AsDouble
         {
             get { return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? v : 0.0; }
@@ -98,19 +93,9 @@ namespace SimpleJSON
             get { return (int)AsDouble; }
         }
 
-        public virtual bool AsBool
-        {
-            get { return bool.TryParse(Value, out bool v) ? v : !string.IsNullOrEmpty(Value); }
-        }
-
         public virtual JSONArray AsArray
         {
             get { return this as JSONArray; }
-        }
-
-        public virtual JSONObject AsObject
-        {
-            get { return this as JSONObject; }
         }
 
         // A missing key or index and a JSON null compare equal to null.
@@ -133,24 +118,9 @@ namespace SimpleJSON
             return d == null ? null : d.Value;
         }
 
-        public static implicit operator double(JSONNode d)
-        {
-            return d == null ? 0.0 : d.AsDouble;
-        }
-
         public static implicit operator float(JSONNode d)
         {
             return d == null ? 0f : d.AsFloat;
-        }
-
-        public static implicit operator int(JSONNode d)
-        {
-            return d == null ? 0 : d.AsInt;
-        }
-
-        public static implicit operator bool(JSONNode d)
-        {
-            return d == null ? false : d.AsBool;
         }
 
         public static bool operator ==(JSONNode a, object b)
@@ -238,11 +208,6 @@ namespace SimpleJSON
             get { return list.Count; }
         }
 
-        public override IEnumerable<JSONNode> Children
-        {
-            get { return list; }
-        }
-
         public void Add(JSONNode aItem)
         {
             list.Add(aItem ?? new JSONNull());
@@ -294,22 +259,6 @@ namespace SimpleJSON
         public override int Count
         {
             get { return keys.Count; }
-        }
-
-        public IEnumerable<string> Keys
-        {
-            get { return keys; }
-        }
-
-        public override IEnumerable<JSONNode> Children
-        {
-            get
-            {
-                foreach (string k in keys)
-                {
-                    yield return dict[k];
-                }
-            }
         }
 
         internal override void Write(StringBuilder sb)
@@ -370,11 +319,6 @@ namespace SimpleJSON
             get { return data; }
         }
 
-        public override bool AsBool
-        {
-            get { return data != 0.0; }
-        }
-
         internal override void Write(StringBuilder sb)
         {
             sb.Append(Value);
@@ -396,11 +340,6 @@ namespace SimpleJSON
             set { bool.TryParse(value, out data); }
         }
 
-        public override bool AsBool
-        {
-            get { return data; }
-        }
-
         public override double AsDouble
         {
             get { return data ? 1.0 : 0.0; }
@@ -420,11 +359,6 @@ namespace SimpleJSON
             set { }
         }
 
-        public override bool AsBool
-        {
-            get { return false; }
-        }
-
         internal override bool IsNullLike
         {
             get { return true; }
@@ -442,11 +376,6 @@ namespace SimpleJSON
         public override JSONArray AsArray
         {
             get { return new JSONArray(); }
-        }
-
-        public override JSONObject AsObject
-        {
-            get { return new JSONObject(); }
         }
 
         internal override bool IsNullLike

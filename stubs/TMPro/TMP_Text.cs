@@ -183,24 +183,6 @@ namespace TMPro
             }
         }
 
-        public float preferredWidth
-        {
-            get
-            {
-                float width = 0f;
-                foreach (var line in BreakLines(StripTags(m_text), float.PositiveInfinity))
-                {
-                    width = Mathf.Max(width, (line.last - line.first + 1) * m_fontSize * 0.5f);
-                }
-                return width;
-            }
-        }
-
-        public float preferredHeight
-        {
-            get { return BreakLines(StripTags(m_text), rectTransform.rect.width).Count * m_fontSize; }
-        }
-
         public virtual void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
         {
             if (ignoreActiveState || gameObject.activeInHierarchy)

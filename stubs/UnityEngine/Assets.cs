@@ -59,32 +59,18 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-
-        public bool HasProperty(string name)
-        {
-            return name == "_Color" || name == "_MainTex" || colors.ContainsKey(name) || floats.ContainsKey(name)
-                || ints.ContainsKey(name) || textures.ContainsKey(name) || vectors.ContainsKey(name);
-        }
 
         public void SetColor(string name, Color value) { colors[name] = value; }
         public Color GetColor(string name) { return colors.TryGetValue(name, out Color c) ? c : default(Color); }
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { return floats.TryGetValue(name, out float f) ? f : 0f; }
-        public void SetInt(string name, int value) { ints[name] = value; }
-        public int GetInt(string name) { return ints.TryGetValue(name, out int i) ? i : 0; }
         public void SetTexture(string name, Texture value) { textures[name] = value; }
         public Texture GetTexture(string name) { return textures.TryGetValue(name, out Texture t) ? t : null; }
-        public void SetVector(string name, Vector4 value) { vectors[name] = value; }
-        public Vector4 GetVector(string name) { return vectors.TryGetValue(name, out Vector4 v) ? v : default(Vector4); }
         public void SetTextureOffset(string name, Vector2 value) { offsets[name] = value; }
         public Vector2 GetTextureOffset(string name) { return offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero; }
-        public void SetTextureScale(string name, Vector2 value) { scales[name] = value; }
-        public Vector2 GetTextureScale(string name) { return scales.TryGetValue(name, out Vector2 v) ? v : new Vector2(1f, 1f); }
     }
 
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture : Object
@@ -92,7 +78,6 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public TextureWrapMode wrapMode;
-        public FilterMode filterMode = FilterMode.Bilinear;
     }
 
     public class Texture2D : Texture
@@ -129,17 +114,6 @@ namespace UnityEngine
             }
         }
 
-        static Texture2D white, black;
-        public static Texture2D whiteTexture { get { return white ?? (white = Filled("UnityWhite", Color.white)); } }
-        public static Texture2D blackTexture { get { return black ?? (black = Filled("UnityBlack", Color.black)); } }
-
-        static Texture2D Filled(string name, Color c)
-        {
-            var t = new Texture2D(4, 4) { name = name };
-            for (int i = 0; i < t.pixels.Length; i++) t.pixels[i] = c;
-            return t;
-        }
-
         int Index(int x, int y)
         {
             if (base.width == 0 || base.height == 0) return -1;
@@ -170,22 +144,13 @@ namespace UnityEngine
 
         public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length != pixels.Length)
-                throw new ArgumentException("Array size must be at least width*height");
-            Array.Copy(colors, pixels, pixels.Length);
-        }
-
         public void Apply() { applyCount++; }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { applyCount++; }
     }
 
     public class RenderTexture : Texture
     {
         static RenderTexture activeTexture;
         public int depth;
-        public bool created;
 
         RenderTexture() : this(1, 1, 0)
         {
@@ -205,24 +170,11 @@ namespace UnityEngine
             set { activeTexture = value; }
         }
 
-        public bool Create() { created = true; return true; }
-        public bool IsCreated() { return created; }
-        public void Release() { created = false; }
         public void MarkRestoreExpected() { }
-        public void DiscardContents() { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture;
-        public Rect rect;
-        public Vector2 pivot;
-        public float pixelsPerUnit = 100f;
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "Sprite" };
-        }
     }
 
     public class Font : Object
@@ -240,8 +192,6 @@ namespace UnityEngine
     public class Mesh : Object
     {
         Vector3[] verts = new Vector3[0];
-        Vector3[] norms = new Vector3[0];
-        Vector2[] uvs = new Vector2[0];
         List<int[]> subMeshes = new List<int[]> { new int[0] };
         Bounds? explicitBounds;
 
@@ -249,34 +199,6 @@ namespace UnityEngine
         {
             get { return (Vector3[])verts.Clone(); }
             set { verts = value != null ? (Vector3[])value.Clone() : new Vector3[0]; explicitBounds = null; }
-        }
-
-        public Vector3[] normals
-        {
-            get { return (Vector3[])norms.Clone(); }
-            set { norms = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
-        }
-
-        public Vector2[] uv
-        {
-            get { return (Vector2[])uvs.Clone(); }
-            set { uvs = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
-        }
-
-        public int vertexCount { get { return verts.Length; } }
-
-        public int[] triangles
-        {
-            get
-            {
-                var all = new List<int>();
-                foreach (var s in subMeshes) all.AddRange(s);
-                return all.ToArray();
-            }
-            set
-            {
-                subMeshes = new List<int[]> { value != null ? (int[])value.Clone() : new int[0] };
-            }
         }
 
         public int subMeshCount
@@ -298,14 +220,6 @@ namespace UnityEngine
             return (int[])subMeshes[submesh].Clone();
         }
 
-        public void SetTriangles(int[] triangles, int submesh)
-        {
-            if (submesh >= subMeshes.Count) subMeshCount = submesh + 1;
-            var list = new List<int[]>(subMeshes);
-            list[submesh] = triangles != null ? (int[])triangles.Clone() : new int[0];
-            subMeshes = list;
-        }
-
         public Bounds bounds
         {
             get
@@ -321,35 +235,6 @@ namespace UnityEngine
                 return new Bounds((min + max) * 0.5f, max - min);
             }
             set { explicitBounds = value; }
-        }
-
-        public void RecalculateBounds() { explicitBounds = null; }
-
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[verts.Length];
-            foreach (var tris in subMeshes)
-            {
-                for (int i = 0; i + 2 < tris.Length; i += 3)
-                {
-                    Vector3 a = verts[tris[i]], b = verts[tris[i + 1]], c = verts[tris[i + 2]];
-                    Vector3 face = Vector3.Cross(b - a, c - a);
-                    n[tris[i]] += face;
-                    n[tris[i + 1]] += face;
-                    n[tris[i + 2]] += face;
-                }
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            norms = n;
-        }
-
-        public void Clear()
-        {
-            verts = new Vector3[0];
-            norms = new Vector3[0];
-            uvs = new Vector2[0];
-            subMeshes = new List<int[]> { new int[0] };
-            explicitBounds = null;
         }
     }
 }

@@ -8,22 +8,14 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length;
-        public int frequency = 44100;
 
         public AudioClip()
         {
-        }
-
-        public AudioClip(string name, float length)
-        {
-            this.name = name;
-            this.length = length;
         }
     }
 
     public class AudioListener : Behaviour
     {
-        public static float volume = 1f;
         public static bool pause;
     }
 
@@ -38,7 +30,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         public float spatialBlend;
         public float dopplerLevel = 1f;
@@ -48,16 +39,9 @@ namespace UnityEngine
         public float time;
         public int playCount;
 
-        public bool isPlaying { get { return (playing && !paused) || oneShots.Count > 0; } }
-
         public void Play()
         {
             PlayDelayed(0f);
-        }
-
-        public void Play(ulong delay)
-        {
-            PlayDelayed(delay / 44100f);
         }
 
         public void PlayDelayed(float delaySeconds)
@@ -75,29 +59,12 @@ namespace UnityEngine
             playCount++;
         }
 
-        public void PlayOneShot(AudioClip shot, float volumeScale = 1f)
-        {
-            if (shot == null || !isActiveAndEnabled) return;
-            oneShots = new List<float>(oneShots) { shot.length };
-            playCount++;
-        }
-
         public void Stop()
         {
             playing = false;
             paused = false;
             time = 0f;
             oneShots = new List<float>();
-        }
-
-        public void Pause()
-        {
-            if (playing) paused = true;
-        }
-
-        public void UnPause()
-        {
-            paused = false;
         }
 
         private void OnEnable()

@@ -4,15 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
     public class Camera : Behaviour
     {
         private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
@@ -25,11 +16,7 @@ namespace UnityEngine
         public float farClipPlane = 1000f;
         public float depth;
         public int cullingMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture;
-
-        public static Camera current { get; internal set; }
 
         public static Camera main
         {
@@ -44,28 +31,6 @@ namespace UnityEngine
                 }
                 return null;
             }
-        }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> list = new List<Camera>();
-                foreach (Camera c in EngineHost.AllLive<Camera>())
-                {
-                    if (c.enabled)
-                    {
-                        list.Add(c);
-                    }
-                }
-                return list.ToArray();
-            }
-        }
-
-        public Rect rect
-        {
-            get { return m_Rect; }
-            set { m_Rect = value; }
         }
 
         public Rect pixelRect
@@ -84,9 +49,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
-
         public float aspect
         {
             get
@@ -100,21 +62,6 @@ namespace UnityEngine
             }
             set { m_Aspect = value; }
         }
-
-        public Matrix4x4 projectionMatrix
-        {
-            get
-            {
-                if (orthographic)
-                {
-                    float w = orthographicSize * aspect;
-                    return Matrix4x4.Ortho(-w, w, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane);
-                }
-                return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-            }
-        }
-
-        public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
 
         private float HalfHeightAt(float z)
         {

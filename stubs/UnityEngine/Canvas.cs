@@ -41,16 +41,6 @@ namespace UnityEngine
             }
         }
 
-        public float scaleFactor
-        {
-            get { return m_ScaleFactor; }
-            set
-            {
-                m_ScaleFactor = Mathf.Max(0.0001f, value);
-                Drive();
-            }
-        }
-
         public float planeDistance
         {
             get { return m_PlaneDistance; }
@@ -77,23 +67,6 @@ namespace UnityEngine
                     }
                 }
                 return true;
-            }
-        }
-
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas root = this;
-                for (Transform t = transform.parent; t != null; t = t.parent)
-                {
-                    Canvas c = t.GetComponent<Canvas>();
-                    if (c != null && c.enabled)
-                    {
-                        root = c;
-                    }
-                }
-                return root;
             }
         }
 
@@ -197,38 +170,6 @@ namespace UnityEngine
             set { m_Alpha = Mathf.Clamp01(value); }
         }
 
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set
-            {
-                if (m_Interactable != value)
-                {
-                    m_Interactable = value;
-                    Notify();
-                }
-            }
-        }
-
-        public bool blocksRaycasts
-        {
-            get { return m_BlocksRaycasts; }
-            set { m_BlocksRaycasts = value; }
-        }
-
-        public bool ignoreParentGroups
-        {
-            get { return m_IgnoreParentGroups; }
-            set
-            {
-                if (m_IgnoreParentGroups != value)
-                {
-                    m_IgnoreParentGroups = value;
-                    Notify();
-                }
-            }
-        }
-
         void OnEnable()
         {
             Notify();
@@ -296,16 +237,6 @@ namespace UnityEngine
         public void SetColor(Color color)
         {
             m_Color = color;
-        }
-
-        public float GetAlpha()
-        {
-            return m_Color.a;
-        }
-
-        public void SetAlpha(float alpha)
-        {
-            m_Color.a = alpha;
         }
     }
 }

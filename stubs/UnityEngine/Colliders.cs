@@ -30,7 +30,6 @@ namespace UnityEngine
         internal Collider m_Collider;
 
         public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
         public Vector2 textureCoord => m_UV;
         public int triangleIndex => m_FaceID;
@@ -78,12 +77,6 @@ namespace UnityEngine
             }
         }
 
-        public PhysicMaterial sharedMaterial
-        {
-            get { return m_Material; }
-            set { m_Material = value; m_MaterialIsInstance = false; }
-        }
-
         public PhysicMaterial material
         {
             get
@@ -128,11 +121,6 @@ namespace UnityEngine
             return Cast(ray.origin, ray.direction.normalized, maxDistance, out hitInfo);
         }
 
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            return Closest(position);
-        }
-
         internal virtual bool Cast(Vector3 origin, Vector3 dir, float maxDistance, out RaycastHit hit)
         {
             hit = default;
@@ -142,11 +130,6 @@ namespace UnityEngine
         internal virtual void WorldAabb(out Vector3 min, out Vector3 max)
         {
             min = max = transform.position;
-        }
-
-        internal virtual Vector3 Closest(Vector3 position)
-        {
-            return position;
         }
 
         internal bool CastLocalBox(Vector3 center, Vector3 size, Vector3 origin, Vector3 dir, float maxDistance, bool withUV, out RaycastHit hit)
@@ -244,15 +227,6 @@ namespace UnityEngine
                 max = Vector3.Max(max, w);
             }
         }
-
-        internal Vector3 ClosestOnLocalBox(Vector3 center, Vector3 size, Vector3 position)
-        {
-            Transform t = transform;
-            Vector3 lp = t.InverseTransformPoint(position);
-            Vector3 half = size * 0.5f;
-            Vector3 clamped = Vector3.Min(Vector3.Max(lp, center - half), center + half);
-            return clamped == lp ? position : t.TransformPoint(clamped);
-        }
     }
 
     public class BoxCollider : Collider
@@ -269,17 +243,11 @@ namespace UnityEngine
         {
             LocalBoxAabb(center, size, out min, out max);
         }
-
-        internal override Vector3 Closest(Vector3 position)
-        {
-            return ClosestOnLocalBox(center, size, position);
-        }
     }
 
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex;
 
         private void LocalBox(out Vector3 center, out Vector3 size)
         {
@@ -307,12 +275,6 @@ namespace UnityEngine
             LocalBox(out Vector3 c, out Vector3 s);
             LocalBoxAabb(c, s, out min, out max);
         }
-
-        internal override Vector3 Closest(Vector3 position)
-        {
-            LocalBox(out Vector3 c, out Vector3 s);
-            return ClosestOnLocalBox(c, s, position);
-        }
     }
 
     public class SphereCollider : Collider
@@ -338,13 +300,6 @@ namespace UnityEngine
             World(out Vector3 c, out float r);
             min = c - Vector3.one * r;
             max = c + Vector3.one * r;
-        }
-
-        internal override Vector3 Closest(Vector3 position)
-        {
-            World(out Vector3 c, out float r);
-            Vector3 off = position - c;
-            return off.magnitude <= r ? position : c + off.normalized * r;
         }
     }
 
@@ -429,14 +384,6 @@ namespace UnityEngine
             World(out Vector3 p0, out Vector3 p1, out float r);
             min = Vector3.Min(p0, p1) - Vector3.one * r;
             max = Vector3.Max(p0, p1) + Vector3.one * r;
-        }
-
-        internal override Vector3 Closest(Vector3 position)
-        {
-            World(out Vector3 p0, out Vector3 p1, out float r);
-            Vector3 q = PhysicsGeom.ClosestOnSegment(p0, p1, position);
-            Vector3 off = position - q;
-            return off.magnitude <= r ? position : q + off.normalized * r;
         }
     }
 }

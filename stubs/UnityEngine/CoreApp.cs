@@ -106,11 +106,6 @@ namespace UnityEngine
             get { return new Vector3(mouse.x, mouse.y, 0f); }
         }
 
-        public static bool mousePresent
-        {
-            get { return !Mobile; }
-        }
-
         public static bool GetMouseButton(int button)
         {
             return button == 0 && down;
@@ -151,13 +146,6 @@ namespace UnityEngine
             };
         }
 
-        public static Touch[] touches
-        {
-            get { return touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) }; }
-        }
-
-        public static bool multiTouchEnabled { get; set; } = true;
-
         public static Vector3 acceleration
         {
             get { return hostAcceleration; }
@@ -173,11 +161,6 @@ namespace UnityEngine
             return keysThisFrame.Contains(key);
         }
 
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return false;
-        }
-
         public static float GetAxis(string axisName)
         {
             if (axisName == "Horizontal")
@@ -190,15 +173,6 @@ namespace UnityEngine
             }
             return 0f;
         }
-    }
-
-    public enum ScreenOrientation
-    {
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5,
     }
 
     public static class Screen
@@ -220,27 +194,6 @@ namespace UnityEngine
         {
             get { return EngineHost.Dpi; }
         }
-
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
-
-        public static Rect safeArea
-        {
-            get { return new Rect(0f, 0f, widthValue, heightValue); }
-        }
-
-        public static void SetResolution(int w, int h, bool full)
-        {
-            EngineHost.SetScreen(w, h);
-        }
-    }
-
-    public enum NetworkReachability
-    {
-        NotReachable,
-        ReachableViaCarrierDataNetwork,
-        ReachableViaLocalAreaNetwork,
     }
 
     public static class Application
@@ -248,21 +201,6 @@ namespace UnityEngine
         public static RuntimePlatform platform
         {
             get { return EngineHost.Platform; }
-        }
-
-        public static bool isEditor
-        {
-            get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; }
-        }
-
-        public static bool isMobilePlatform
-        {
-            get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-        }
-
-        public static bool isPlaying
-        {
-            get { return true; }
         }
 
         public static SystemLanguage systemLanguage
@@ -274,77 +212,13 @@ namespace UnityEngine
         {
             get { return Path.Combine(EngineHost.DataPath, "StreamingAssets"); }
         }
-
-        public static string dataPath
-        {
-            get { return EngineHost.DataPath; }
-        }
-
-        public static string persistentDataPath
-        {
-            get { return Path.Combine(Path.GetTempPath(), "unity-persistent"); }
-        }
-
-        public static string temporaryCachePath
-        {
-            get { return Path.GetTempPath(); }
-        }
-
-        public static NetworkReachability internetReachability
-        {
-            get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
-        }
-
-        public static string version
-        {
-            get { return "1.0"; }
-        }
-
-        public static string identifier
-        {
-            get { return "game"; }
-        }
-
-        public static string unityVersion
-        {
-            get { return "stand-in"; }
-        }
-
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-
-        public static void OpenURL(string url)
-        {
-            EngineHost.Record("url", url);
-        }
-
-        public static void Quit()
-        {
-            EngineHost.Record("app", "quit");
-            EngineHost.QuitRequested = true;
-        }
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild
-        {
-            get { return true; }
-        }
-
         public static void Log(object message)
         {
             EngineHost.Record("log", Text(message));
-        }
-
-        public static void Log(object message, Object context)
-        {
-            Log(message);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
         }
 
         public static void LogWarning(object message)
@@ -352,19 +226,9 @@ namespace UnityEngine
             EngineHost.Record("warning", Text(message));
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            LogWarning(message);
-        }
-
         public static void LogError(object message)
         {
             EngineHost.Record("error", Text(message));
-        }
-
-        public static void LogError(object message, Object context)
-        {
-            LogError(message);
         }
 
         public static void LogException(Exception exception)
@@ -373,23 +237,7 @@ namespace UnityEngine
             EngineHost.Record("exception", exception.GetType().Name + ": " + exception.Message + " " + string.Join(" / ", frames.Take(2).Select(f => f.Trim())));
         }
 
-        public static void Assert(bool condition, string message = null)
-        {
-            if (!condition)
-            {
-                LogError("Assertion failed" + (message == null ? "" : ": " + message));
-            }
-        }
-
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f)
-        {
-        }
-
-        public static void Break()
         {
         }
 
@@ -473,37 +321,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value)
         {
             Set(key, value);
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Get(key, defaultValue);
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, value);
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            return Get(key, defaultValue);
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Set(key, value);
-        }
-
-        public static bool HasKey(string key)
-        {
-            return values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
-            Save();
         }
 
         public static void DeleteAll()

@@ -21,19 +21,9 @@ namespace UnityEngine.SceneManagement
             get { return SceneManager.Find(handle)?.name; }
         }
 
-        public string path
-        {
-            get { return "Assets/Scenes/" + name + ".unity"; }
-        }
-
         public bool isLoaded
         {
             get { return SceneManager.Find(handle)?.loaded == true; }
-        }
-
-        public int buildIndex
-        {
-            get { return SceneManager.BuildIndex(name); }
         }
 
         public bool IsValid()
@@ -41,25 +31,10 @@ namespace UnityEngine.SceneManagement
             return SceneManager.Find(handle) != null;
         }
 
-        public int rootCount
-        {
-            get { return GetRootGameObjects().Length; }
-        }
-
         public GameObject[] GetRootGameObjects()
         {
             int h = handle;
             return EngineHost.LiveObjects().Where(go => go.transform.parent == null && go.sceneHandle == h).ToArray();
-        }
-
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a.handle == b.handle;
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return a.handle != b.handle;
         }
 
         public override bool Equals(object other)
@@ -112,11 +87,6 @@ namespace UnityEngine.SceneManagement
             return new Scene { handle = handle };
         }
 
-        internal static int BuildIndex(string name)
-        {
-            return EngineHost.sceneBuilders.Keys.ToList().IndexOf(name);
-        }
-
         internal static void ResetAll()
         {
             scenes.Clear();
@@ -160,11 +130,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             pending.Add(new Pending { data = Begin(sceneName), name = sceneName, mode = mode, operation = new AsyncOperation(), frames = 99 });
-        }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadScene(EngineHost.sceneBuilders.Keys.ElementAt(sceneBuildIndex), mode);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)

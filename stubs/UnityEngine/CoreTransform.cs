@@ -195,29 +195,10 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
-        public Matrix4x4 localToWorldMatrix
-        {
-            get
-            {
-                Matrix4x4 local = Matrix4x4.TRS(localPositionValue, localRotationValue, localScaleValue);
-                return parentTransform == null ? local : parentTransform.localToWorldMatrix * local;
-            }
-        }
-
-        public Matrix4x4 worldToLocalMatrix
-        {
-            get { return localToWorldMatrix.inverse; }
-        }
-
         public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 p = localRotationValue * Vector3.Scale(localScaleValue, point) + localPositionValue;
             return parentTransform == null ? p : parentTransform.TransformPoint(p);
-        }
-
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)
@@ -235,26 +216,6 @@ namespace UnityEngine
         public Vector3 InverseTransformDirection(Vector3 direction)
         {
             return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            return TransformPoint(vector) - TransformPoint(Vector3.zero);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
         }
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
@@ -275,19 +236,6 @@ namespace UnityEngine
             Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
         }
 
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis);
-            rotation = q * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
         public void LookAt(Vector3 worldPosition)
         {
             LookAt(worldPosition, Vector3.up);
@@ -300,11 +248,6 @@ namespace UnityEngine
             {
                 rotation = Quaternion.LookRotation(dir, worldUp);
             }
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
         }
 
         public int childCount
@@ -340,11 +283,6 @@ namespace UnityEngine
             return current;
         }
 
-        public Transform FindChild(string n)
-        {
-            return Find(n);
-        }
-
         public bool IsChildOf(Transform p)
         {
             for (Transform t = this; t != null; t = t.parentTransform)
@@ -355,45 +293,6 @@ namespace UnityEngine
                 }
             }
             return false;
-        }
-
-        public int GetSiblingIndex()
-        {
-            return parentTransform == null ? EngineHost.RootIndex(gameObject) : parentTransform.children.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentTransform == null)
-            {
-                return;
-            }
-            parentTransform.children.Remove(this);
-            parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in new List<Transform>(children))
-            {
-                child.SetParent(null, true);
-            }
-        }
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
         }
 
         public IEnumerator GetEnumerator()

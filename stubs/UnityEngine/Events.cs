@@ -29,11 +29,6 @@ namespace UnityEngine.Events
         {
             return m_Calls.ToArray();
         }
-
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
     }
 
     [Serializable]
@@ -42,11 +37,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
         }
 
         public void Invoke()

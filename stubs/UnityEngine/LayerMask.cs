@@ -6,25 +6,8 @@ namespace UnityEngine
 {
     public struct LayerMask
     {
-        private int m_Mask;
-
         private static string[] names;
         private static string loadedFrom;
-
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask;
-            mask.m_Mask = intVal;
-            return mask;
-        }
 
         public static int NameToLayer(string layerName)
         {
@@ -37,12 +20,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            string[] table = Table();
-            return layer >= 0 && layer < 32 ? table[layer] ?? "" : "";
         }
 
         public static int GetMask(params string[] layerNames)

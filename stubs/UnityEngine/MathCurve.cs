@@ -7,11 +7,6 @@ namespace UnityEngine
     [Serializable]
     public struct Keyframe
     {
-        public Keyframe(float time, float value)
-            : this(time, value, 0f, 0f)
-        {
-        }
-
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             this.time = time;
@@ -54,38 +49,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => m_Keys.Count;
-
-        public Keyframe this[int index] => m_Keys[index];
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-        public int AddKey(Keyframe key)
-        {
-            for (int i = 0; i < m_Keys.Count; i++)
-            {
-                if (m_Keys[i].time == key.time)
-                {
-                    return -1;
-                }
-                if (m_Keys[i].time > key.time)
-                {
-                    m_Keys.Insert(i, key);
-                    return i;
-                }
-            }
-            m_Keys.Add(key);
-            return m_Keys.Count - 1;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Keys.RemoveAt(index);
-            return AddKey(key);
-        }
-
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-
         public float Evaluate(float time)
         {
             int n = m_Keys.Count;
@@ -126,27 +89,5 @@ namespace UnityEngine
             float h11 = s3 - s2;
             return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
         }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-            => new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
     }
 }

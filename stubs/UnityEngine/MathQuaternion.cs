@@ -21,53 +21,12 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    case 3: return w;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-        }
-
         public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
-
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
-        }
 
         public Vector3 eulerAngles
         {
             get => ToEuler(this);
             set => this = Euler(value);
-        }
-
-        public Quaternion normalized => Normalize(this);
-
-        public void Normalize()
-        {
-            this = Normalize(this);
         }
 
         public static Quaternion Normalize(Quaternion q)
@@ -140,15 +99,6 @@ namespace UnityEngine
             return new Quaternion(n.x * s, n.y * s, n.z * s, MathF.Cos(h));
         }
 
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            float cw = Mathf.Clamp(q.w, -1f, 1f);
-            angle = 2f * MathF.Acos(cw) * Mathf.Rad2Deg;
-            float s = MathF.Sqrt(1f - cw * cw);
-            axis = s < 0.0001f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s);
-        }
-
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -167,9 +117,6 @@ namespace UnityEngine
             Vector3 u = Vector3.Cross(f, r);
             return FromMatrix(r.x, u.x, f.x, r.y, u.y, f.y, r.z, u.z, f.z);
         }
-
-        public void SetLookRotation(Vector3 view) => this = LookRotation(view);
-        public void SetLookRotation(Vector3 view, Vector3 up) => this = LookRotation(view, up);
 
         internal static Quaternion FromMatrix(float m00, float m01, float m02, float m10, float m11, float m12, float m20, float m21, float m22)
         {
@@ -219,8 +166,6 @@ namespace UnityEngine
             Vector3 c = Vector3.Cross(a, b);
             return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
         }
-
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) => this = FromToRotation(fromDirection, toDirection);
 
         public static Quaternion Inverse(Quaternion q)
         {
@@ -272,16 +217,6 @@ namespace UnityEngine
             return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
         }
 
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f)
-            {
-                return to;
-            }
-            return SlerpUnclamped(from, to, MathF.Min(1f, maxDegreesDelta / angle));
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b)
             => new Quaternion(
                 a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -319,14 +254,6 @@ namespace UnityEngine
         public float m01, m11, m21, m31;
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
-
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
 
         public float this[int row, int column]
         {
@@ -384,142 +311,15 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
 
         public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
-
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x;
-            this[1, index] = column.y;
-            this[2, index] = column.z;
-            this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x;
-            this[index, 1] = row.y;
-            this[index, 2] = row.z;
-            this[index, 3] = row.w;
-        }
-
-        public bool isIdentity => this == identity;
-
-        public Quaternion rotation
-        {
-            get
-            {
-                Vector3 f = GetColumn(2);
-                Vector3 u = GetColumn(1);
-                return Quaternion.LookRotation(f, u);
-            }
-        }
-
-        public Vector3 lossyScale => new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude);
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 r = new Matrix4x4();
-                for (int i = 0; i < 4; i++)
-                {
-                    for (int j = 0; j < 4; j++)
-                    {
-                        r[i, j] = this[j, i];
-                    }
-                }
-                return r;
-            }
-        }
-
-        public float determinant
-        {
-            get
-            {
-                float s0 = m00 * m11 - m10 * m01, s1 = m00 * m12 - m10 * m02, s2 = m00 * m13 - m10 * m03;
-                float s3 = m01 * m12 - m11 * m02, s4 = m01 * m13 - m11 * m03, s5 = m02 * m13 - m12 * m03;
-                float c5 = m22 * m33 - m32 * m23, c4 = m21 * m33 - m31 * m23, c3 = m21 * m32 - m31 * m22;
-                float c2 = m20 * m33 - m30 * m23, c1 = m20 * m32 - m30 * m22, c0 = m20 * m31 - m30 * m21;
-                return s0 * c5 - s1 * c4 + s2 * c3 + s3 * c2 - s4 * c1 + s5 * c0;
-            }
-        }
-
-        public Matrix4x4 inverse => Inverse(this);
-
-        public static Matrix4x4 Inverse(Matrix4x4 m)
-        {
-            float[] a = new float[16];
-            for (int i = 0; i < 16; i++)
-            {
-                a[i] = m[i / 4, i % 4];
-            }
-            float[] inv = new float[16];
-            inv[0] = a[5] * a[10] * a[15] - a[5] * a[11] * a[14] - a[9] * a[6] * a[15] + a[9] * a[7] * a[14] + a[13] * a[6] * a[11] - a[13] * a[7] * a[10];
-            inv[4] = -a[4] * a[10] * a[15] + a[4] * a[11] * a[14] + a[8] * a[6] * a[15] - a[8] * a[7] * a[14] - a[12] * a[6] * a[11] + a[12] * a[7] * a[10];
-            inv[8] = a[4] * a[9] * a[15] - a[4] * a[11] * a[13] - a[8] * a[5] * a[15] + a[8] * a[7] * a[13] + a[12] * a[5] * a[11] - a[12] * a[7] * a[9];
-            inv[12] = -a[4] * a[9] * a[14] + a[4] * a[10] * a[13] + a[8] * a[5] * a[14] - a[8] * a[6] * a[13] - a[12] * a[5] * a[10] + a[12] * a[6] * a[9];
-            inv[1] = -a[1] * a[10] * a[15] + a[1] * a[11] * a[14] + a[9] * a[2] * a[15] - a[9] * a[3] * a[14] - a[13] * a[2] * a[11] + a[13] * a[3] * a[10];
-            inv[5] = a[0] * a[10] * a[15] - a[0] * a[11] * a[14] - a[8] * a[2] * a[15] + a[8] * a[3] * a[14] + a[12] * a[2] * a[11] - a[12] * a[3] * a[10];
-            inv[9] = -a[0] * a[9] * a[15] + a[0] * a[11] * a[13] + a[8] * a[1] * a[15] - a[8] * a[3] * a[13] - a[12] * a[1] * a[11] + a[12] * a[3] * a[9];
-            inv[13] = a[0] * a[9] * a[14] - a[0] * a[10] * a[13] - a[8] * a[1] * a[14] + a[8] * a[2] * a[13] + a[12] * a[1] * a[10] - a[12] * a[2] * a[9];
-            inv[2] = a[1] * a[6] * a[15] - a[1] * a[7] * a[14] - a[5] * a[2] * a[15] + a[5] * a[3] * a[14] + a[13] * a[2] * a[7] - a[13] * a[3] * a[6];
-            inv[6] = -a[0] * a[6] * a[15] + a[0] * a[7] * a[14] + a[4] * a[2] * a[15] - a[4] * a[3] * a[14] - a[12] * a[2] * a[7] + a[12] * a[3] * a[6];
-            inv[10] = a[0] * a[5] * a[15] - a[0] * a[7] * a[13] - a[4] * a[1] * a[15] + a[4] * a[3] * a[13] + a[12] * a[1] * a[7] - a[12] * a[3] * a[5];
-            inv[14] = -a[0] * a[5] * a[14] + a[0] * a[6] * a[13] + a[4] * a[1] * a[14] - a[4] * a[2] * a[13] - a[12] * a[1] * a[6] + a[12] * a[2] * a[5];
-            inv[3] = -a[1] * a[6] * a[11] + a[1] * a[7] * a[10] + a[5] * a[2] * a[11] - a[5] * a[3] * a[10] - a[9] * a[2] * a[7] + a[9] * a[3] * a[6];
-            inv[7] = a[0] * a[6] * a[11] - a[0] * a[7] * a[10] - a[4] * a[2] * a[11] + a[4] * a[3] * a[10] + a[8] * a[2] * a[7] - a[8] * a[3] * a[6];
-            inv[11] = -a[0] * a[5] * a[11] + a[0] * a[7] * a[9] + a[4] * a[1] * a[11] - a[4] * a[3] * a[9] - a[8] * a[1] * a[7] + a[8] * a[3] * a[5];
-            inv[15] = a[0] * a[5] * a[10] - a[0] * a[6] * a[9] - a[4] * a[1] * a[10] + a[4] * a[2] * a[9] + a[8] * a[1] * a[6] - a[8] * a[2] * a[5];
-            float det = a[0] * inv[0] + a[1] * inv[4] + a[2] * inv[8] + a[3] * inv[12];
-            if (det == 0f)
-            {
-                return zero;
-            }
-            Matrix4x4 r = new Matrix4x4();
-            for (int i = 0; i < 16; i++)
-            {
-                r[i / 4, i % 4] = inv[i] / det;
-            }
-            return r;
-        }
-
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
-        }
 
         public Vector3 MultiplyPoint3x4(Vector3 p)
             => new Vector3(
                 m00 * p.x + m01 * p.y + m02 * p.z + m03,
                 m10 * p.x + m11 * p.y + m12 * p.z + m13,
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
-
-        public Vector3 MultiplyVector(Vector3 v)
-            => new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-
-        public static Matrix4x4 Translate(Vector3 v)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = v.x;
-            m.m13 = v.y;
-            m.m23 = v.z;
-            return m;
-        }
-
-        public static Matrix4x4 Scale(Vector3 v) => new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1f };
 
         public static Matrix4x4 Rotate(Quaternion q)
         {
@@ -542,59 +342,6 @@ namespace UnityEngine
             m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
             return m;
         }
-
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) => this = TRS(pos, q, s);
-
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
-            float cot = 1f / MathF.Tan(fov * Mathf.Deg2Rad * 0.5f);
-            float depth = zNear - zFar;
-            return new Matrix4x4
-            {
-                m00 = cot / aspect,
-                m11 = cot,
-                m22 = (zFar + zNear) / depth,
-                m23 = 2f * zFar * zNear / depth,
-                m32 = -1f
-            };
-        }
-
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            Matrix4x4 m = identity;
-            m.m00 = 2f / (right - left);
-            m.m11 = 2f / (top - bottom);
-            m.m22 = -2f / (zFar - zNear);
-            m.m03 = -(right + left) / (right - left);
-            m.m13 = -(top + bottom) / (top - bottom);
-            m.m23 = -(zFar + zNear) / (zFar - zNear);
-            return m;
-        }
-
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-        {
-            Matrix4x4 r = new Matrix4x4();
-            for (int i = 0; i < 4; i++)
-            {
-                for (int j = 0; j < 4; j++)
-                {
-                    r[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
-                }
-            }
-            return r;
-        }
-
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-            => new Vector4(
-                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b)
-            => a.GetColumn(0) == b.GetColumn(0) && a.GetColumn(1) == b.GetColumn(1) && a.GetColumn(2) == b.GetColumn(2) && a.GetColumn(3) == b.GetColumn(3);
-
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !(a == b);
 
         public bool Equals(Matrix4x4 other) => GetColumn(0).Equals(other.GetColumn(0)) && GetColumn(1).Equals(other.GetColumn(1))
             && GetColumn(2).Equals(other.GetColumn(2)) && GetColumn(3).Equals(other.GetColumn(3));

@@ -66,16 +66,6 @@ namespace UnityEngine
 
         public static Vector3 insideUnitSphere => onUnitSphere * MathF.Cbrt(value);
 
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = Range(0f, 2f * MathF.PI);
-                float r = MathF.Sqrt(value);
-                return new Vector2(r * MathF.Cos(angle), r * MathF.Sin(angle));
-            }
-        }
-
         public static Quaternion rotation
         {
             get
@@ -84,17 +74,6 @@ namespace UnityEngine
                 float a = MathF.Sqrt(1f - u1), b = MathF.Sqrt(u1);
                 return new Quaternion(a * MathF.Sin(u2), a * MathF.Cos(u2), b * MathF.Sin(u3), b * MathF.Cos(u3));
             }
-        }
-
-        public static Quaternion rotationUniform => rotation;
-
-        public static Color ColorHSV() => ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f);
-
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
-        {
-            Color c = Color.HSVToRGB(Mathf.Lerp(hueMin, hueMax, value), Mathf.Lerp(saturationMin, saturationMax, value), Mathf.Lerp(valueMin, valueMax, value), true);
-            c.a = Mathf.Lerp(alphaMin, alphaMax, value);
-            return c;
         }
     }
 }

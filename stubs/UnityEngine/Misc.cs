@@ -37,8 +37,6 @@ namespace UnityEngine
             ReadCommentHandling = JsonCommentHandling.Skip,
         };
 
-        static readonly JsonSerializerOptions pretty = new JsonSerializerOptions(options) { WriteIndented = true };
-
         public static T FromJson<T>(string json)
         {
             return (T)FromJson(json, typeof(T));
@@ -55,12 +53,6 @@ namespace UnityEngine
             {
                 throw new ArgumentException("JSON parse error: " + e.Message, e);
             }
-        }
-
-        public static string ToJson(object obj, bool prettyPrint = false)
-        {
-            if (obj == null) return "";
-            return JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : options);
         }
     }
 }

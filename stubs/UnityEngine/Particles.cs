@@ -7,31 +7,12 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public struct MinMaxCurve
-        {
-            public float constant;
-            public MinMaxCurve(float constant) { this.constant = constant; }
-            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
-        }
-
-        public struct MinMaxGradient
-        {
-            public Color color;
-            public MinMaxGradient(Color color) { this.color = color; }
-            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
-        }
-
         public struct MainModule
         {
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public float duration { get { return ps.duration; } set { ps.duration = value; } }
-            public bool loop { get { return ps.loop; } set { ps.loop = value; } }
             public float startLifetimeMultiplier { get { return ps.lifetimeMultiplier; } set { ps.lifetimeMultiplier = value; } }
             public float startSizeMultiplier { get { return ps.sizeMultiplier; } set { ps.sizeMultiplier = value; } }
-            public MinMaxGradient startColor { get { return ps.startColorValue; } set { ps.startColorValue = value.color; } }
-            public float simulationSpeed { get { return ps.simulationSpeed; } set { ps.simulationSpeed = value; } }
-            public int maxParticles { get { return ps.maxParticles; } set { ps.maxParticles = value; } }
         }
 
         public struct EmissionModule
@@ -39,8 +20,6 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
             public bool enabled { get { return ps.emissionEnabled; } set { ps.Advance(); ps.emissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return ps.rate; } set { ps.Advance(); ps.rate = value.constant; } }
-            public float rateOverTimeMultiplier { get { return ps.rate; } set { ps.Advance(); ps.rate = value; } }
         }
 
         bool playing;
@@ -55,7 +34,6 @@ namespace UnityEngine
         internal float startLifetime = 5f;
         internal float lifetimeMultiplier = 1f;
         internal float sizeMultiplier = 1f;
-        internal Color startColorValue = Color.white;
         internal float simulationSpeed = 1f;
         internal int maxParticles = 1000;
         internal bool emissionEnabled = true;
@@ -66,18 +44,7 @@ namespace UnityEngine
 
         public float emissionRate { get { return rate; } set { Advance(); rate = value; } }
         public bool enableEmission { get { return emissionEnabled; } set { Advance(); emissionEnabled = value; } }
-        public float time { get { Advance(); return elapsed; } }
-        public int particleCount { get { Advance(); return lives.Count; } }
         public bool isPlaying { get { Advance(); return playing && !paused; } }
-        public bool isPaused { get { Advance(); return paused; } }
-        public bool isStopped { get { Advance(); return !playing && !paused && lives.Count == 0; } }
-        public bool isEmitting { get { Advance(); return playing && !paused && emissionEnabled && (loop || elapsed < duration); } }
-
-        public bool IsAlive(bool withChildren = true)
-        {
-            Advance();
-            return playing || lives.Count > 0;
-        }
 
         internal void Advance()
         {
@@ -141,15 +108,6 @@ namespace UnityEngine
             }
         }
 
-        public void Pause(bool withChildren = true)
-        {
-            foreach (var ps in Targets(withChildren))
-            {
-                ps.Advance();
-                if (ps.playing) ps.paused = true;
-            }
-        }
-
         public void Clear(bool withChildren = true)
         {
             foreach (var ps in Targets(withChildren))
@@ -157,14 +115,6 @@ namespace UnityEngine
                 ps.Advance();
                 ps.lives = new List<float>();
             }
-        }
-
-        public void Emit(int count)
-        {
-            Advance();
-            var copy = new List<float>(lives);
-            for (int i = 0; i < count && copy.Count < maxParticles; i++) copy.Add(startLifetime * lifetimeMultiplier);
-            lives = copy;
         }
     }
 }

@@ -10,10 +10,6 @@ namespace UnityEngine
         internal Rigidbody m_Body;
         internal Vector3 m_RelativeVelocity;
 
-        public Collider collider => m_Collider;
-        public Rigidbody rigidbody => m_Body;
-        public Vector3 relativeVelocity => m_RelativeVelocity;
-        public Transform transform => m_Body != null ? m_Body.transform : (m_Collider != null ? m_Collider.transform : null);
         public GameObject gameObject => m_Body != null ? m_Body.gameObject : (m_Collider != null ? m_Collider.gameObject : null);
     }
 
@@ -21,7 +17,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers = true;
@@ -39,43 +34,9 @@ namespace UnityEngine
             public int versionB;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(origin, direction, out RaycastHit hit, maxDistance, layerMask, null);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(origin, direction, out hitInfo, maxDistance, layerMask, null);
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Cast(ray.origin, ray.direction, out RaycastHit hit, maxDistance, layerMask, null);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return Cast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, null);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
-        }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            List<RaycastHit> all = new List<RaycastHit>();
-            Cast(origin, direction, out RaycastHit hit, maxDistance, layerMask, all);
-            all.Sort((x, y) => x.distance.CompareTo(y.distance));
-            return all.ToArray();
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            ignoredLayers[layer1 * 32 + layer2] = ignore;
-            ignoredLayers[layer2 * 32 + layer1] = ignore;
         }
 
         public static bool GetIgnoreLayerCollision(int layer1, int layer2)

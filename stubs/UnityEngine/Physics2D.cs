@@ -33,15 +33,6 @@ namespace UnityEngine
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
-        public Bounds bounds
-        {
-            get
-            {
-                WorldAabb(out Vector2 min, out Vector2 max);
-                return new Bounds(new Vector3((min.x + max.x) * 0.5f, (min.y + max.y) * 0.5f, transform.position.z), new Vector3(max.x - min.x, max.y - min.y, 0f));
-            }
-        }
-
         internal bool IsLive => this != null && enabled && gameObject.activeInHierarchy;
 
         internal virtual void WorldAabb(out Vector2 min, out Vector2 max)
@@ -89,15 +80,6 @@ namespace UnityEngine
         internal Rigidbody2D m_Rigidbody;
         internal Rigidbody2D m_OtherRigidbody;
         internal Vector2 m_RelativeVelocity;
-
-        public Collider2D collider => m_Collider;
-        public Collider2D otherCollider => m_OtherCollider;
-        public Rigidbody2D rigidbody => m_Rigidbody;
-        public Rigidbody2D otherRigidbody => m_OtherRigidbody;
-        public Vector2 relativeVelocity => m_RelativeVelocity;
-        public bool enabled => true;
-        public Transform transform => m_Rigidbody != null ? m_Rigidbody.transform : (m_Collider != null ? m_Collider.transform : null);
-        public GameObject gameObject => m_Rigidbody != null ? m_Rigidbody.gameObject : (m_Collider != null ? m_Collider.gameObject : null);
     }
 
     public class Rigidbody2D : Component
@@ -109,7 +91,6 @@ namespace UnityEngine
 
         public Vector2 velocity;
         public float angularVelocity;
-        public float mass = 1f;
         public float drag;
         public float angularDrag = 0.05f;
         public float gravityScale = 1f;
@@ -125,12 +106,6 @@ namespace UnityEngine
         {
             get { return transform.position; }
             set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        }
-
-        public float rotation
-        {
-            get { return transform.eulerAngles.z; }
-            set { SetRotation(value); }
         }
 
         public void MovePosition(Vector2 position)

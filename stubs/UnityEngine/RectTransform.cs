@@ -6,12 +6,6 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1,
-        }
-
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
@@ -81,28 +75,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
-            set
-            {
-                Vector2 offset = value - offsetMin;
-                sizeDelta -= offset;
-                anchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
-            set
-            {
-                Vector2 offset = value - offsetMax;
-                sizeDelta += offset;
-                anchoredPosition += Vector2.Scale(offset, m_Pivot);
-            }
-        }
-
         public Rect rect
         {
             get
@@ -128,21 +100,6 @@ namespace UnityEngine
             {
                 fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Vector2 parentSize = parent is RectTransform p ? p.Size() : Vector2.zero;
-            Vector2 s = m_SizeDelta;
-            if (axis == Axis.Horizontal)
-            {
-                s.x = size - parentSize.x * (m_AnchorMax.x - m_AnchorMin.x);
-            }
-            else
-            {
-                s.y = size - parentSize.y * (m_AnchorMax.y - m_AnchorMin.y);
-            }
-            sizeDelta = s;
         }
 
         internal Vector2 Size()
@@ -278,15 +235,6 @@ namespace UnityEngine
             distance = Vector3.Dot(rect.position - origin, normal) / denom;
             worldPoint = origin + direction * distance;
             return true;
-        }
-
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
-        {
-            if (cam == null)
-            {
-                return new Vector2(worldPoint.x, worldPoint.y);
-            }
-            return cam.WorldToScreenPoint(worldPoint);
         }
 
         public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas)

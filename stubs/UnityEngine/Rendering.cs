@@ -10,8 +10,6 @@ namespace UnityEngine
         Material[] slots = new Material[0];
 
         public bool enabled { get; set; } = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         public Material sharedMaterial
         {
@@ -70,32 +68,6 @@ namespace UnityEngine
             inst.instanceOwner = this;
             return inst;
         }
-
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-
-        public Bounds bounds
-        {
-            get
-            {
-                var filter = GetComponent<MeshFilter>();
-                Mesh mesh = filter != null ? filter.sharedMesh : null;
-                if (mesh == null && this is SkinnedMeshRenderer) mesh = ((SkinnedMeshRenderer)this).sharedMesh;
-                if (mesh == null) return new Bounds(transform.position, Vector3.one);
-                Bounds local = mesh.bounds;
-                Matrix4x4 m = transform.localToWorldMatrix;
-                Vector3 c = local.center, e = local.extents;
-                Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
-                Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
-                for (int i = 0; i < 8; i++)
-                {
-                    var corner = new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
-                    Vector3 p = m.MultiplyPoint3x4(c + corner);
-                    min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
-                    max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
-                }
-                return new Bounds((min + max) * 0.5f, max - min);
-            }
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -104,28 +76,19 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Mesh sharedMesh;
-        public Transform[] bones = new Transform[0];
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
     }
 
     public class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[0];
 
-        public float startWidth = 1f;
-        public float endWidth = 1f;
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
         public bool useWorldSpace = true;
-        public bool loop;
 
         public int positionCount
         {
@@ -137,15 +100,6 @@ namespace UnityEngine
                 points = copy;
             }
         }
-
-        public void SetPosition(int index, Vector3 position)
-        {
-            var copy = (Vector3[])points.Clone();
-            copy[index] = position;
-            points = copy;
-        }
-
-        public Vector3 GetPosition(int index) { return points[index]; }
 
         public void SetPositions(Vector3[] positions)
         {
@@ -162,37 +116,12 @@ namespace UnityEngine
         }
     }
 
-    public class MeshFilter : Component
-    {
-        public Mesh sharedMesh;
-
-        public Mesh mesh
-        {
-            get
-            {
-                if (sharedMesh == null) sharedMesh = new Mesh { name = "Mesh" };
-                return sharedMesh;
-            }
-            set { sharedMesh = value; }
-        }
-    }
-
     public static class GL
     {
-        public const int LINES = 1;
-        public const int LINE_STRIP = 2;
         public const int TRIANGLES = 4;
-        public const int TRIANGLE_STRIP = 5;
-        public const int QUADS = 7;
 
         public static void Begin(int mode) { Graphics.Add("GL.Begin " + mode); }
         public static void End() { Graphics.Add("GL.End"); }
-        public static void Vertex3(float x, float y, float z) { }
-        public static void TexCoord2(float x, float y) { }
-        public static void Color(Color c) { }
-        public static void PushMatrix() { }
-        public static void PopMatrix() { }
-        public static void LoadOrtho() { }
 
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
         {
@@ -226,21 +155,6 @@ namespace UnityEngine
             Add("Blit " + Name(source) + " -> " + Name(dest));
         }
 
-        public static void Blit(Texture source, RenderTexture dest, Material mat)
-        {
-            Add("Blit " + Name(source) + " -> " + Name(dest) + " with " + Name(mat));
-        }
-
-        public static void DrawTexture(Rect screenRect, Texture texture)
-        {
-            Add("DrawTexture " + Name(texture) + " at " + R(screenRect) + " -> " + Name(RenderTexture.active));
-        }
-
-        public static void DrawTexture(Rect screenRect, Texture texture, Material mat)
-        {
-            Add("DrawTexture " + Name(texture) + " at " + R(screenRect) + " with " + Name(mat) + " -> " + Name(RenderTexture.active));
-        }
-
         public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int leftBorder, int rightBorder,
             int topBorder, int bottomBorder, Color color, Material mat = null, int pass = -1)
         {
@@ -252,8 +166,5 @@ namespace UnityEngine
     {
         public static Color color;
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }

@@ -62,18 +62,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 position
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
-        }
-
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             if (m_IsKinematic)
@@ -111,18 +99,6 @@ namespace UnityEngine
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
             AddTorque(transform.TransformDirection(torque), mode);
-        }
-
-        public void MovePosition(Vector3 position)
-        {
-            m_HasMovePosition = true;
-            m_MovePosition = position;
-        }
-
-        public void MoveRotation(Quaternion rot)
-        {
-            m_HasMoveRotation = true;
-            m_MoveRotation = rot;
         }
 
         public bool IsSleeping()

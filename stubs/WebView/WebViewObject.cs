@@ -46,9 +46,4 @@ public class WebViewObject : MonoBehaviour
         visible = v;
         EngineHost.Record("webview", "visible " + (v ? "true" : "false"));
     }
-
-    public bool GetVisibility()
-    {
-        return visible;
-    }
 }

@@ -33,11 +33,6 @@ namespace UnityEngine.EventSystems
         {
             return isActiveAndEnabled;
         }
-
-        public bool IsDestroyed()
-        {
-            return this == null;
-        }
     }
 
     public interface IEventSystemHandler
@@ -110,11 +105,6 @@ namespace UnityEngine.EventSystems
 
         public bool used { get; private set; }
 
-        public void Use()
-        {
-            used = true;
-        }
-
         public void Reset()
         {
             used = false;
@@ -136,7 +126,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
@@ -172,11 +161,6 @@ namespace UnityEngine.EventSystems
             get { return pointerPressRaycast.eventCamera; }
         }
 
-        public Camera enterEventCamera
-        {
-            get { return pointerCurrentRaycast.eventCamera; }
-        }
-
         public bool IsPointerMoving()
         {
             return delta.sqrMagnitude > 0f;
@@ -202,10 +186,5 @@ namespace UnityEngine.EventSystems
         public int sortingOrder;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
-
-        public bool isValid
-        {
-            get { return m_GameObject != null; }
-        }
     }
 }

@@ -78,19 +78,6 @@ namespace UnityEngine.EventSystems
             m_SelectionGuard = false;
         }
 
-        public bool IsPointerOverGameObject()
-        {
-            return IsPointerOverGameObject(-1);
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            var data = new PointerEventData(this) { position = PointerPosition() };
-            var results = new List<RaycastResult>();
-            RaycastAll(data, results);
-            return results.Count > 0;
-        }
-
         // Every active, enabled raycast-target Graphic on an active canvas whose rect holds the point, topmost
         // first: overlay canvases above the others, then higher sortingOrder, then later in the hierarchy.
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
@@ -218,11 +205,6 @@ namespace UnityEngine.EventSystems
                 return b.depth.CompareTo(a.depth);
             }
             return a.index.CompareTo(b.index);
-        }
-
-        static Vector2 PointerPosition()
-        {
-            return Input.touchCount > 0 ? Input.GetTouch(0).position : (Vector2)Input.mousePosition;
         }
 
         void Update()

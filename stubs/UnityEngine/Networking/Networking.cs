@@ -104,8 +104,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
-
         Task<WebResult> task;
         int sentFrame;
         UnityWebRequestAsyncOperation operation;
@@ -130,17 +128,6 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri)
         {
             return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
-        }
-
-        public bool isDone { get { return Poll(); } }
-
-        public Result result
-        {
-            get
-            {
-                if (!Poll()) return Result.InProgress;
-                return isNetworkError ? Result.ConnectionError : isHttpError ? Result.ProtocolError : Result.Success;
-            }
         }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -177,8 +164,6 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        public void Abort() { }
-
         public void Dispose()
         {
             downloadHandler?.Dispose();
@@ -203,7 +188,6 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !isDone; } }
         public bool isDone { get { return request.Poll(); } }
         public string url { get { return request.url; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get { return isDone ? request.error : null; } }
         public byte[] bytes { get { return isDone ? request.downloadHandler.data : new byte[0]; } }
         public string text { get { return isDone ? request.downloadHandler.text : ""; } }

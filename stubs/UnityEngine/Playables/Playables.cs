@@ -41,7 +41,6 @@ namespace UnityEngine.Playables
         public int graphBuilds;
 
         public event Action<PlayableDirector> played;
-        public event Action<PlayableDirector> paused;
         public event Action<PlayableDirector> stopped;
 
         public double duration { get { return playableAsset != null ? playableAsset.duration : 0.0; } }
@@ -70,34 +69,12 @@ namespace UnityEngine.Playables
             graphBuilds++;
         }
 
-        public void Evaluate()
-        {
-        }
-
         public void Play()
         {
             if (playableAsset == null) return;
             state = PlayState.Playing;
             EngineHost.Record("director", "play " + AssetName);
             played?.Invoke(this);
-        }
-
-        public void Play(PlayableAsset asset)
-        {
-            playableAsset = asset;
-            Play();
-        }
-
-        public void Pause()
-        {
-            if (state != PlayState.Playing) return;
-            state = PlayState.Paused;
-            paused?.Invoke(this);
-        }
-
-        public void Resume()
-        {
-            if (playableAsset != null) state = PlayState.Playing;
         }
 
         public void Stop()

@@ -25,8 +25,6 @@ namespace UnityEngine.Timeline
             return tracks.ToArray();
         }
 
-        public int outputTrackCount { get { return tracks.Count; } }
-
         public override IEnumerable<PlayableBinding> outputs
         {
             get

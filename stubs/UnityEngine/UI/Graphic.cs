@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] protected Color m_Color = Color.white;
-        [SerializeField] protected Material m_Material;
         [SerializeField] bool m_RaycastTarget = true;
         [NonSerialized] CanvasRenderer m_CanvasRenderer;
 
@@ -35,12 +34,6 @@ namespace UnityEngine.UI
             set { m_RaycastTarget = value; }
         }
 
-        public virtual Material material
-        {
-            get { return m_Material; }
-            set { m_Material = value; }
-        }
-
         public RectTransform rectTransform
         {
             get
@@ -50,22 +43,6 @@ namespace UnityEngine.UI
                     rt = gameObject.AddComponent<RectTransform>();
                 }
                 return rt;
-            }
-        }
-
-        public Canvas canvas
-        {
-            get
-            {
-                for (Transform t = transform; t != null; t = t.parent)
-                {
-                    Canvas c = t.GetComponent<Canvas>();
-                    if (c != null && c.enabled)
-                    {
-                        return c;
-                    }
-                }
-                return null;
             }
         }
 
@@ -168,19 +145,10 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3,
-        }
-
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
 
@@ -189,9 +157,6 @@ namespace UnityEngine.UI
             get { return m_Sprite; }
             set { m_Sprite = value; }
         }
-
-        public Type type { get; set; } = Type.Simple;
-        public bool preserveAspect { get; set; }
 
         public float fillAmount
         {
@@ -211,6 +176,5 @@ namespace UnityEngine.UI
         }
 
         public Font font { get; set; }
-        public int fontSize { get; set; } = 14;
     }
 }

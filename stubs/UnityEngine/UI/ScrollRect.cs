@@ -30,7 +30,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_Elasticity = 0.1f;
         [SerializeField] bool m_Inertia = true;
         [SerializeField] float m_DecelerationRate = 0.135f;
-        [SerializeField] float m_ScrollSensitivity = 1f;
         [SerializeField] Scrollbar m_HorizontalScrollbar;
         [SerializeField] Scrollbar m_VerticalScrollbar;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
@@ -48,46 +47,8 @@ namespace UnityEngine.UI
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-        public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
         public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-        public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
-        public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-
-        public Scrollbar horizontalScrollbar
-        {
-            get { return m_HorizontalScrollbar; }
-            set
-            {
-                if (m_HorizontalScrollbar != null)
-                {
-                    m_HorizontalScrollbar.onValueChanged.RemoveListener(SetHorizontalNormalizedPosition);
-                }
-                m_HorizontalScrollbar = value;
-                if (m_HorizontalScrollbar != null && isActiveAndEnabled)
-                {
-                    m_HorizontalScrollbar.onValueChanged.AddListener(SetHorizontalNormalizedPosition);
-                }
-            }
-        }
-
-        public Scrollbar verticalScrollbar
-        {
-            get { return m_VerticalScrollbar; }
-            set
-            {
-                if (m_VerticalScrollbar != null)
-                {
-                    m_VerticalScrollbar.onValueChanged.RemoveListener(SetVerticalNormalizedPosition);
-                }
-                m_VerticalScrollbar = value;
-                if (m_VerticalScrollbar != null && isActiveAndEnabled)
-                {
-                    m_VerticalScrollbar.onValueChanged.AddListener(SetVerticalNormalizedPosition);
-                }
-            }
-        }
 
         protected RectTransform viewRect
         {

@@ -306,11 +306,6 @@ namespace UnityEngine.UI
             set { Set(value, true); }
         }
 
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            Set(value, false);
-        }
-
         void Set(bool value, bool notify)
         {
             if (m_IsOn == value)
@@ -348,12 +343,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_Value;
         [SerializeField] float m_Size = 0.2f;
         [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-        public float value
-        {
-            get { return m_Value; }
-            set { Set(value, true); }
-        }
 
         public float size
         {

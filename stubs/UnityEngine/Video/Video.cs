@@ -4,13 +4,11 @@ using System.Collections.Generic;
 namespace UnityEngine.Video
 {
     public enum VideoSource { VideoClip, Url }
-    public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
     public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
 
     public class VideoClip : Object
     {
         public double length;
-        public double frameRate = 30.0;
     }
 
     public class VideoPlayer : Behaviour
@@ -42,12 +40,7 @@ namespace UnityEngine.Video
         public bool playOnAwake;
         public bool isLooping;
         public VideoAudioOutputMode audioOutputMode = VideoAudioOutputMode.Direct;
-        public VideoRenderMode renderMode = VideoRenderMode.CameraFarPlane;
-        public RenderTexture targetTexture;
-        public Camera targetCamera;
         public readonly Dictionary<ushort, AudioSource> targetAudioSources = new Dictionary<ushort, AudioSource>();
-        public readonly Dictionary<ushort, bool> audioTracksEnabled = new Dictionary<ushort, bool>();
-        public readonly Dictionary<ushort, bool> directAudioMutes = new Dictionary<ushort, bool>();
 
         public string url
         {
@@ -85,14 +78,9 @@ namespace UnityEngine.Video
             }
         }
 
-        public long frame { get { return (long)(time * (source == VideoSource.VideoClip && clipValue != null ? clipValue.frameRate : 30.0)); } }
-        public bool isPrepared { get { return prepared; } }
         public bool isPlaying { get { return playing && !paused; } }
-        public bool isPaused { get { return paused; } }
 
         public void SetTargetAudioSource(ushort trackIndex, AudioSource audioSource) { targetAudioSources[trackIndex] = audioSource; }
-        public void EnableAudioTrack(ushort trackIndex, bool enabled) { audioTracksEnabled[trackIndex] = enabled; }
-        public void SetDirectAudioMute(ushort trackIndex, bool mute) { directAudioMutes[trackIndex] = mute; }
 
         void Reset()
         {
