@@ -13,8 +13,6 @@ namespace UnityEngine
         public float defaultFloat;
         public int defaultInt;
         public bool defaultBool;
-
-        public int nameHash { get { return Animator.StringToHash(name); } }
     }
 
     // Scene builders declare the parameters; a name declared without a type takes the type of its first use.
@@ -107,22 +105,11 @@ namespace UnityEngine
 
         public float speed = 1f;
         public bool keepAnimatorControllerStateOnDisable;
-        public bool applyRootMotion;
         public string currentStateName;
         public float stateTime;
         public float steppedTime;
 
         public List<string> firedTriggers { get { return triggers; } }
-
-        public static int StringToHash(string name)
-        {
-            unchecked
-            {
-                int h = 23;
-                foreach (char c in name ?? "") h = h * 31 + c;
-                return h;
-            }
-        }
 
         // Values not set since the last reset read as the controller's defaults; Instantiate leaves the runtime state behind.
         void ResetParameters()
@@ -148,8 +135,6 @@ namespace UnityEngine
         {
             get { return controller == null ? new AnimatorControllerParameter[0] : controller.parameters.ToArray(); }
         }
-
-        public int parameterCount { get { return controller == null ? 0 : controller.parameters.Count; } }
 
         bool Usable(string name, AnimatorControllerParameterType type, bool setting)
         {
@@ -198,16 +183,6 @@ namespace UnityEngine
             return Usable(name, AnimatorControllerParameterType.Float, false) ? Get(name) : 0f;
         }
 
-        public void SetInteger(string name, int value)
-        {
-            if (Usable(name, AnimatorControllerParameterType.Int, true)) values[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return Usable(name, AnimatorControllerParameterType.Int, false) ? (int)Get(name) : 0;
-        }
-
         public void SetTrigger(string name)
         {
             if (!Usable(name, AnimatorControllerParameterType.Trigger, true)) return;
@@ -244,28 +219,6 @@ namespace UnityEngine
                 playingClip = null;
             }
             clip.Fire(gameObject, from, clipTime, clip.length);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            if (Usable(name, AnimatorControllerParameterType.Trigger, true)) values[name] = 0f;
-        }
-
-        public bool IsTriggerSet(string name)
-        {
-            return Get(name) != 0f;
-        }
-
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
-        {
-            Enter(stateName);
-            currentStateName = stateName;
-            if (!float.IsNegativeInfinity(normalizedTime)) stateTime = normalizedTime;
-        }
-
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
-        {
-            Play(stateNameHash.ToString(), layer, normalizedTime);
         }
 
         public void Update(float deltaTime)
@@ -325,13 +278,6 @@ namespace UnityEngine
             return states;
         }
 
-        public void AddClip(AnimationClip newClip, string newName)
-        {
-            var list = States();
-            list.RemoveAll(s => s.name == newName);
-            list.Add(new AnimationState { name = newName, clip = newClip });
-        }
-
         public AnimationState this[string name]
         {
             get { return States().Find(s => s.name == name); }
@@ -374,12 +320,6 @@ namespace UnityEngine
         public void Stop()
         {
             foreach (var s in States()) Rewind(s);
-        }
-
-        public void Stop(string name)
-        {
-            var s = this[name];
-            if (s != null) Rewind(s);
         }
 
         public void Sample()

@@ -300,11 +300,6 @@ namespace UnityEngine
             return objects.ToList();
         }
 
-        internal static int RootIndex(GameObject go)
-        {
-            return objects.Where(o => o.transform.parent == null && o.sceneHandle == go.sceneHandle).ToList().IndexOf(go);
-        }
-
         internal static IEnumerable<Component> ComponentsInChildren(GameObject go, Type type, bool includeInactive)
         {
             if (!includeInactive && !go.activeInHierarchy)
@@ -741,11 +736,6 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-
         static void RunInvokes()
         {
             foreach (InvokeEntry entry in invokes.OrderBy(i => i.time).ToList())
@@ -786,14 +776,9 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float deltaTime { get { return step * timeScale; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float unscaledDeltaTime { get { return step; } }
         public static float fixedDeltaTime { get { return step * timeScale; } set { } }
-        public static float fixedTime { get { return time; } }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         internal static void Advance(float frameStep)
         {
