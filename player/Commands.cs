@@ -79,7 +79,7 @@ namespace Player
                     EngineHost.Step();
                     break;
                 case "show":
-                    Show(p[1]);
+                    Show(string.Join(" ", p.Skip(1)));
                     break;
                 case "menu":
                     Menu(p[1], string.Join(" ", p.Skip(2)));
@@ -158,6 +158,7 @@ namespace Player
                 + " children=[" + string.Join(",", Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name)) + "]";
             Renderer renderer = t.GetComponent<Renderer>();
             Texture texture = renderer != null ? renderer.material.mainTexture : null;
+            line += renderer != null ? " colour=" + (renderer is SpriteRenderer sprite ? sprite.color : renderer.material.color) : string.Empty;
             if (texture != null)
             {
                 line += " texture=" + texture.GetType().Name + " " + texture.width + "x" + texture.height;

@@ -169,11 +169,12 @@ namespace Player
         // vehicles drive a path around the character holding it.
         static void Props(Location loc, RocketScreen screen)
         {
-            var dish = Box("RadarDish", null, new Vector3(-7f, 1f, 2f), new Vector3(1.5f, 2f, 1f)).gameObject.AddComponent<RadarDish>();
+            // On a mast, above the repair task's box that stands between it and the camera.
+            var dish = Box("RadarDish", null, new Vector3(-7f, 3f, 2f), new Vector3(1.5f, 2f, 1f)).gameObject.AddComponent<RadarDish>();
             dish.viewCamera = screen.mainCamera;
             dish.radarRotateTransform = Player.Build.Go("RadarRotate", dish.transform).transform;
             dish.ufoTransform = Player.Build.Go("RadarUFO").transform;
-            dish.ufoSplinePath = Path("RadarUFOPath", null, new Vector3(-7f, 2f, 2f), new Vector3(-4f, 5f, 6f), new Vector3(2f, 8f, 10f));
+            dish.ufoSplinePath = Path("RadarUFOPath", null, new Vector3(-7f, 4f, 2f), new Vector3(-4f, 7f, 6f), new Vector3(2f, 10f, 10f));
             dish.ufoSplinePath.followers = new[] { new SplineFollower { target = dish.ufoTransform } };
 
             var remote = loc.Prop<RemoteControlProp>("RemoteControl", -4f, "prop_loop_01", string.Empty);

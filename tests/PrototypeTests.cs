@@ -111,7 +111,8 @@ namespace Tests
             EngineHost.Step();
             Assert.Equal(2, Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("DummyProp")));
         }
-            [Fact]
+
+        [Fact]
         public void PieToppingFillsTheDragWithBlobsInsideThePieAndStacksATouchedBlob()
         {
             Open("TestPieTopping");
@@ -263,6 +264,18 @@ namespace Tests
             Assert.Equal(3, back.GetComponentsInChildren<UnityEngine.UI.Graphic>().Length);
         }
 
+        [Fact]
+        public void ShipWaterRipplesFromItsAnimationEventAndResets()
+        {
+            Harness.Boot();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Ship");
+            EngineHost.RunSeconds(1.5f);
+            SpriteRenderer[] ripples = Find("WaterRipple").GetComponentsInChildren<SpriteRenderer>();
+            Assert.All(ripples, r => Assert.True(r.transform.localScale.x > 0.1f && r.color.a < 1f));
+            EngineHost.RunSeconds(3f);
+            Assert.All(ripples, r => Assert.True(r.transform.localScale == Vector3.zero && r.color.a == 1f));
+        }
+
         class VectorNear : System.Collections.Generic.IEqualityComparer<Vector3>
         {
             readonly float tolerance;
@@ -282,5 +295,5 @@ namespace Tests
                 return 0;
             }
         }
-}
+    }
 }

@@ -82,6 +82,7 @@ namespace Tests
             RocketScreen screen = Load();
             RadarDish dish = Object.FindObjectOfType<RadarDish>();
             Tap("RadarDish", 2.5f);
+            Assert.Null(screen.activeTask);
             Assert.True(dish.ufoTransform.gameObject.activeSelf);
             Assert.True(Vector3.Distance(dish.ufoTransform.position, dish.ufoSplinePath.GetPosition(0f)) > 1f);
             Assert.False(Near(dish.radarRotateTransform.localRotation, Vector3.zero));
