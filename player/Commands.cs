@@ -79,7 +79,7 @@ namespace Player
                     EngineHost.Step();
                     break;
                 case "show":
-                    Show(p[1]);
+                    Show(string.Join(" ", p.Skip(1)));
                     break;
                 case "menu":
                     Menu(p[1], string.Join(" ", p.Skip(2)));
@@ -139,7 +139,7 @@ namespace Player
             EngineHost.Step(2);
         }
 
-        // Logs the named object's state (active or not): parent, position, rotation, scale, children, its texture,
+        // Logs the named object's state (active or not): parent, position, rotation, scale, children, its texture, text,
         // animator and text mesh. "A/B/C" names C under B under an object named A.
         static void Show(string name)
         {
@@ -172,7 +172,12 @@ namespace Player
                 line += " animator=[" + string.Join(",", animator.parameters.Where(a => a.type == AnimatorControllerParameterType.Bool).Select(a => a.name + "=" + animator.GetBool(a.name))) + "]"
                     + " state=" + (animator.currentStateName ?? "-") + " stepped=" + animator.steppedTime.ToString("0.00", CultureInfo.InvariantCulture);
             }
+            Text label = t.GetComponent<Text>();
             TMPro.TMP_Text text = t.GetComponent<TMPro.TMP_Text>();
+            if (label != null || text != null)
+            {
+                line += " text=\"" + (label != null ? label.text : text.text) + "\"";
+            }
             if (text != null && text.textInfo.meshInfo[0].mesh != null)
             {
                 // The width of each glyph's quad in the text's mesh, as drawn.

@@ -20,7 +20,7 @@ namespace Player
             levelSelect.map = map;
             Transform rig = Player.Build.Go("Camera Rig", map.transform).transform;
             rig.localPosition = new Vector3(0f, 1f, -10f);
-            Camera camera = Player.Build.Camera("Map Camera", Vector3.zero, false, rig);
+            Camera camera = Player.Build.Camera("Map Camera", rig.position, false, rig);
             camera.depth = 1;
 
             var snapPositions = new float[MapEntries.Length];

@@ -103,6 +103,14 @@ namespace Tests
             Assert.Equal("Main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Equal(ScreenState.LevelSelect, ScreenManager.Instance.CurrentState);
             Assert.Equal(map.carousel.snapPositions[2], CameraX(ScreenManager.Instance.levelSelectScreen), 1);
+            // The entry the camera came back to is pressable, and Back from that location also returns to the map.
+            Tap(ScreenPointOf("Party"));
+            EngineHost.RunSeconds(4f);
+            Assert.Equal("Party", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Object.FindObjectOfType<GameScreen>().activeTask = null;
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.RunSeconds(4f);
+            Assert.Equal(ScreenState.LevelSelect, ScreenManager.Instance.CurrentState);
             ScreenManager.Instance.levelSelectScreen.BackButtonPressed();
             EngineHost.RunSeconds(2f);
             Assert.Equal(ScreenState.MainMenu, ScreenManager.Instance.CurrentState);
