@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace Player
 {
-    // The player's command language, one command a line: wait, tap, drag, hold, key, tilt, shake, scene, show, menu, quit.
+    // The player's command language, one command a line: wait, tap, drag, hold, key, tilt, shake, pause, scene, show, menu, quit.
     public class Commands
     {
         static float F(string s)
@@ -63,6 +63,10 @@ namespace Player
                     break;
                 case "shake":
                     Shake();
+                    break;
+                case "pause":
+                    EngineHost.ApplicationPause(p[1] == "on");
+                    EngineHost.Step();
                     break;
                 case "server":
                     if (p[1] == "stop")

@@ -124,6 +124,7 @@ namespace Player
             RectTransform header = Localised("Header", panel, new Vector2(0f, 280f), "page" + number + "_title");
             RectTransform scroll = Player.Build.Rect("Scroll View", panel, new Vector2(0f, 0f), new Vector2(1100f, 400f));
             RectTransform content = Player.Build.Rect("Content", scroll, Vector2.zero, new Vector2(1100f, 0f));
+            content.gameObject.AddComponent<ResetRectTransform>();
             Localised("Body", content, Vector2.zero, "page" + number + "_body").sizeDelta = new Vector2(1100f, 240f);
             manager.elementPositioner = content.gameObject.AddComponent<ElementPositioner>();
             manager.elementPositioner.spacing = 20;
@@ -181,8 +182,7 @@ namespace Player
             link.popUpManager = popup;
         }
 
-        // The title screen: the two characters, anchored to their camera, and the menu buttons; the help screen
-        // lies over it, opened by its button as the inspector wired it.
+        // The title screen: the two characters, anchored to their camera, and the menu buttons.
         static void MainMenu(MainMenuScreen menu)
         {
             Transform t = menu.transform;
@@ -204,11 +204,6 @@ namespace Player
             Btn("SettingsButton", t, new Vector2(-840f, 440f), menu.SettingsButtonPressed, "Settings");
             Btn("LevelSelectButton", t, new Vector2(0f, -300f), menu.LevelSelectButtonPressed, "Play");
             Btn("ReplayTutorialButton", t, new Vector2(840f, 440f), menu.ReplayTutorialButtonPressed, "Tutorial");
-            Button helpButton = Btn("HelpButton", t, new Vector2(840f, -440f), null, "Help");
-            HelpScreen help = Screen<HelpScreen>("HelpScreen", t);
-            Btn("HelpBackButton", help.transform, new Vector2(-840f, 440f), help.BackButtonPressed, "Back");
-            help.gameObject.SetActive(false);
-            helpButton.onClick.AddListener(help.Enable);
         }
 
         static HappoPrefabController Happo(string name, Transform stage, HappoPrefab first, Vector2 anchor, Camera camera)
@@ -270,6 +265,12 @@ namespace Player
             Btn("RateButton", menu, new Vector2(0f, 0f), settings.RateButtonPressed, "Rate");
             Btn("PrivacyButton", menu, new Vector2(0f, -150f), settings.PrivacyButtonPressed, "Privacy");
             Btn("TermsButton", menu, new Vector2(0f, -300f), settings.TermsButtonPressed, "Terms");
+            // Help opens over the canvas in place of Settings; its Back rolls the state stack back from Settings.
+            Button helpButton = Btn("HelpButton", menu, new Vector2(0f, -450f), settings.Disable, "Help");
+            HelpScreen help = Screen<HelpScreen>("HelpScreen", t.parent);
+            Btn("HelpBackButton", help.transform, new Vector2(-840f, 440f), help.BackButtonPressed, "Back");
+            help.gameObject.SetActive(false);
+            helpButton.onClick.AddListener(help.Enable);
             settings.languagePopup = MakePopup("Language Popup", t, ("English", p => p.ButtonPressed("en")), ("Arabic", p => p.ButtonPressed("ar")));
             settings.ratePopup = MakePopup("Rate Popup", t, ("RateYes", p => p.ButtonPressed(true)), ("RateNo", p => p.ButtonPressed(false)));
             settings.privacyTermsPopup = MakePopup("Privacy Terms Popup", t);

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Player
 {
-    // The start: dotnet run --project player -- [script] [--prefs FILE] [--seed N]
+    // The start: dotnet run --project player -- [script] [--prefs FILE] [--seed N] [--language NAME]
     public static class Program
     {
         public static int Main(string[] args)
@@ -21,6 +21,10 @@ namespace Player
                 else if (args[i] == "--seed")
                 {
                     seed = int.Parse(args[++i]);
+                }
+                else if (args[i] == "--language")
+                {
+                    EngineHost.Language = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[++i], true);
                 }
                 else
                 {

@@ -16,5 +16,6 @@ public class HelpScreen : BaseScreen {
 
     public void BackButtonPressed() {
         ScreenManager.Instance.RollbackStateStack();
+        Disable();
     }
 }

@@ -103,9 +103,10 @@ namespace Tests
         {
             try
             {
-                EngineHost.Language = SystemLanguage.Arabic;
-                Harness.Boot();
-                EngineHost.RunSeconds(MainScene.IntroVideoLength + 1f);
+                string script = System.IO.Path.GetTempFileName();
+                System.IO.File.WriteAllText(script, "wait " + (MainScene.IntroVideoLength + 1f));
+                EngineHost.Output = null;
+                Player.Program.Main(new[] { script, "--prefs", System.IO.Path.GetTempFileName(), "--language", "Arabic" });
                 var header = Find("Header").GetComponent<TMPro.TextMeshProUGUI>();
                 Assert.True(header.isRightToLeftText);
                 Assert.Equal(TMPro.TextAlignmentOptions.TopRight, header.alignment);
@@ -237,6 +238,8 @@ namespace Tests
                 Tap("Key5");
                 Assert.Equal("5", keypad.entries[3].text);
                 Assert.Equal(string.Empty, keypad.entries[0].text);
+                Player.Game.Boot(EngineHost.PrefsPath, 1);
+                Assert.Equal("Arabic", LocalizationManager.CurrentLanguage);
             }
             finally
             {
@@ -249,21 +252,36 @@ namespace Tests
         {
             BootToTitle();
             Assert.Single(EngineHost.Records, r => r == "[analytics] CollectLifecycleData launch.data=added");
-            EngineHost.ApplicationPause(true);
-            EngineHost.ApplicationPause(false);
+            new Commands().Run("pause on");
+            new Commands().Run("pause off");
             Assert.Contains("[analytics] PauseCollectingLifecycleData", EngineHost.Records);
             Assert.Equal("[analytics] CollectLifecycleData", EngineHost.Records.Last(r => r.StartsWith("[analytics]")));
         }
 
         [Fact]
-        public void HelpButtonOpensHelpWithItsMusicAndEscapeRollsBack()
+        public void HelpFromSettingsPlaysItsMusicAndBackOrEscapeClosesItOnTheTitle()
         {
             BootToTitle();
-            Tap("HelpButton");
-            Assert.True(Harness.Logged("[audio] play music_menu_03"));
-            EngineHost.PressKey(KeyCode.Escape);
-            EngineHost.Step();
-            Assert.Equal(ScreenState.IntroVideo, ScreenManager.Instance.CurrentState);
+            HelpScreen help = Find("HelpScreen").GetComponent<HelpScreen>();
+            foreach (bool escape in new[] { false, true })
+            {
+                UnlockSettings();
+                Tap("HelpButton");
+                Assert.True(Harness.Logged("[audio] play music_menu_03"));
+                EngineHost.RunSeconds(0.5f);
+                if (escape)
+                {
+                    EngineHost.PressKey(KeyCode.Escape);
+                    EngineHost.Step();
+                }
+                else
+                {
+                    Tap("HelpBackButton");
+                }
+                EngineHost.RunSeconds(3f);
+                Assert.Equal(ScreenState.MainMenu, ScreenManager.Instance.CurrentState);
+                Assert.False(help.gameObject.activeSelf);
+            }
         }
     }
 }

@@ -12,7 +12,7 @@ namespace I2.Loc
         private static readonly List<string> languageCodes = new List<string>();
         private static readonly Dictionary<string, string[]> terms = new Dictionary<string, string[]>();
         private static bool loaded;
-        private static string currentLanguage;
+        private const string LanguageKey = "I2 Language";
 
         public delegate void OnLocalizeCallback();
         public static event OnLocalizeCallback OnLocalizeEvent;
@@ -67,21 +67,23 @@ namespace I2.Loc
             get
             {
                 Load();
-                if (currentLanguage == null)
+                // Like I2 at start-up: the language chosen in an earlier run, else the device language when it is
+                // supported, else the first language.
+                int saved = languageNames.IndexOf(PlayerPrefs.GetString(LanguageKey, string.Empty));
+                if (saved >= 0)
                 {
-                    // Like I2 at start-up: the device language when it is supported, else the first language.
-                    string system = Application.systemLanguage.ToString();
-                    currentLanguage = HasLanguage(system) ? system : (HasLanguage("English") || languageNames.Count == 0 ? "English" : languageNames[0]);
+                    return languageNames[saved];
                 }
-                return currentLanguage;
+                string system = Application.systemLanguage.ToString();
+                return HasLanguage(system) ? system : (HasLanguage("English") || languageNames.Count == 0 ? "English" : languageNames[0]);
             }
             set
             {
                 Load();
                 int index = languageNames.FindIndex(n => string.Equals(n, value, StringComparison.OrdinalIgnoreCase));
-                if (index >= 0 && currentLanguage != languageNames[index])
+                if (index >= 0 && CurrentLanguage != languageNames[index])
                 {
-                    currentLanguage = languageNames[index];
+                    PlayerPrefs.SetString(LanguageKey, languageNames[index]);
                     OnLocalizeEvent?.Invoke();
                 }
             }

@@ -323,6 +323,16 @@ namespace UnityEngine
             Set(key, value);
         }
 
+        public static string GetString(string key, string defaultValue = "")
+        {
+            return Get(key, defaultValue);
+        }
+
+        public static void SetString(string key, string value)
+        {
+            Set(key, value);
+        }
+
         public static void DeleteAll()
         {
             values.Clear();
