@@ -43,6 +43,7 @@ namespace Player
             EngineHost.RegisterScene("TestRCVehicles", TestScenes.RCVehicles);
             EngineHost.RegisterScene("TestPartyCutscene", TestScenes.PartyCutscene);
             EngineHost.RegisterScene("TestTextShake", TestScenes.TextShake);
+            EngineHost.RegisterScene("TestRocketFlying", TestScenes.RocketFlying);
             SceneManager.LoadScene("Main");
             EngineHost.Step();
         }

@@ -1,6 +1,7 @@
 using Pixelplacement;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -120,6 +121,7 @@ namespace Player
             props.board = spin;
             props.touchCamera = camera;
             props.dummyProp = Player.Build.Go("DummyProp", spawner.transform).transform;
+            Player.Build.Rect("RotateToggle", Player.Build.Canvas("Canvas").transform, new Vector2(-800f, 440f), new Vector2(80f, 80f), typeof(Image)).gameObject.AddComponent<Toggle>().onValueChanged.AddListener(spin.SetRotate);
         }
 
         // The pie base (its pivot at the centre) seen from 0.5 above; blobs go under the holder.
@@ -133,6 +135,19 @@ namespace Player
             topping.basePlane = Box("PieBase", Vector3.zero, new Vector3(0.4f, 0.01f, 0.4f)).GetComponent<Collider>();
             topping.blobHolder = Player.Build.Go("BlobHolder").transform;
             topping.dummyBlob = Player.Build.Go("Blob", null, typeof(MeshRenderer)).transform;
+            Player.Build.Button("ClearButton", Player.Build.Canvas("Canvas").transform, new Vector2(-800f, 440f), topping.ClearPie);
+        }
+
+        // The rocket at the centre of its 60 by 40 world-bounds box, the main camera as the task camera; the
+        // task runs from the start as an enabled component.
+        public static void RocketFlying()
+        {
+            var task = Player.Build.Add<RocketFlyingTask>("RocketFlyingTask");
+            task.taskCamera = Frame();
+            task.worldBounds = Box("WorldBounds", Vector3.zero, new Vector3(60f, 40f, 1f)).GetComponent<BoxCollider>();
+            task.rocket = Player.Build.Fill(Player.Build.Go("Rocket", null, typeof(Rigidbody2D)).AddComponent<Rocket>());
+            task.rocket.GetComponent<Rigidbody2D>().gravityScale = 0f;
+            Player.Build.Button("BackButton", Player.Build.Canvas("Canvas").transform, new Vector2(-800f, 440f), task.BackButtonPressed);
         }
 
         // A plane and a truck, each with its drive animator and one path; their context-menu action drives them.

@@ -113,6 +113,20 @@ namespace Tests
         }
 
         [Fact]
+        public void TheRotateToggleSpinsTheBoardAndStopsIt()
+        {
+            Open("TestSpinBoard");
+            Transform board = Find("SpinBoard").transform;
+            Tap("RotateToggle");
+            EngineHost.RunSeconds(1f);
+            Assert.InRange(board.eulerAngles.z, 90f, 110f);
+            Tap("RotateToggle");
+            float z = board.eulerAngles.z;
+            EngineHost.RunSeconds(0.5f);
+            Assert.Equal(z, board.eulerAngles.z);
+        }
+
+        [Fact]
         public void PieToppingFillsTheDragWithBlobsInsideThePieAndStacksATouchedBlob()
         {
             Open("TestPieTopping");
@@ -131,6 +145,19 @@ namespace Tests
             Assert.Equal(y + pie.maxLift / pie.liftSteps, blobs[0].localPosition.y, 4);
             Commands.Drag(new Vector2(100f, 100f), new Vector2(300f, 100f), 0.5f);
             Assert.Equal(blobs.Length, Find("BlobHolder").transform.childCount);
+        }
+
+        [Fact]
+        public void ClearEmptiesThePieAndANewStrokeDrawsAgain()
+        {
+            Open("TestPieTopping");
+            Transform holder = Find("BlobHolder").transform;
+            Commands.Drag(new Vector2(960f, 540f), new Vector2(1160f, 540f), 0.1f);
+            Assert.NotEqual(0, holder.childCount);
+            Tap("ClearButton");
+            Assert.Equal(0, holder.childCount);
+            Commands.Drag(new Vector2(960f, 600f), new Vector2(1160f, 600f), 0.1f);
+            Assert.NotEqual(0, holder.childCount);
         }
 
         [Fact]

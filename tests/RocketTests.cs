@@ -235,20 +235,14 @@ namespace Tests
         [Fact]
         public void RocketFlyingTaskWrapsTheRocketUnderItsCameraAndBackLoadsMain()
         {
-            RocketScreen screen = Load();
-            var payoff = (RocketFlyingPayoff)screen.payoff;
-            payoff.gameObject.SetActive(true);
-            var task = Player.Build.Add<RocketFlyingTask>("RocketFlyingTask");
-            task.parentGame = screen;
-            task.rocket = payoff.rocket;
-            task.worldBounds = payoff.worldBounds;
-            task.taskCamera = payoff.taskCamera;
-            payoff.rocket.transform.position = RocketScene.SpaceView + new Vector3(31f, 5f, 0f);
-            EngineHost.Step();
-            Assert.Equal(-30f, payoff.rocket.transform.position.x, 2);
-            Assert.Equal(new Vector2(-30f, 105f), (Vector2)task.taskCamera.transform.position);
-            task.BackButtonPressed();
-            EngineHost.RunSeconds(3f);
+            Harness.Boot();
+            new Commands().Run("scene TestRocketFlying");
+            var task = Object.FindObjectOfType<RocketFlyingTask>();
+            Commands.Hold(new Vector2(1900f, 540f), 3f);
+            Vector3 rocket = task.rocket.transform.position;
+            Assert.InRange(rocket.x, -29f, -5f);
+            Assert.Equal(new Vector3(rocket.x, rocket.y, -10f), task.taskCamera.transform.position);
+            Tap("BackButton", 3f);
             Assert.True(SceneManager.GetSceneByName("Main").isLoaded);
         }
     }
