@@ -194,6 +194,7 @@ namespace Player
             bush.transform.position = new Vector3(3f, 0.5f, 8.6f);
             bush.gameObject.AddComponent<BoxCollider>().isTrigger = true;
             payoff.scoreBoard = Player.Build.Fill(Player.Build.Add<FootballScoreBoard>("ScoreBoard", t));
+            payoff.scoreBoard.homeText.text = payoff.scoreBoard.awayText.text = "00";
             Player.Build.Fill(payoff, 2);
         }
 

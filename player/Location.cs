@@ -126,6 +126,7 @@ namespace Player
                 var prefab = go.AddComponent<HappoPrefab>();
                 prefab.happoType = type;
                 go.AddComponent<Animator>().runtimeAnimatorController = controller;
+                go.AddComponent<HappoAnimationEventRelay>();
                 prefab.bodyRenderer = Player.Build.Add<MeshRenderer>("Body", go.transform);
                 Transform root = Player.Build.Go("Root_M", go.transform).transform;
                 root.localPosition = new Vector3(0f, 0.4f, 0f);
@@ -336,14 +337,32 @@ namespace Player
             return prop;
         }
 
-        // Hands the tasks and props to the screen (the screen is not filled: activeTask must stay empty).
+        // Hands the tasks and props to the screen (the screen is not filled: activeTask must stay empty) and declares
+        // each looping prop's "<trigger>_looping" bool.
         public void Finish()
         {
             Screen.tasks = Tasks.ToArray();
+            foreach (HappoProp prop in Props.FindAll(p => p.isLoopingAnimation))
+            {
+                Controller.Declare(prop.happoAnimTriggerName + "_looping", AnimatorControllerParameterType.Bool);
+            }
             if (Props.Count > 0)
             {
                 Screen.propPulser = Player.Build.Add<HappoPropPulser>("PropPulser");
                 Screen.propPulser.props = Props.ToArray();
+            }
+        }
+    }
+
+    // On each character model, by its Animator: hands the animation's prop event on to the character's Happo.
+    public class HappoAnimationEventRelay : MonoBehaviour
+    {
+        void PropAnimationEventTriggered()
+        {
+            Happo happo = GetComponentInParent<Happo>();
+            if (happo != null)
+            {
+                happo.PropAnimationEventTriggered();
             }
         }
     }

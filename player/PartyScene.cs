@@ -132,11 +132,9 @@ namespace Player
                 payoff.anchorPositions[i] = Go("DanceAnchor" + (i + 1), payoff.transform).transform;
                 payoff.anchorPositions[i].localPosition = new Vector3(-1.2f + 1.2f * i, 0f, i == 1 ? 0.5f : 0f);
             }
-            var box = (BoxCollider)payoff.targetCollider;
-            box.center = new Vector3(3f, 0.5f, 0f);
-            box.size = Vector3.one;
+            ((BoxCollider)payoff.targetCollider).center = new Vector3(3f, 0.8f, -1f);
             payoff.crateDrop = Add<CrateDrop>("Crate", payoff.transform);
-            payoff.crateDrop.transform.localPosition = box.center;
+            payoff.crateDrop.transform.localPosition = new Vector3(3f, 0.5f, 0f);
             payoff.crateDrop.gameObject.Add<SkinnedMeshRenderer>();
             payoff.crateDrop.animator = payoff.crateDrop.gameObject.Add<Animator>();
             payoff.crateDrop.animator.runtimeAnimatorController = Location.Animator("Crate", "Drop", "Open");

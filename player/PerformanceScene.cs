@@ -18,6 +18,7 @@ namespace Player
             screen.hasExitCutscene = true;
             screen.payoffHappoAnimatorController = Location.Animator("happo_payoff", "bow");
             var wand = loc.Prop<MagicWandProp>("MagicWand", -1.4f, "prop_magic_wand", "prop_use");
+            loc.Controller.AddClip(Flourishes.Clip("prop_magic_wand", 2f, "PropAnimationEventTriggered", 1f));
             wand.wandRenderer = Player.Build.Add<MeshRenderer>("Wand", wand.transform);
             wand.flowers = Player.Build.Go("Flowers", wand.transform);
             wand.flowers.SetActive(false);

@@ -16,12 +16,13 @@ namespace Player
         {
             Location loc = Location.Build<RocketScreen>("rocket", HappoType.Luna);
             var screen = (RocketScreen)loc.Screen;
-            loc.Controller.Declare("rocket_wave_180", AnimatorControllerParameterType.Trigger).Declare("prop_loop_01_looping", AnimatorControllerParameterType.Bool);
+            loc.Controller.Declare("rocket_wave_180", AnimatorControllerParameterType.Trigger);
             screen.hasExitCutscene = true;
 
             // The launch pad: the rocket with its door, support, engine particles and the boarded character.
-            screen.launchRocket = Player.Build.Go("LaunchRocket");
-            screen.launchRocket.transform.position = new Vector3(2.5f, 0f, 2f);
+            Transform pad = Player.Build.Go("LaunchPad").transform;
+            pad.position = new Vector3(2.5f, 0f, 2f);
+            screen.launchRocket = Player.Build.Go("LaunchRocket", pad);
             screen.animatedRocketDoor = Player.Build.Go("RocketDoor", screen.launchRocket.transform);
             screen.animatedRocketDoor.transform.localEulerAngles = new Vector3(-90f, 0f, 0f);
             screen.animatedRocketSupport = Player.Build.Go("RocketSupport");

@@ -155,10 +155,12 @@ namespace Player
         }
 
         // The trolley (whiteboard and the payoff character) rolls in from x 8.8 to the payoff box; on it the two
-        // pouring containers either side of the middle one; the tilt stage with its own camera above them.
+        // pouring containers either side of the middle one (in front of the order task's beakers); the tilt stage
+        // with its own camera above them. The payoff camera starts close, for the zoom-out to (0, 1.4, -3).
         static void Mixing(Location loc, MixingPayoff payoff)
         {
             Transform t = payoff.transform;
+            payoff.taskCamera.transform.localPosition = new Vector3(0f, 1.1f, -2.2f);
             var trolley = Player.Build.Add<ScienceTrolleyAnimation>("Trolley", t);
             trolley.transform.localPosition = new Vector3(7f, 0f, 0f);
             trolley.whiteBoardRotateTransform = Player.Build.Go("Whiteboard", trolley.transform).transform;
@@ -196,7 +198,7 @@ namespace Player
         {
             float side = left ? -1f : 1f;
             var container = Player.Build.Add<MoveToPourContainer>(name, payoff.transform);
-            container.transform.localPosition = new Vector3(0.6f * side, 0.8f, -1.1f);
+            container.transform.localPosition = new Vector3(0.6f * side, 0.8f, -1.3f);
             container.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.4f, 0.3f);
             container.payoff = payoff;
             container.isScreenLeft = left;
@@ -204,7 +206,7 @@ namespace Player
             container.wobbleLiquid = container.gameObject.AddComponent<WobbleLiquid>();
             container.liquidColour = colour;
             container.liquidPS = Player.Build.Add<ParticleSystem>("PourPS", container.transform);
-            container.raisedEndPos = new Vector3(0.25f * side, 1.3f, -1.1f);
+            container.raisedEndPos = new Vector3(0.25f * side, 1.3f, -1.3f);
             container.raisedEndRot = new Vector3(0f, 0f, 70f * side);
             return container;
         }

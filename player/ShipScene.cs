@@ -33,7 +33,8 @@ namespace Player
                 ripple.sprites[i].transform.localScale = Vector3.zero;
             }
             var waves = ripple.gameObject.AddComponent<Animation>();
-            waves.clip = Flourishes.Clip("ripple_waves", 3f, "PlayRipple", 0.5f, 0f);
+            waves.clip = Flourishes.Clip("ripple_waves", 5f, "PlayRipple", 0.5f, 0f);
+            waves.clip.wrapMode = WrapMode.Loop;
             waves.Play();
 
             SailRepair(loc, loc.Task<SailRepairTask>("SailRepairTask", -2f, -2f, "sail_repair"));

@@ -93,6 +93,7 @@ namespace Tests
             FootballScreen screen = BeginTask("Happo1", "FootballPayoff", true);
             var payoff = (FootballPayoff)screen.payoff;
             EngineHost.RunSeconds(1.5f);
+            Assert.True(payoff.scoreBoard.homeText.text == "00" && payoff.scoreBoard.awayText.text == "00");
             Assert.Equal(screen.happos[0].happoPrefabController.GetCurrentHappoType(), payoff.penaltyHappoPrefabController.GetCurrentHappoType());
             Assert.Equal(screen.GetMissingHappoType(), payoff.taskHappoPrefabController.GetCurrentHappoType());
             Assert.NotNull(payoff.taskHappoPrefabController.GetComponentInChildren<CapsuleCollider>());

@@ -73,7 +73,7 @@ namespace Tests
             Assert.True(happo.TryInteract(wand));
             Assert.True(wand.transform.IsChildOf(happo.transform));
             Assert.True(Harness.Logged("[audio] play performance_wand_trick"));
-            happo.PropAnimationEventTriggered();
+            EngineHost.RunSeconds(1.5f);
             Assert.False(wand.wandRenderer.enabled);
             Assert.True(wand.flowers.activeSelf);
 

@@ -274,6 +274,8 @@ namespace Tests
             Assert.All(ripples, r => Assert.True(r.transform.localScale.x > 0.1f && r.color.a < 1f));
             EngineHost.RunSeconds(3f);
             Assert.All(ripples, r => Assert.True(r.transform.localScale == Vector3.zero && r.color.a == 1f));
+            EngineHost.RunSeconds(2f);
+            Assert.All(ripples, r => Assert.True(r.transform.localScale.x > 0.1f && r.color.a < 1f));
         }
 
         class VectorNear : System.Collections.Generic.IEqualityComparer<Vector3>

@@ -69,7 +69,8 @@ namespace Tests
             Assert.True(Harness.Logged("[audio] play rocket_lift_off"));
             Assert.NotEqual(1.2f, screen.mainCamera.transform.localPosition.y);
             EngineHost.RunSeconds(3.5f);
-            Assert.True(screen.launchRocket.transform.localPosition.y > 1f);
+            Vector3 rocket = screen.launchRocket.transform.position;
+            Assert.True(rocket.y > 1f && rocket.x == 2.5f && rocket.z == 2f);
             EngineHost.RunSeconds(2f);
             var payoff = (RocketFlyingPayoff)screen.payoff;
             Assert.True(payoff.gameObject.activeInHierarchy && payoff.rocket.enabled && payoff.taskCamera.gameObject.activeInHierarchy);

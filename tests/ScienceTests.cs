@@ -265,7 +265,7 @@ namespace Tests
             Assert.StartsWith(payoff.happoSplatMaterial.name, materials[materials.Length - 1].name);
             Vector3 camera = payoff.taskCamera.transform.localPosition;
             EngineHost.RunSeconds(2f);
-            Assert.NotEqual(camera, payoff.taskCamera.transform.localPosition);
+            Assert.True(Vector3.Distance(camera, payoff.taskCamera.transform.localPosition) > 0.5f);
             Assert.False(Harness.Logged("[scene] load Main (additive)"));
             EngineHost.RunSeconds(4f);
             Assert.True(Harness.Logged("[scene] load Main (additive)"));

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (Animation module): Animator keeps the parameters its controller declares and the triggers it was given; legacy Animation keeps play state for the clip length; recorded only.
+// Stand-in for the Unity engine (Animation module): Animator keeps the parameters its controller declares and the triggers it was given; legacy Animation keeps play state for the clip length (a Loop clip plays on); recorded only.
 using System;
 using System.Collections.Generic;
 
@@ -69,9 +69,12 @@ namespace UnityEngine
         public float floatParameter;
     }
 
+    public enum WrapMode { Default = 0, Loop = 2 }
+
     public class AnimationClip : Object
     {
         public float length;
+        public WrapMode wrapMode;
         public bool legacy;
         public AnimationEvent[] events = new AnimationEvent[0];
 
@@ -334,7 +337,8 @@ namespace UnityEngine
                 float from = s.time;
                 s.time += Time.deltaTime * s.speed;
                 if (s.clip != null) s.clip.Fire(gameObject, from, s.time, s.length);
-                if (s.time >= s.length || s.time < 0f) Rewind(s);
+                if (s.time >= s.length && s.clip != null && s.clip.wrapMode == WrapMode.Loop) s.clip.Fire(gameObject, 0f, s.time -= s.length, s.length);
+                else if (s.time >= s.length || s.time < 0f) Rewind(s);
             }
         }
     }
