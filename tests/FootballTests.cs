@@ -112,6 +112,19 @@ namespace Tests
             Assert.True(screen.completeButton.gameObject.activeSelf);
         }
 
+        // A straight shot meets the keeper's capsule, stops in front of the goal and counts as a save.
+        [Fact]
+        public void AShotAtTheKeepersMiddleIsSaved()
+        {
+            FootballScreen screen = BeginTask("Happo1", "FootballPayoff", true);
+            var payoff = (FootballPayoff)screen.payoff;
+            EngineHost.RunSeconds(1.5f);
+            Player.Commands.Drag(new Vector2(960f, 300f), new Vector2(960f, 650f), 0.2f);
+            EngineHost.RunSeconds(5f);
+            Assert.Equal(0, payoff.scoreBoard.GetGoalsScored());
+            Assert.Equal(1, payoff.scoreBoard.GetGoalsSaved());
+        }
+
         [Fact]
         public void TappingTheBallShowsTheAimArrowAndTheNextReleaseShoots()
         {

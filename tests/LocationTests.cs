@@ -137,6 +137,18 @@ namespace Tests
             Assert.Null(screen.activeTask);
         }
 
+        // Let go in the air, a character falls and stops near where it lands instead of sliding on.
+        [Fact]
+        public void ALiftedCharacterLetGoComesToRestOnTheFloorNearWhereItWasDropped()
+        {
+            FootballScreen screen = Load();
+            Transform happo = screen.happos[0].transform;
+            Player.Commands.Drag(At("Happo1"), At("Happo1") + new Vector2(100f, 400f), 1f);
+            float x = happo.position.x;
+            EngineHost.RunSeconds(3f);
+            Assert.True(Mathf.Abs(happo.position.x - x) < 1f && Mathf.Abs(happo.position.y) < 0.01f);
+        }
+
         [Fact]
         public void APropGivenToACharacterAttachesToItsBoneAndTriggersItsAnimation()
         {

@@ -29,7 +29,7 @@ namespace Tests
             Assert.True(Harness.Logged("[analytics] TrackAction completed_task task_name=tutorial_move_happo_up"));
             Assert.False(tutorial.hotAirBalloon.gameObject.activeSelf);
 
-            Drag(ScreenPointOf("Happo"), ScreenPointOf("Cross"), 2f);
+            Drag(ScreenPointOf("Happo"), ScreenPointOf("Cross") + new Vector2(0f, 100f), 2f);
             EngineHost.RunSeconds(1f);
             Assert.True(tutorial.hotAirBalloon.gameObject.activeSelf);
             Assert.False(tutorial.picker.enabled);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (Physics module): raycasts against live colliders, the per-frame step (bodies, joints, floor push-out, trigger/collision messages).
+// Stand-in for the Unity engine (Physics module): raycasts against live colliders, the per-frame step (bodies, joints, push-out with friction, trigger/collision messages).
 using System;
 using System.Collections.Generic;
 
@@ -22,6 +22,7 @@ namespace UnityEngine
         public static bool queriesHitTriggers = true;
 
         private const float ContactOffset = 0.01f;
+        private const float Friction = 0.6f; // the default material's dynamic friction
         private static readonly bool[] ignoredLayers = new bool[32 * 32];
         private static Dictionary<(int, int), Pair> pairs = new Dictionary<(int, int), Pair>();
 
@@ -137,6 +138,10 @@ namespace UnityEngine
 
         private static void PushOut(Rigidbody body, Vector3 delta, List<Collider> own, List<Collider> statics)
         {
+            // Out the side it came in by; a body that was already inside goes back against its main motion.
+            Vector3 m = new Vector3(MathF.Abs(delta.x), MathF.Abs(delta.y), MathF.Abs(delta.z));
+            int main = m.x >= m.y && m.x >= m.z ? 0 : (m.y >= m.z ? 1 : 2);
+            float forward = PhysicsGeom.Get(delta, main);
             for (int iteration = 0; iteration < 4; iteration++)
             {
                 bool pushed = false;
@@ -165,8 +170,9 @@ namespace UnityEngine
                                 float up = PhysicsGeom.Get(smax, i) - PhysicsGeom.Get(bmin, i);
                                 float prevMin = PhysicsGeom.Get(bmin, i) - PhysicsGeom.Get(delta, i);
                                 float prevMax = PhysicsGeom.Get(bmax, i) - PhysicsGeom.Get(delta, i);
-                                bool fromBelow = pass == 1 || prevMax <= PhysicsGeom.Get(smin, i) + 1e-4f;
-                                bool fromAbove = pass == 1 || prevMin >= PhysicsGeom.Get(smax, i) - 1e-4f;
+                                bool back = pass == 1 && i == main;
+                                bool fromBelow = (back && forward >= 0f) || prevMax <= PhysicsGeom.Get(smin, i) + 1e-4f;
+                                bool fromAbove = (back && forward <= 0f) || prevMin >= PhysicsGeom.Get(smax, i) - 1e-4f;
                                 if (fromBelow && down < amount)
                                 {
                                     amount = down;
@@ -186,10 +192,14 @@ namespace UnityEngine
                         bmin += shift;
                         bmax += shift;
                         delta += shift;
+                        // The motion into the contact stops (no bounce); friction takes Friction times that speed off the slide.
                         Vector3 v = body.velocity;
-                        if (PhysicsGeom.Get(v, axis) * sign < 0f)
+                        float into = -PhysicsGeom.Get(v, axis) * sign;
+                        if (into > 0f)
                         {
-                            body.SetVelocityQuiet(PhysicsGeom.With(v, axis, 0f));
+                            Vector3 slide = PhysicsGeom.With(v, axis, 0f);
+                            float speed = slide.magnitude;
+                            body.SetVelocityQuiet(speed > 0f ? slide * (MathF.Max(0f, speed - Friction * into) / speed) : slide);
                         }
                         pushed = true;
                     }

@@ -59,6 +59,10 @@ namespace UnityEngine
                     m_IsKinematic = value;
                     WakeUp();
                 }
+                if (value)
+                {
+                    m_Velocity = m_AngularVelocity = Vector3.zero;
+                }
             }
         }
 
