@@ -180,7 +180,7 @@ namespace Tests
             "wait 12", "tap DJBooth", "wait 2", "drag Handle1 539 400", "drag 1160 560 1320 560 1.2", "tap DJButton1",
             "wait 2", "tap CompleteButton", "wait 2", "tap BuntingBox", "wait 4", "drag SnapPoint1 SnapPoint2",
             "tap SnapPoint2", "tap SnapPoint3", "drag SnapPoint5 SnapPoint6", "wait 2", "tap CompleteButton", "wait 4",
-            "drag PumpBalloonArea 700 750", "wait 2.5", "tap 700 750", "wait 1", "drag Happo1 Crate 1", "wait 4", "tap DiscoBall",
+            "drag PumpBalloonArea 700 750", "wait 2.5", "tap 700 750", "wait 1", "drag Happo1 Crate 2", "wait 4", "tap DiscoBall",
             "tap Happo1", "wait 6", "tap CompleteButton", "wait 8",
         };
 
