@@ -149,7 +149,9 @@ namespace Player
             return spline;
         }
 
-        // The basket rolls in to the payoff box; the ball flies along a spline turned to face the goal at z 7.7.
+        // The basket rolls in to the payoff box; the ball flies along a spline whose local z -2.5 (the shot's target wall)
+        // lies at the goal at z 7.7, x keeping its side; the aim arrow is turned half round, so that a positive angle,
+        // which shoots right, also points right as the camera sees it.
         static void Penalty(Location loc, FootballPayoff payoff)
         {
             Transform t = payoff.transform;
@@ -166,9 +168,8 @@ namespace Player
             payoff.penaltyHappoPrefabController.gameObject.SetActive(false);
             payoff.taskHappoPrefabController = loc.Character("Goalkeeper", t, Vector3.zero, HappoType.Party, typeof(GoalkeeperColliderSetter));
             payoff.taskHappoPrefabController.transform.position = new Vector3(0f, 0f, 7.9f);
-            payoff.footballMovementSpline = Spline("FootballSpline", t, new Vector3(0f, 0.22f, 2.6f), new Vector3(0f, 1.2f, 0f), new Vector3(0f, 0.22f, -2.5f));
-            payoff.footballMovementSpline.transform.position = new Vector3(0f, 0f, 5.2f);
-            payoff.footballMovementSpline.transform.eulerAngles = new Vector3(0f, 180f, 0f);
+            payoff.footballMovementSpline = Spline("FootballSpline", t, new Vector3(0f, 0.22f, -7.6f), new Vector3(0f, 1.2f, -5f), new Vector3(0f, 0.22f, -2.5f));
+            payoff.footballMovementSpline.transform.position = new Vector3(0f, 0f, 10.2f);
             payoff.footballPool = new Football[3];
             for (int i = 0; i < 3; i++)
             {
@@ -183,6 +184,7 @@ namespace Player
             payoff.footballPrefab = payoff.footballPool[0];
             payoff.footballAimer = Player.Build.Add<FootballAimer>("Aimer", t);
             payoff.footballAimer.transform.position = new Vector3(0f, 0.3f, 2.6f);
+            payoff.footballAimer.transform.eulerAngles = new Vector3(0f, 180f, 0f);
             payoff.footballAimer.aimSprite = payoff.footballAimer.gameObject.AddComponent<SpriteRenderer>();
             var goalMouth = Player.Build.Add<ScoreGoalCollider>("GoalMouth", t);
             goalMouth.payoff = payoff;

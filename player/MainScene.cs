@@ -113,7 +113,9 @@ namespace Player
         }
 
         // A page: a panel with its header and a scroll view of body text, laid out by the page's fitters, and its
-        // Next button; page 1 has the terms toggle and the policy links, page 3 the notifications toggle.
+        // Next button; page 1 has the terms toggle and the policy links, page 3 the notifications toggle. The panel hangs
+        // from the page's top, where its justification counts from (so it centres the panel); the body stacks from the
+        // top of the scroll content.
         static void PrivacyPage(PopUpManager popup, RectTransform root, int number)
         {
             RectTransform page = Player.Build.Stretch("Popup Page " + number, root);
@@ -121,11 +123,14 @@ namespace Player
             fade.isFirstPage = number == 1;
             PageManager manager = number == 1 ? page.gameObject.AddComponent<Page1Manager>() : number == 3 ? page.gameObject.AddComponent<Page3Manager>() : page.gameObject.AddComponent<PageManager>();
             RectTransform panel = Player.Build.Rect("Panel", page, new Vector2(0f, 60f), new Vector2(1200f, 700f), typeof(Image));
+            panel.anchorMin = panel.anchorMax = panel.pivot = new Vector2(0.5f, 1f);
             RectTransform header = Localised("Header", panel, new Vector2(0f, 280f), "page" + number + "_title");
             RectTransform scroll = Player.Build.Rect("Scroll View", panel, new Vector2(0f, 0f), new Vector2(1100f, 400f));
             RectTransform content = Player.Build.Rect("Content", scroll, Vector2.zero, new Vector2(1100f, 0f));
             content.gameObject.AddComponent<ResetRectTransform>();
-            Localised("Body", content, Vector2.zero, "page" + number + "_body").sizeDelta = new Vector2(1100f, 240f);
+            RectTransform body = Localised("Body", content, Vector2.zero, "page" + number + "_body");
+            body.sizeDelta = new Vector2(1100f, 240f);
+            body.anchorMin = body.anchorMax = new Vector2(0.5f, 1f);
             manager.elementPositioner = content.gameObject.AddComponent<ElementPositioner>();
             manager.elementPositioner.spacing = 20;
             manager.elementPositioner.container = manager.elementPositioner.contentParent = content;

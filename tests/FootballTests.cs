@@ -126,6 +126,30 @@ namespace Tests
             Assert.Equal(1, payoff.scoreBoard.GetGoalsSaved());
         }
 
+        // As the payoff camera sees it, the ball lands on the side the swipe or the released aim arrow points to.
+        [Fact]
+        public void ShotsLandOnTheSideTheSwipeOrTheArrowPointsTo()
+        {
+            FootballScreen screen = BeginTask("Happo1", "FootballPayoff", true);
+            var payoff = (FootballPayoff)screen.payoff;
+            EngineHost.RunSeconds(1.5f);
+            float LandingX(System.Action shoot)
+            {
+                Football ball = payoff.footballPool.First(b => b.gameObject.activeSelf && b.transform.position.z < 3f);
+                shoot();
+                EngineHost.RunSeconds(5f);
+                return ball.transform.position.x;
+            }
+            Player.Commands.Tap(At("Football0"));
+            while (payoff.taskCamera.WorldToScreenPoint(payoff.footballAimer.transform.TransformPoint(Vector3.up)).x > 900f)
+            {
+                EngineHost.Step(1);
+            }
+            Assert.True(LandingX(() => Player.Commands.Tap(new Vector2(960f, 700f))) < -0.5f);
+            Assert.True(LandingX(() => Player.Commands.Drag(new Vector2(960f, 300f), new Vector2(760f, 650f), 0.2f)) < -0.5f);
+            Assert.True(LandingX(() => Player.Commands.Drag(new Vector2(960f, 300f), new Vector2(1160f, 650f), 0.2f)) > 0.5f);
+        }
+
         [Fact]
         public void TappingTheBallShowsTheAimArrowAndTheNextReleaseShoots()
         {

@@ -43,6 +43,23 @@ namespace Tests
         {
             Harness.Boot();
             EngineHost.RunSeconds(MainScene.IntroVideoLength + 1f);
+            // Each page's header and body lie on the screen, above its toggle, links and Next button.
+            var corners = new Vector3[4];
+            float Edge(int page, string path, int corner)
+            {
+                ((RectTransform)Find("Popup Page " + page).transform.Find(path)).GetWorldCorners(corners);
+                return corners[corner].y;
+            }
+            void OnScreen(int page, params string[] below)
+            {
+                Assert.True(Edge(page, "Panel/Header", 1) <= 1080f);
+                float bottom = Edge(page, "Panel/Scroll View/Content/Body", 0);
+                Assert.True(Edge(page, "Panel/Scroll View/Content/Body", 1) <= Edge(page, "Panel/Header", 0) && bottom >= 0f);
+                Assert.All(below.Append("Page" + page + "Next"), name => Assert.True(Edge(page, name, 1) <= bottom));
+            }
+            OnScreen(1, "TermsToggle", "PrivacyLink", "TermsLink");
+            OnScreen(2);
+            OnScreen(3, "NotificationsToggle");
             Tap("Page1Next");
             Assert.True(Find("Popup Page 1").activeSelf);
             Tap("TermsToggle");
