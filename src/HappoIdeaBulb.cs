@@ -39,6 +39,10 @@ public class HappoIdeaBulb : MonoBehaviour {
         gameObject.SetActive(true);
 
         if (instant) {
+            if (fadeTween != null) {
+                fadeTween.Stop();
+            }
+
             spriteRenderer.color = Color.white;
 
             FadeInComplete();
@@ -63,6 +67,10 @@ public class HappoIdeaBulb : MonoBehaviour {
 
     public void Hide(bool instant) {
         if (instant) {
+            if (fadeTween != null) {
+                fadeTween.Stop();
+            }
+
             spriteRenderer.color = new Color(1, 1, 1, 0);
 
             FadeOutComplete();
