@@ -22,6 +22,7 @@ public class HapposCinemaSimplePlayback : YoutubePlayer {
 
     private float videoTimer;
     private float imageAdvertTimer;
+    private Texture2D imageAdvertTexture;
 
 
     public void SetupPlaylist(JSONArray youtubeVideoDataArray, JSONArray advertDataArray, int advertFrequency) {
@@ -183,7 +184,10 @@ public class HapposCinemaSimplePlayback : YoutubePlayer {
         using (WWW www = new WWW(url)) {
             yield return www;
             // The texture is applied whether or not the download succeeded.
-            imageAdvertRenderer.material.mainTexture = www.texture;
+            // The texture of the previous image advert is freed before the new one replaces it.
+            Destroy(imageAdvertTexture);
+            imageAdvertTexture = www.texture;
+            imageAdvertRenderer.material.mainTexture = imageAdvertTexture;
             imageAdvertRenderer.gameObject.SetActive(true);
         }
     }
