@@ -105,7 +105,7 @@ public class GameScreen : BaseScreen {
             cutsceneController.gameObject.SetActive(false);
         }
         EnableHappos(true);
-        gameState = GameState.Stage;
+        gameState = completedAllTasks ? GameState.PrePayoff : GameState.Stage;
     }
 
     protected virtual void CutsceneFinished() {
@@ -142,7 +142,7 @@ public class GameScreen : BaseScreen {
         // greet.
         Invoke("StopHapposLookingAtCamera", 1.5f);
         
-        gameState = GameState.Stage;
+        gameState = completedAllTasks ? GameState.PrePayoff : GameState.Stage;
     }
 
     private void StopHapposLookingAtCamera() {
@@ -300,7 +300,7 @@ public class GameScreen : BaseScreen {
                 Ray ray = mainCamera.ScreenPointToRay(t);
                 RaycastHit hit;
                 
-                if(includePayoff) {
+                if(includePayoff && payoff != null) {
                     if (payoff.attractAnimator.gameObject.activeInHierarchy && payoff.tapCollider.Raycast(ray, out hit, Mathf.Infinity)) {
                         payoff.Begin();
                         UserTappedOnTask(payoff);
