@@ -86,6 +86,7 @@ public class CinemaScreen : MonoBehaviour {
             // country code is read from it.
             StartCoroutine(GetCinemaInfo());
         }
+        www.Dispose();
     }
 
     private IEnumerator GetCinemaInfo() {
@@ -142,6 +143,7 @@ public class CinemaScreen : MonoBehaviour {
 
             }
         }
+        www.Dispose();
     }
 
     private bool DoesCountryExistInCinemaJson(string countryCode) {
