@@ -97,6 +97,7 @@ public class Happo : PickerObject
         // The prop is reset whenever the character is lifted, before the state changes to Held.
         StopPropInteraction(true);
         attractAnimator.SetBool("pickup", true);
+        StopCoroutine("PlayCelebrateWithDelay");
         attractAnimator.SetBool("celebrate", false);
         currentState = HappoState.Held;
 
@@ -217,6 +218,7 @@ public class Happo : PickerObject
     private void StartPropInteraction(HappoProp prop)
     {
         // Celebration is cleared first so it can't compete with the prop animation.
+        StopCoroutine("PlayCelebrateWithDelay");
         attractAnimator.SetBool("celebrate", false);
         activeProp = prop;
         activeProp.AttachToHappo(this);

@@ -220,7 +220,7 @@ public class HappoProp : PickerObject
 
 	private void PlayResetScaleDown()
 	{
-		Tween.LocalScale(
+		scaleTween = Tween.LocalScale(
 			transform,
 			Vector3.zero,
 			0.25f, 0.0f, Tween.EaseIn, Tween.LoopType.None,
