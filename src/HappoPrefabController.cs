@@ -77,6 +77,8 @@ public class HappoPrefabController : MonoBehaviour
             // Destroy is deferred to end of frame, so the old child still exists briefly alongside
             // the new one.
             Destroy(activePrefabChild.gameObject);
+            // The old body's material instance is not freed with its object, so it goes too.
+            Destroy(activeMaterial);
         }
         
         //Find Prefab

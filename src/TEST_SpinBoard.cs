@@ -57,6 +57,11 @@ public class TEST_SpinBoard : MonoBehaviour
         GL.End();
     }
 
+    void OnDestroy()
+    {
+        Destroy(m_renderTex);
+    }
+
     void Update()
     {
         if (currentProp != null)
