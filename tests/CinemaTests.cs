@@ -185,5 +185,19 @@ namespace Tests
         {
             Assert.Equal(enabled, Open(null, ("SoundEnabled", sound)).videoPlayerAudioSource.enabled);
         }
+
+        // Image adverts only: each download's texture replaces the last one's, which is freed.
+        [Fact]
+        public void AnImageAdvertFreesTheTextureItReplaces()
+        {
+            CinemaScreen cinema = Open(() => LocalServer.Root = Root(NoVideos.Replace("{0}", "1").Replace("video", "image")));
+            EngineHost.Step(2);
+            Renderer advert = cinema.happosSimplePlayback.imageAdvertRenderer;
+            Texture first = advert.material.mainTexture;
+            Assert.True(advert.gameObject.activeSelf && first != null);
+            EngineHost.RunSeconds(2.1f);
+            Assert.NotSame(first, advert.material.mainTexture);
+            Assert.True(first == null);
+        }
     }
 }

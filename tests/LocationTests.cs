@@ -192,5 +192,34 @@ namespace Tests
             EngineHost.RunSeconds(5f);
             Assert.True(second.transform.localScale.x > scale.x * 1.2f);
         }
+
+        // A character let go on a target while its idea bulb fades in: the bulb is hidden and stays so, and the next
+        // lift over a target shows it again; a bulb shown at once while it fades out stays shown.
+        [Fact]
+        public void TheIdeaBulbKeepsTheLastStateItWasGivenDuringAFade()
+        {
+            FootballScreen screen = Load();
+            HappoIdeaBulb bulb = screen.happos[0].happoIdeaBulb;
+            Drag("Happo1", "CutGrassTask", 0.1f);
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.RunSeconds(1f);
+            Assert.False(bulb.IsActive() || bulb.gameObject.activeSelf);
+            bulb.Hide(false);
+            bulb.Show(true);
+            EngineHost.RunSeconds(0.5f);
+            Assert.True(bulb.IsActive() && bulb.gameObject.activeSelf);
+        }
+
+        // In a scene without a payoff, a tap once all tasks are done still reaches the tasks.
+        [Fact]
+        public void WithoutAPayoffATapAfterAllTasksStillBeginsATask()
+        {
+            FootballScreen screen = Load();
+            screen.payoff = null;
+            screen.gameState = GameScreen.GameState.PrePayoff;
+            Player.Commands.Tap(At("CutGrassTask"));
+            Assert.Same(screen.tasks[0], screen.activeTask);
+            Assert.False(Has("[exception]"));
+        }
     }
 }
