@@ -108,8 +108,8 @@ public class FootballScreen : GameScreen {
 
 		// taskHappo is the goalkeeper. Goals saved are the away score, so the keeper wins ties as
 		// well as outright.
-		HappoType winningHappoType = homeScore >= awayScore ? awayHappoType : homeHappoType;
-		HappoType secondPlaceHappoType = homeScore < awayScore ? awayHappoType : homeHappoType;
+		HappoType winningHappoType = homeScore > awayScore ? awayHappoType : homeHappoType;
+		HappoType secondPlaceHappoType = homeScore <= awayScore ? awayHappoType : homeHappoType;
 		HappoType thirdPlaceHappoType = HappoType.Striker;
 		// Fix up who is in third
 		for (int i=0; i<happos.Length; i++) {

@@ -167,6 +167,7 @@ namespace Tests
         [Theory]
         [InlineData(3, 0, false)]
         [InlineData(0, 3, true)]
+        [InlineData(2, 2, true)]
         public void CompleteShowsTheWinnerOnThePodiumAndReturnsToMain(int goals, int saves, bool keeperWins)
         {
             FootballScreen screen = BeginTask("Happo1", "FootballPayoff", true);
@@ -179,6 +180,8 @@ namespace Tests
             HappoType winner = (keeperWins ? payoff.taskHappoPrefabController : payoff.penaltyHappoPrefabController).GetCurrentHappoType();
             HappoPrefabController first = screen.postCutscene.happoPrefabControllers[0];
             Assert.Equal(winner, first.GetCurrentHappoType());
+            HappoType second = (keeperWins ? payoff.penaltyHappoPrefabController : payoff.taskHappoPrefabController).GetCurrentHappoType();
+            Assert.Equal(second, screen.postCutscene.happoPrefabControllers[1].GetCurrentHappoType());
             Assert.True(screen.postCutscene.podium.activeSelf && screen.postCutscene.viewCamera.gameObject.activeSelf);
             Assert.Equal("Prop_Ctrl", screen.postCutscene.trophyPropTransform.parent.name);
             Assert.Same(first.activePrefabChild.transform, screen.postCutscene.trophyPropTransform.parent.parent.parent);
