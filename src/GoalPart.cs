@@ -62,6 +62,8 @@ public class GoalPart : MonoBehaviour {
 
 	public void ResetToFloor(bool instant = false) {
 		if (instant) {
+			if (movementTween != null) movementTween.Stop();
+			if (rotationTween != null) rotationTween.Stop();
 			transform.position = floorPos;
 			transform.rotation = floorRot;
 		} else {
@@ -91,6 +93,8 @@ public class GoalPart : MonoBehaviour {
 		}
 
 		if (instant) {
+			if (movementTween != null) movementTween.Stop();
+			if (rotationTween != null) rotationTween.Stop();
 			transform.position = newPos;
 			transform.rotation = Quaternion.Euler(targetRot.x, targetRot.y, targetRot.z);
 		} else {
