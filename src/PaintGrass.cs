@@ -51,6 +51,12 @@ public class PaintGrass : MonoBehaviour
         m_collider.enabled = false;
     }
 
+    private void OnDestroy()
+    {
+        mower.MoveEvent -= MowerMoved;
+        Destroy(m_renderTex);
+    }
+
     private void Update()
     {
         if (MPInput.GetTouched())
