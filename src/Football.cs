@@ -93,7 +93,9 @@ public class Football : MonoBehaviour
         ApplyMovementForce(movementForce * 8);
 
         // Apply the rotation force
-        Vector3 rotationForce = transform.localEulerAngles - previousRotation;
+        // The last frame's turn as a quaternion, so wrapped or re-expressed euler angles keep its axis
+        Quaternion rotationDelta = Quaternion.Inverse(Quaternion.Euler(previousRotation)) * transform.localRotation;
+        Vector3 rotationForce = new Vector3(rotationDelta.x, rotationDelta.y, rotationDelta.z) * Mathf.Sign(rotationDelta.w);
         rotationForce.Normalize();
         ApplyRotationForce(rotationForce * 500);
 
