@@ -366,11 +366,11 @@ public class FootballPayoff : Payoff {
 		float forceValue = (((power - minRange) * newForceRange)/range) + newForceMinRange; 
 
 		float spinZ = 0f;
-		// Compared against 0.5, not 0, so a target X of exactly 0.5 is the only value with no
-		// spin.
-		if (touchPositionX > 0.5f) {
+		// Compared against the centre, as the kicking foot is below, so only a shot straight at the
+		// centre has no spin.
+		if (touchPositionX > 0f) {
 			spinZ = 150f;
-		} else if (touchPositionX < 0.5f) {
+		} else if (touchPositionX < 0f) {
 			spinZ = -150f;
 		}
 
