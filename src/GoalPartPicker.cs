@@ -210,8 +210,8 @@ public class GoalPartPicker : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the stencil nearest the part by squared distance, or null when the task has no
-    /// stencils.
+    /// Returns the visible stencil nearest the part by squared distance, or null when no stencil
+    /// is visible.
     /// </summary>
     private GoalPartStencil GetClosestStencil(GoalPart part)
     {
@@ -229,7 +229,7 @@ public class GoalPartPicker : MonoBehaviour
             var diff = partPos - stencilPos;
             float sqrDist = diff.sqrMagnitude;
 
-            if (sqrDist < closestDist)
+            if (sqrDist < closestDist && stencil.IsVisible())
             {
                 closestStencil = stencil;
                 closestDist = sqrDist;
