@@ -126,6 +126,12 @@ public class LawnMower : MonoBehaviour
         // Targets more than maxTurnAngle off the heading are reached by backing up rather than
         // turning round.
         _reverse = Mathf.Abs(turnAmount) > maxTurnAngle;
+        if (_reverse)
+        {
+            // Backing up turns the rear, not the front, towards the target.
+            targetYaw  += 180f;
+            turnAmount  = Mathf.DeltaAngle(transform.localEulerAngles.y, targetYaw);
+        }
 
         float turnMax = turnSpeed * Time.deltaTime;
 

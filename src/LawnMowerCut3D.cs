@@ -82,6 +82,12 @@ public class LawnMowerCut3D : MonoBehaviour
 
         // Targets more than maxTurnAngle off the heading are reached by backing up.
         _reverse = Mathf.Abs(turnAmount) > maxTurnAngle;
+        if (_reverse)
+        {
+            // Backing up turns the rear, not the front, towards the target.
+            targetYaw  += 180f;
+            turnAmount  = Mathf.DeltaAngle(transform.localEulerAngles.y, targetYaw);
+        }
 
         float turnMax = turnSpeed * Time.deltaTime;
 
