@@ -233,7 +233,7 @@ public class FixGoalTask : Task
         gp.transform.localEulerAngles = gp.onFloorLocalRot;
         // The target pose is passed explicitly because the part starts off its floor spot and only
         // reaches it when the tween ends.
-        gp.UpdateOnFloorVariables(emptyFloorHolder.transform.position + gp.onFloorLocalPos, emptyFloorHolder.transform.rotation * Quaternion.Euler(gp.onFloorLocalRot));
+        gp.UpdateOnFloorVariables(emptyFloorHolder.TransformPoint(gp.onFloorLocalPos), emptyFloorHolder.transform.rotation * Quaternion.Euler(gp.onFloorLocalRot));
 
         float stencilZ = completedGoalHolder.transform.position.z;
         float distance = 4.5f;
@@ -244,7 +244,7 @@ public class FixGoalTask : Task
         goalPartThrowSpline.Anchors[0].transform.position = splineStartPos;
         // Anchor 1 is reused: it is read for the start point and then overwritten with this
         // throw's landing spot.
-        goalPartThrowSpline.Anchors[1].transform.position = emptyFloorHolder.transform.position + gp.onFloorLocalPos;
+        goalPartThrowSpline.Anchors[1].transform.position = emptyFloorHolder.TransformPoint(gp.onFloorLocalPos);
 
         Tween.Spline(goalPartThrowSpline, go.transform, 0, 1, false, 0.5f, 0, Tween.EaseLinear);
     }
