@@ -68,6 +68,15 @@ public class BeakerTask : Task
         SetDummyBeakersActive(false);
 
         tapCollider.enabled = true;
+
+        // Left before CheckFinished: the delayed task music is cancelled, or stopped, and the main
+        // scene music resumed.
+        if (exitTimer <= 0f && (IsInvoking("PlayTaskMusic") || AudioController.IsPlaying("music_manic_short_loop")))
+        {
+            CancelInvoke("PlayTaskMusic");
+            StopTaskMusic();
+            parentGame.PlayMainSceneMusic();
+        }
     }
 
     private void PlayTaskMusic()

@@ -56,6 +56,15 @@ public class MixingTask : Task
         base.Disable();
 
         SetBeakersEnabled(false);
+
+        // Left before the mix was solved: the delayed task music is cancelled, or stopped, and the
+        // main scene music resumed.
+        if (exitTimer <= 0f && (IsInvoking("PlayTaskMusic") || AudioController.IsPlaying("music_menu_02")))
+        {
+            CancelInvoke("PlayTaskMusic");
+            StopTaskMusic();
+            parentGame.PlayMainSceneMusic();
+        }
     }
 
     private void PlayTaskMusic()
