@@ -152,7 +152,7 @@ public class MixingTask : Task
     private void BeakerTapped(int index)
     {
         MixingBeaker beaker = beakers[index];
-        if(beaker.IsFull())
+        if(beaker.enabled && beaker.IsFull())
         {
             PlayLiquidFlow(index);
         }
