@@ -108,8 +108,8 @@ public class MixingPayoff : Payoff
         middleContainer.SetFillRatio(averageRatio);
 
         // The colour leans toward whichever side has poured more. Before either side pours, both
-        // ratios are 0 and this divides 0 by 0.
-        float weightedRatio = rightRatio / (leftRatio + rightRatio);
+        // ratios are 0 and the colour is an even mix.
+        float weightedRatio = (leftRatio + rightRatio) > 0f ? rightRatio / (leftRatio + rightRatio) : 0.5f;
         Color resultColour = Colorx.Slerp(leftContainer.liquidColour, rightContainer.liquidColour, weightedRatio);
         middleContainer.SetColour(resultColour);
 
@@ -166,6 +166,7 @@ public class MixingPayoff : Payoff
 
     public void TiltingModeComplete()
     {
+        currentState = State.Explosion;
         // The payoff is reported complete at once; the explosion is staged 1.5 s later.
         Invoke("SetupHappoExplosion", 1.5f);
         parentGame.PayoffCompleted();
@@ -267,6 +268,7 @@ public class MixingPayoff : Payoff
         switch (currentState)
         {
             case State.PouringLiquid:
+                CancelInvoke("SwitchToTiltingMode");
                 SwitchToTiltingMode();
                 break;
             case State.TiltingLiquid:
