@@ -202,7 +202,7 @@ namespace Player
             container.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.4f, 0.3f);
             container.payoff = payoff;
             container.isScreenLeft = left;
-            container.liquidRenderer = Liquid(container.transform, colour, null);
+            container.liquidRenderer = Liquid(container.transform, Color.clear, null);
             container.wobbleLiquid = container.gameObject.AddComponent<WobbleLiquid>();
             container.liquidColour = colour;
             container.liquidPS = Player.Build.Add<ParticleSystem>("PourPS", container.transform);

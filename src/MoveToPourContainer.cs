@@ -47,7 +47,7 @@ public class MoveToPourContainer : MonoBehaviour
         startPos = transform.localPosition;
         startRot = transform.localRotation;
 
-        liquidRenderer.material.SetColor("_FillAmount", liquidColour);
+        liquidRenderer.material.SetColor("_Tint", liquidColour);
 
         // We just want the emitter cone and burst.
         // We toggle the size of the cone to start/stop pump.
