@@ -176,13 +176,19 @@ public class MoveToPourContainer : MonoBehaviour
                 if(liquidBubblesSFX == null)
                 {
                     liquidBubblesSFX = AudioController.Play("science_pour_liquid_bubbles", 1.0f, 0.75f, 0.0f);
-                    liquidBubblesSFX.FadeIn(0.25f);
+                    if (liquidBubblesSFX != null)
+                    {
+                        liquidBubblesSFX.FadeIn(0.25f);
+                    }
                 }
 
                 if (liquidFizzSFX == null)
                 {
                     liquidFizzSFX = AudioController.Play("science_pour_liquid_fizz", 1.0f, 0.75f, 0.0f);
-                    liquidFizzSFX.FadeIn(0.25f);
+                    if (liquidFizzSFX != null)
+                    {
+                        liquidFizzSFX.FadeIn(0.25f);
+                    }
                 }
             }
             else if(fillRatio <= 0.0f)

@@ -30,8 +30,11 @@ public class ScienceScreen : GameScreen
         seenCutscene = true;
 
         AudioObject ao = AudioController.Play("music_epic_sting");
-        // Parenting ties the sting's lifetime to this screen's GameObject.
-        ao.transform.parent = this.transform;
+        if (ao != null)
+        {
+            // Parenting ties the sting's lifetime to this screen's GameObject.
+            ao.transform.parent = this.transform;
+        }
     }
 
     protected override void CutsceneFinished()
