@@ -48,13 +48,17 @@ public class MakePieTask : Task
         StartCanShaking();
 
         var audioObject = AudioController.Play("music_menu_02");
-        var audioSource = audioObject.GetComponent<AudioSource>();
-        audioSource.spatialBlend = 0.0f;
+        if (audioObject != null)
+        {
+            var audioSource = audioObject.GetComponent<AudioSource>();
+            audioSource.spatialBlend = 0.0f;
+        }
     }
 
     public override void Disable()
     {
         base.Disable();
+        CancelInvoke("StartPieDecorating");
 
         for (int i = 0; i < pies.Length; i++)
         {
@@ -86,7 +90,10 @@ public class MakePieTask : Task
         currentState = PieTaskState.ShakeCan;
 
         var audioObject = AudioController.Play("music_timpani_roll_loop");
-        audioObject.FadeIn(2.5f);
+        if (audioObject != null)
+        {
+            audioObject.FadeIn(2.5f);
+        }
     }
 
     public void CanShakingReachedThreshold()

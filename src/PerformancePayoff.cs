@@ -38,7 +38,7 @@ public class PerformancePayoff : Payoff
         decorationWheel.enabled = true;
 
         wheelHandles.SetActive(true);
-        showCompleteButton = true;
+        showCompleteButton = false;
 
         var performanceScreen = (PerformanceScreen)parentGame;
         performanceScreen.PlayStageWheelPopupAnimation(false);
@@ -50,8 +50,11 @@ public class PerformancePayoff : Payoff
         decorationWheel.SetupForPieThrowing();
 
         var audioObject = AudioController.Play("music_manic");
-        var audioSource = audioObject.GetComponent<AudioSource>();
-        audioSource.spatialBlend = 0.0f;
+        if (audioObject != null)
+        {
+            var audioSource = audioObject.GetComponent<AudioSource>();
+            audioSource.spatialBlend = 0.0f;
+        }
     }
 
     public override void Disable()

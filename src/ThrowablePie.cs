@@ -124,6 +124,7 @@ public class ThrowablePie : MonoBehaviour {
 				if(PieMissedEvent != null) {
 					PieMissedEvent(this);
 				}
+				currentState = PieState.Hit;
 				DestroyPie();
 			}
 		}

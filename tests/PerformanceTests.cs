@@ -42,6 +42,14 @@ namespace Tests
 
             BeginPayoff();
             Assert.Equal(GameScreen.GameState.Payoff, screen.gameState);
+            // Complete shows once three pies have hit.
+            Vector2 board = payoff.taskCamera.WorldToScreenPoint(payoff.decorationWheel.transform.position + new Vector3(0.5f, 0.3f, 0f));
+            for (int i = 0; i < 3; i++)
+            {
+                Commands.Tap(board);
+                EngineHost.RunSeconds(0.8f);
+            }
+            EngineHost.RunSeconds(1f);
             Tap("CompleteButton");
             Assert.Equal(GameScreen.GameState.ExitCutscene, screen.gameState);
             Assert.Equal(new[] { -1f, 0f, 1f }, screen.happos.Select(h => h.transform.localPosition.x));
