@@ -227,6 +227,7 @@ namespace Tests
             Begin<MixingPayoff>(screen);
 
             MoveToPourContainer left = payoff.leftContainer, right = payoff.rightContainer;
+            Assert.Equal(left.liquidColour, left.liquidRenderer.material.GetColor("_Tint"));
             Pour(left, 2f);
             Assert.True(left.GetFillRatio() < 0.6f);
             Assert.True(left.liquidPS.main.startSizeMultiplier > 0f);
@@ -258,8 +259,12 @@ namespace Tests
                 Commands.Shake();
             }
             Assert.True(Harness.Logged("[audio] play music_snare_resolution_sting"));
+            // Next after the tilt has completed on its own does not complete the payoff again.
+            Tap("PauseButton");
+            Tap("DebugNextButton");
             EngineHost.RunSeconds(2.4f);
-            Assert.True(Harness.Logged("[audio] play science_beaker_explode"));
+            Assert.Equal(1, EngineHost.Records.Count(r => r == "[audio] play science_beaker_explode"));
+            Assert.Equal(1, EngineHost.Records.Count(r => r == "[analytics] TrackAction completed_task task_name=science_mixing"));
             Assert.True(payoff.taskCamera.gameObject.activeSelf);
             Material[] materials = payoff.taskHappoPrefabController.GetBodyRenderer().materials;
             Assert.StartsWith(payoff.happoSplatMaterial.name, materials[materials.Length - 1].name);
@@ -293,6 +298,32 @@ namespace Tests
             Assert.True(payoff.frankieHappoAnimator.gameObject.activeSelf);
             Assert.False(payoff.taskHappoPrefabController.gameObject.activeSelf);
             Assert.True(Harness.Logged("[animator] Frankie examine_self"));
+        }
+
+        static void Leave(string task)
+        {
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.Step();
+            EngineHost.RunSeconds(1f);
+            Assert.False(AudioController.IsPlaying(task == "BeakerTask" ? "music_manic_short_loop" : "music_menu_02"));
+            Assert.True(AudioController.IsPlaying("music_game_mystery"));
+        }
+
+        [Fact]
+        public void LeavingATaskEarlyStopsItsMusicAndResumesTheSceneMusic()
+        {
+            ScienceScreen screen = Load();
+            foreach (string task in new[] { "BeakerTask", "MixingTask" })
+            {
+                // Within half a second of the task's start, and once its music plays.
+                Tap(task);
+                EngineHost.RunSeconds(1.2f);
+                Leave(task);
+                Tap(task);
+                EngineHost.RunSeconds(2f);
+                Leave(task);
+                Assert.Null(screen.activeTask);
+            }
         }
     }
 }
