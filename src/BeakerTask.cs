@@ -411,7 +411,8 @@ public class BeakerTask : Task
 
     private void CheckFinished()
     {
-        // The jingle and auto-complete fire only once every anchor holds its beaker.
+        // The jingle and auto-complete fire only once every anchor holds its beaker, and not after
+        // the player has left the task (Disable has resumed the main scene music).
         bool setAnchors = true;
 
         for (int i = 0; i < anchors.Length; i++)
@@ -423,7 +424,7 @@ public class BeakerTask : Task
             }
         }
 
-        if (setAnchors)
+        if (setAnchors && enabled)
         {
             // Stop music, play sting, resume main scene music
             StopTaskMusic();

@@ -245,7 +245,11 @@ public class MixingTask : Task
                 if(IsTestTubeCorrect())
                 {
                     StopTaskMusic();
-                    parentGame.PlayMainSceneMusic();
+                    // Disable has resumed it if the player left during the last pour.
+                    if (enabled)
+                    {
+                        parentGame.PlayMainSceneMusic();
+                    }
                     AudioController.Play("music_big_sting");
                     AutoCompleteGame(2.0f);
                     liquidPS.Play();
