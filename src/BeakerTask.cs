@@ -68,6 +68,15 @@ public class BeakerTask : Task
         SetDummyBeakersActive(false);
 
         tapCollider.enabled = true;
+
+        // Left before CheckFinished: the delayed task music is cancelled, or stopped, and the main
+        // scene music resumed.
+        if (exitTimer <= 0f && (IsInvoking("PlayTaskMusic") || AudioController.IsPlaying("music_manic_short_loop")))
+        {
+            CancelInvoke("PlayTaskMusic");
+            StopTaskMusic();
+            parentGame.PlayMainSceneMusic();
+        }
     }
 
     private void PlayTaskMusic()
@@ -402,7 +411,8 @@ public class BeakerTask : Task
 
     private void CheckFinished()
     {
-        // The jingle and auto-complete fire only once every anchor holds its beaker.
+        // The jingle and auto-complete fire only once every anchor holds its beaker, and not after
+        // the player has left the task (Disable has resumed the main scene music).
         bool setAnchors = true;
 
         for (int i = 0; i < anchors.Length; i++)
@@ -414,7 +424,7 @@ public class BeakerTask : Task
             }
         }
 
-        if (setAnchors)
+        if (setAnchors && enabled)
         {
             // Stop music, play sting, resume main scene music
             StopTaskMusic();

@@ -56,6 +56,15 @@ public class MixingTask : Task
         base.Disable();
 
         SetBeakersEnabled(false);
+
+        // Left before the mix was solved: the delayed task music is cancelled, or stopped, and the
+        // main scene music resumed.
+        if (exitTimer <= 0f && (IsInvoking("PlayTaskMusic") || AudioController.IsPlaying("music_menu_02")))
+        {
+            CancelInvoke("PlayTaskMusic");
+            StopTaskMusic();
+            parentGame.PlayMainSceneMusic();
+        }
     }
 
     private void PlayTaskMusic()
@@ -143,7 +152,7 @@ public class MixingTask : Task
     private void BeakerTapped(int index)
     {
         MixingBeaker beaker = beakers[index];
-        if(beaker.IsFull())
+        if(beaker.enabled && beaker.IsFull())
         {
             PlayLiquidFlow(index);
         }
@@ -236,7 +245,11 @@ public class MixingTask : Task
                 if(IsTestTubeCorrect())
                 {
                     StopTaskMusic();
-                    parentGame.PlayMainSceneMusic();
+                    // Disable has resumed it if the player left during the last pour.
+                    if (enabled)
+                    {
+                        parentGame.PlayMainSceneMusic();
+                    }
                     AudioController.Play("music_big_sting");
                     AutoCompleteGame(2.0f);
                     liquidPS.Play();
