@@ -34,19 +34,20 @@ public class BalloonSpawner : MonoBehaviour
     float touchStartTime;
 
     int currentColourIndex;
-    int balloonPrefabIndex;
+    int balloonPrefabIndex = -1;
 
-    private void Start()
+    private void OnEnable()
     {
         AddNewBalloonToPump();
     }
 
     /// <summary>
-    /// Only the balloon on the pump is destroyed here; placed balloons remain until
-    /// DestroyAllBalloons.
+    /// Only the balloon on the pump is destroyed here, and a pending refill is cancelled, since
+    /// OnEnable fills the pump again; placed balloons remain until DestroyAllBalloons.
     /// </summary>
     private void OnDisable()
     {
+        CancelInvoke("AddNewBalloonToPump");
         if (attachedBalloon != null)
         {
             if (activeBalloons.Contains(attachedBalloon))
@@ -57,8 +58,8 @@ public class BalloonSpawner : MonoBehaviour
     }
 
     /// <summary>
-    /// SpawnBalloon overwrites balloonPrefabIndex with a random value, so this choice is lost on
-    /// the next spawn.
+    /// SpawnBalloon uses this choice for every later spawn; until it is made, each spawn picks a
+    /// random shape.
     /// </summary>
     public void SetBalloonPrefabIndex(HappoType happoType)
     {
@@ -257,9 +258,9 @@ public class BalloonSpawner : MonoBehaviour
 
     public PartyBalloon SpawnBalloon()
     {
-        balloonPrefabIndex = Random.Range(0, balloonPrefabs.Length);
+        int prefabIndex = balloonPrefabIndex < 0 ? Random.Range(0, balloonPrefabs.Length) : balloonPrefabIndex;
 
-        PartyBalloon newBalloon = Instantiate(balloonPrefabs[balloonPrefabIndex], Vector3.zero, Quaternion.Euler(balloonDefaultRotations[balloonPrefabIndex]), pumpBalloonHolder.transform);
+        PartyBalloon newBalloon = Instantiate(balloonPrefabs[prefabIndex], Vector3.zero, Quaternion.Euler(balloonDefaultRotations[prefabIndex]), pumpBalloonHolder.transform);
         return newBalloon;
     }
 

@@ -234,5 +234,21 @@ namespace Tests
             Assert.Contains(EngineHost.Records, r => r.StartsWith("[audio] play party_balloon_release_0"));
             Assert.Contains(EngineHost.Records, r => r.StartsWith("[animator] Happo_Party dance"));
         }
+
+        [Fact]
+        public void PumpRefillsWhenEnabledAgainWithTheChosenShape()
+        {
+            Load();
+            var pump = Object.FindObjectOfType<BalloonSpawner>();
+            pump.SetBalloonPrefabIndex(HappoType.Super);
+            pump.enabled = false;
+            EngineHost.Step();
+            Assert.Empty(Object.FindObjectsOfType<PartyBalloon>());
+            pump.enabled = true;
+            EngineHost.RunSeconds(1f);
+            PartyBalloon balloon = Object.FindObjectsOfType<PartyBalloon>().Single();
+            Assert.Same(pump.pumpBalloonHolder.transform, balloon.transform.parent);
+            Assert.All(new[] { balloon, pump.SpawnBalloon(), pump.SpawnBalloon(), pump.SpawnBalloon() }, b => Assert.StartsWith("Balloon2", b.name));
+        }
     }
 }
