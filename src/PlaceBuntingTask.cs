@@ -414,6 +414,12 @@ public class PlaceBuntingTask : Task {
 		}
 		activeBuntingSplines.Clear();
 
+		// A point still selected by a tap when the task last ended is let go, so it can be picked again.
+		if (currentSelectedSnapPoint != null) {
+			currentSelectedSnapPoint.SetSelected(false);
+			currentSelectedSnapPoint = null;
+		}
+
 		ResetSnapPoints();
 
 		showCompleteButton = false;

@@ -146,11 +146,15 @@ namespace Tests
             EngineHost.RunSeconds(0.3f);
             Assert.NotEqual(was, flags[0].transform.rotation);
 
-            Run("wait 1");
+            Run("tap SnapPoint4", "wait 1");
             TapButton(screen);
             Assert.True(task.completed);
             Assert.All(screen.additionalPartyDecorations, d => Assert.True(d.activeSelf));
             Assert.True(screen.additionalPartyDecorations[0].GetComponentsInChildren<BuntingFlag>().Length > 1);
+
+            // The point tapped before leaving is let go: a rope dropped on it next time hangs there.
+            Run("tap BuntingBox", "wait 4", "drag SnapPoint3 SnapPoint4", "wait 0.5");
+            Assert.True(p[2].IsConnectedToSnapPoint(p[3]));
         }
 
         [Fact]
