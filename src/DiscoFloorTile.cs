@@ -116,9 +116,11 @@ public class DiscoFloorTile : MonoBehaviour
 			if(turnOffTile)
 			{
 				// Only clears the tile when a Happo collider on it has been turned off, since no
-				// exit event comes then.
+				// exit event comes then; the collider is dropped so the next entry lights it again.
 				if(c.gameObject.activeInHierarchy == false && c.gameObject.GetComponent<Happo>() != null)
 				{
+					activeColliders.RemoveAt(i);
+					i--;
 					ResetTileColour();
 				}
 			}

@@ -24,6 +24,7 @@ public class PulseButton : MonoBehaviour {
     }
 
     void OnEnable () {
+        pulseCount = 0;
         PlayPulse(extraMaxScale);
     }
 
