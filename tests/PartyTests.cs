@@ -146,11 +146,15 @@ namespace Tests
             EngineHost.RunSeconds(0.3f);
             Assert.NotEqual(was, flags[0].transform.rotation);
 
-            Run("wait 1");
+            Run("tap SnapPoint4", "wait 1");
             TapButton(screen);
             Assert.True(task.completed);
             Assert.All(screen.additionalPartyDecorations, d => Assert.True(d.activeSelf));
             Assert.True(screen.additionalPartyDecorations[0].GetComponentsInChildren<BuntingFlag>().Length > 1);
+
+            // The point tapped before leaving is let go: a rope dropped on it next time hangs there.
+            Run("tap BuntingBox", "wait 4", "drag SnapPoint3 SnapPoint4", "wait 0.5");
+            Assert.True(p[2].IsConnectedToSnapPoint(p[3]));
         }
 
         [Fact]
@@ -233,6 +237,22 @@ namespace Tests
             Assert.Equal(3, EngineHost.Records.Count(r => r == "[audio] play party_bunting_end"));
             Assert.Contains(EngineHost.Records, r => r.StartsWith("[audio] play party_balloon_release_0"));
             Assert.Contains(EngineHost.Records, r => r.StartsWith("[animator] Happo_Party dance"));
+        }
+
+        [Fact]
+        public void PumpRefillsWhenEnabledAgainWithTheChosenShape()
+        {
+            Load();
+            var pump = Object.FindObjectOfType<BalloonSpawner>();
+            pump.SetBalloonPrefabIndex(HappoType.Super);
+            pump.enabled = false;
+            EngineHost.Step();
+            Assert.Empty(Object.FindObjectsOfType<PartyBalloon>());
+            pump.enabled = true;
+            EngineHost.RunSeconds(1f);
+            PartyBalloon balloon = Object.FindObjectsOfType<PartyBalloon>().Single();
+            Assert.Same(pump.pumpBalloonHolder.transform, balloon.transform.parent);
+            Assert.All(new[] { balloon, pump.SpawnBalloon(), pump.SpawnBalloon(), pump.SpawnBalloon() }, b => Assert.StartsWith("Balloon2", b.name));
         }
     }
 }
