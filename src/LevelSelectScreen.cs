@@ -129,7 +129,9 @@ public class LevelSelectScreen : BaseScreen
 			// With snapPositions [0, 5, 10, 15], for example, the camera starts at x=15 and pans
 			// to x=5.
 			float startPosition = this.carousel.snapPositions[this.carousel.snapPositions.Length - 1];
-			this.carousel.parentCamera.transform.localPosition = Vector3.right * startPosition;
+			Vector3 startPos = this.carousel.parentCamera.transform.localPosition;
+			startPos.x = startPosition;
+			this.carousel.parentCamera.transform.localPosition = startPos;
 			LevelSelectScreen.tutorialSequence = false;
 			this.firstLoad = false;
 			this.PlayPanHotAirBalloon();

@@ -22,9 +22,9 @@ public class MPPIDController
         // make the error 
         float error = target - input;
         integral += error * Time.deltaTime;
-        // Divides by Time.deltaTime, so a zero delta, as while timeScale is 0, makes the
-        // derivative infinite or NaN.
-        float derivative = (error - lastError) / Time.deltaTime;
+        // A zero delta, as while timeScale is 0, gives no derivative rather than an infinite or
+        // NaN one.
+        float derivative = Time.deltaTime > 0f ? (error - lastError) / Time.deltaTime : 0f;
         //add forces
         output = pGain * error + iGain * integral + dGain * derivative;
         lastError = error;

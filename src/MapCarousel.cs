@@ -61,6 +61,10 @@ public class MapCarousel : MonoBehaviour
 
     protected virtual void OnEnable()
     {
+        if (parentCamera == null)
+        {
+            parentCamera = Camera.main;
+        }
         ResetCarousel();
     }
 
@@ -139,7 +143,7 @@ public class MapCarousel : MonoBehaviour
             // The camera moves opposite the finger so content follows the touch.
             float newDistance = anchorDistance - (touchDistance - startDistance);
             newDistance = Mathf.Clamp(newDistance, -clampDistance, (snapPositions[snapPositions.Length - 1]) + clampDistance);
-            parentCamera.transform.localPosition = entryDirection * newDistance;
+            parentCamera.transform.localPosition += (Vector3)entryDirection * (newDistance - distance);
             Vector3 dragVector = touchVector - touchDragStart;
             // Movement past 5% of projectionDistance counts as a drag and disables buttons so the
             // release doesn't press a level.

@@ -115,5 +115,37 @@ namespace Tests
             EngineHost.RunSeconds(2f);
             Assert.Equal(ScreenState.MainMenu, ScreenManager.Instance.CurrentState);
         }
+
+        [Fact]
+        public void TheCarouselCameraKeepsItsHeightAndDepthAndItsPlaceThroughAZeroTimeScale()
+        {
+            Harness.Boot(1, ("seen_gdpr_popup", 1), ("seen_intro_tutorial", 1));
+            EngineHost.RunSeconds(Player.MainScene.IntroVideoLength + 1f);
+            LevelSelectScreen map = ScreenManager.Instance.levelSelectScreen;
+            Transform camera = map.carousel.parentCamera.transform;
+            camera.localPosition = new Vector3(0f, 0.5f, -1f);
+            ScreenManager.Instance.SetState(ScreenState.LevelSelect, true);
+            EngineHost.RunSeconds(14.5f);
+            Assert.Equal(0.5f, camera.localPosition.y, 3);
+            Drag(new Vector2(1200f, 500f), new Vector2(900f, 500f), 0.3f);
+            EngineHost.RunSeconds(3f);
+            Assert.Equal(0.5f, camera.localPosition.y, 3);
+            Assert.Equal(-1f, camera.localPosition.z, 3);
+            Time.timeScale = 0f;
+            EngineHost.Step(3);
+            Time.timeScale = 1f;
+            EngineHost.RunSeconds(1f);
+            Assert.Equal(map.carousel.snapPositions[2], CameraX(map), 1);
+
+            // A carousel with no camera set takes the main camera as soon as it is enabled.
+            var go = new GameObject("Carousel");
+            go.SetActive(false);
+            MapCarousel carousel = go.AddComponent<MapCarousel>();
+            carousel.snapPositions = map.carousel.snapPositions;
+            carousel.entries = new GameObject[0];
+            go.SetActive(true);
+            Assert.DoesNotContain(EngineHost.Records, r => r.StartsWith("[exception]"));
+            Assert.Equal(Camera.main, carousel.parentCamera);
+        }
     }
 }
