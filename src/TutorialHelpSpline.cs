@@ -241,6 +241,7 @@ public class TutorialHelpSpline : MonoBehaviour
             }
         }
 
+        resetting = false;
         CancelInvoke("HideAndResetHand");
         CancelInvoke("ShowHandHelper");
     }

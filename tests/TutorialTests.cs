@@ -69,5 +69,23 @@ namespace Tests
             EngineHost.RunSeconds(6f);
             Assert.True(EngineHost.Records.FindAll(r => r.EndsWith(" wave")).Count > waves);
         }
+
+        [Fact]
+        public void ATouchWhileTheHintHandWaitsToLoopAgainDoesNotStopTheHints()
+        {
+            TutorialScreen tutorial = BootToTutorial();
+            TutorialHelpSpline spline = tutorial.liftHappoSpline;
+            for (int i = 0; i < 600 && !(spline.IsHandHelperActive() && !spline.handHelper.IsActive()); i++)
+            {
+                EngineHost.Step();
+            }
+            Assert.True(spline.IsHandHelperActive() && !spline.handHelper.IsActive());
+            EngineHost.SetMouse(new Vector2(1700f, 900f), true);
+            EngineHost.Step(2);
+            EngineHost.SetMouse(new Vector2(1700f, 900f), false);
+            Assert.False(spline.IsHandHelperActive());
+            EngineHost.RunSeconds(3f);
+            Assert.True(spline.handHelper.IsActive());
+        }
     }
 }
