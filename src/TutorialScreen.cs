@@ -142,6 +142,7 @@ public class TutorialScreen : BaseScreen {
 
         //setup happo
         SetupHappo();
+        picker.enabled = true;
         tutorialWorldRoot.SetActive(true);
         // The balloon is registered as a picker target here and removed only in TutorialComplete.
         // Leaving the screen another way leaves it registered.
