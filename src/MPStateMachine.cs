@@ -315,6 +315,11 @@ public abstract class MPStateMachine : MonoBehaviour
         state.OnMouseDownMethod();
     }
 
+    protected virtual void OnMouseOver()
+    {
+        state.OnMouseOverMethod();
+    }
+
     protected virtual void OnMouseExit()
     {
         state.OnMouseExitMethod();
