@@ -33,6 +33,9 @@ public class MultiImageButton : Button {
             case SelectionState.Pressed:
                 tintColor = colors.pressedColor;
                 break;
+            case SelectionState.Selected:
+                tintColor = colors.selectedColor;
+                break;
             case SelectionState.Disabled:
                 tintColor = colors.disabledColor;
                 break;

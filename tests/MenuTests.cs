@@ -160,6 +160,11 @@ namespace Tests
             }
             Assert.True(drawn.Count > 1);
             Assert.Equal(2, menu.GetComponentsInChildren<HappoPrefab>().Length);
+            // A button navigated to takes the selected tint.
+            GameObject play = Find("LevelSelectButton");
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(play);
+            EngineHost.RunSeconds(0.5f);
+            Assert.Equal(play.GetComponent<Button>().colors.selectedColor, play.GetComponent<Image>().canvasRenderer.GetColor());
             Tap("LevelSelectButton");
             EngineHost.RunSeconds(2f);
             Assert.Equal(ScreenState.LevelSelect, ScreenManager.Instance.CurrentState);
