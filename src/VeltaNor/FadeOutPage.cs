@@ -74,9 +74,10 @@ namespace VeltaNor
                 timer += Time.deltaTime;
 
                 // Deactivating stops further Update calls, so the alpha written on this frame is
-                // the last one.
+                // the last one. The flag is cleared so a later FadeIn shows the page again.
                 if (timer >= 1.0f)
                 {
+                    fadeOut = false;
                     gameObject.SetActive(false);
                 }
 
@@ -99,8 +100,10 @@ namespace VeltaNor
 
             if (fadeIn)
             {
+                timer += Time.deltaTime;
+
                 // The first 0.5 s is a delay. At a timer of 1.0 the alpha is Lerp(0, 1, 0.5) =
-                // 0.5, and it reaches 1 at 1.5.
+                // 0.5, and it reaches 1 at 1.5, written on the fade's last frame.
                 if (timer > 0.5f)
                 {
                     for (int i = 0; i < graphics.Length; i++)
@@ -118,8 +121,6 @@ namespace VeltaNor
                         }
                     }
                 }
-
-                timer += Time.deltaTime;
 
                 if (timer >= 1.5f)
                 {
