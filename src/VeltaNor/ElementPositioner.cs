@@ -121,16 +121,18 @@ namespace VeltaNor
             // Stays 0 when there are no elements, collapsing the container to zero height.
             float newContentSize = 0;
             float totalContentSize = 0;
+            // A hidden element stays in the list, so it is laid out again once shown.
+            int previous = -1;
             for (int i = 0; i < elements.Count; i++)
             {
                 elements[i].pivot = new Vector2(elements[i].pivot.x, 1f);
                 if (elements[i].gameObject.activeSelf)
                 {
-                    if (i > 0)
+                    if (previous >= 0)
                     {
-                        // The first element keeps its own position; each later one hangs off the
-                        // previous one's freshly set position, so loop order matters.
-                        elements[i].anchoredPosition = new Vector2(elements[i].anchoredPosition.x, elements[i - 1].anchoredPosition.y - elements[i - 1].sizeDelta.y - spacing);
+                        // The first shown element keeps its own position; each later one hangs off
+                        // the previous shown one's freshly set position, so loop order matters.
+                        elements[i].anchoredPosition = new Vector2(elements[i].anchoredPosition.x, elements[previous].anchoredPosition.y - elements[previous].sizeDelta.y - spacing);
                         totalContentSize += elements[i].sizeDelta.y + spacing;
                         newContentSize += elements[i].sizeDelta.y + spacing;
                     }
@@ -139,10 +141,7 @@ namespace VeltaNor
                         totalContentSize = elements[i].sizeDelta.y + spacing;
                         newContentSize = elements[i].sizeDelta.y + spacing;
                     }
-                }
-                else
-                {
-                    elements.RemoveAt(i);
+                    previous = i;
                 }
             }
             container.sizeDelta = new Vector2(container.sizeDelta.x, newContentSize);
