@@ -72,8 +72,8 @@ namespace VeltaNor
             }
             else
             {
-                // A missing local file throws here rather than reaching the error log below.
-                jsonData = File.ReadAllText(filePath);
+                // A missing local file leaves jsonData empty and reaches the error log below.
+                jsonData = File.Exists(filePath) ? File.ReadAllText(filePath) : string.Empty;
             }
 
             if (jsonData != string.Empty)

@@ -36,17 +36,19 @@ namespace VeltaNor
                 int startIndex = arabic.IndexOf("<u>");
                 if (startIndex != -1)
                 {
-                    int endIndex = arabic.IndexOf("<u/>", startIndex);
+                    int endIndex = arabic.IndexOf("</u>", startIndex);
 
-                    arabic.Remove(startIndex, 3);
-                    arabic.Remove(endIndex - 3, 4);
+                    arabic = arabic.Remove(startIndex, 3);
+                    arabic = arabic.Remove(endIndex - 3, 4);
 
-                    arabic = ArabicSupport.ArabicFixer.Fix(arabic);
+                    // Shaped and reversed back to logical order before the tags go in, so the
+                    // tags keep their own order and their places.
+                    arabic = I2.Loc.I2Utils.ReverseText(ArabicSupport.ArabicFixer.Fix(arabic));
 
-                    arabic.Insert(startIndex, "<u>");
-                    arabic.Insert(endIndex, "</u>");
+                    arabic = arabic.Insert(startIndex, "<u>");
+                    arabic = arabic.Insert(endIndex, "</u>");
 
-                    textObject.SetText(I2.Loc.I2Utils.ReverseText(arabic));
+                    textObject.SetText(arabic);
                 }
                 else
                 {
