@@ -305,5 +305,67 @@ namespace Tests
                 Assert.False(help.gameObject.activeSelf);
             }
         }
+
+        [Fact]
+        public void PrivacyPageShowsAgainAfterFadingOutAndAHiddenListedElementIsLaidOutOnceShown()
+        {
+            Harness.Boot();
+            EngineHost.RunSeconds(MainScene.IntroVideoLength + 1f);
+            Tap("TermsToggle");
+            Tap("Page1Next");
+            EngineHost.RunSeconds(1.5f);
+            GameObject first = Find("Popup Page 1");
+            Assert.False(first.activeSelf);
+            first.SetActive(true);
+            first.GetComponent<FadeOutPage>().FadeIn();
+            EngineHost.RunSeconds(2f);
+            Assert.True(first.activeSelf);
+            // Page 2's body with two more elements in a hand-made list: the middle one hidden and shown again.
+            ElementPositioner positioner = Find("Popup Page 2").GetComponent<PageManager>().elementPositioner;
+            RectTransform body = (RectTransform)positioner.contentParent.Find("Body");
+            RectTransform middle = Player.Build.Rect("Middle", positioner.contentParent, Vector2.zero, new Vector2(1100f, 100f));
+            RectTransform last = Player.Build.Rect("Last", positioner.contentParent, Vector2.zero, new Vector2(1100f, 100f));
+            positioner.useParentChildren = false;
+            positioner.elements = new System.Collections.Generic.List<RectTransform> { body, middle, last };
+            EngineHost.Step();
+            middle.gameObject.SetActive(false);
+            EngineHost.Step();
+            Assert.Equal(body.anchoredPosition.y - body.sizeDelta.y - 20f, last.anchoredPosition.y);
+            middle.gameObject.SetActive(true);
+            EngineHost.Step();
+            Assert.Equal(3, positioner.elements.Count);
+            Assert.Equal(body.anchoredPosition.y - body.sizeDelta.y - 20f, middle.anchoredPosition.y);
+            Assert.Equal(middle.anchoredPosition.y - 120f, last.anchoredPosition.y);
+        }
+
+        [Fact]
+        public void PrivacyTextsShowTheMissingTextWithoutAFileAndArabicKeepsItsUnderline()
+        {
+            string dataPath = EngineHost.DataPath;
+            string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(data, "StreamingAssets", "gdpr_localisation"));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(data, "StreamingAssets", "gdpr_localisation", "veltanor_ar.json"),
+                "{\"items\":[{\"key\":\"page1_body\",\"value\":\"اقرأ <u>الشروط</u> هنا\"}]}");
+            try
+            {
+                // No veltanor_fr.json: the boxes are still filled, with the missing-text string.
+                EngineHost.Language = SystemLanguage.French;
+                Harness.Boot();
+                EngineHost.RunSeconds(MainScene.IntroVideoLength + 1f);
+                Assert.Equal("localised text not found", Find("Header").GetComponent<TMPro.TextMeshProUGUI>().text);
+                EngineHost.Language = SystemLanguage.Arabic;
+                EngineHost.DataPath = data;
+                ScreenManager.Instance.gdprScreen.gdprPageManager.localisationManager.LoadLocalisedText();
+                EngineHost.DataPath = dataPath;
+                string shaped = I2Utils.ReverseText(ArabicSupport.ArabicFixer.Fix("اقرأ الشروط هنا"));
+                Assert.Equal(shaped.Substring(0, 5) + "<u>" + shaped.Substring(5, 6) + "</u>" + shaped.Substring(11), Find("Body").GetComponent<TMPro.TextMeshProUGUI>().text);
+            }
+            finally
+            {
+                EngineHost.Language = SystemLanguage.English;
+                EngineHost.DataPath = dataPath;
+                System.IO.Directory.Delete(data, true);
+            }
+        }
     }
 }
