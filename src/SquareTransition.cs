@@ -132,8 +132,8 @@ public class SquareTransition : MonoBehaviour {
 
         if(instant)
         {
-            // Jumps timer to 1 and applies the scales at once, with no sound.
-            timer = 1f;
+            // Jumps timer to duration and applies the scales at once, with no sound.
+            timer = duration;
             UpdateOn();
         }
         else
@@ -142,18 +142,18 @@ public class SquareTransition : MonoBehaviour {
         }
     }
 
+    [ContextMenu("Off")]
     public void Off()
     {
         Off(false);
     }
 
-    [ContextMenu("Off")]
     public void Off(bool instant = false)
     {
         StartTransition(false);
         if(instant)
         {
-            timer = 1f;
+            timer = duration;
             UpdateOff();
         }
         else
