@@ -207,6 +207,7 @@ public static class MPUtilities
         else {
             action(true);
         }
+        www.Dispose();
     }
 
 }

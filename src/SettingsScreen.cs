@@ -186,6 +186,8 @@ public class SettingsScreen : BaseScreen
 	    // "veltanor_en.json".
 	    string localFile = $"veltanor_{language.ToLower()}.json";
 	    string filePath = Path.Combine(Application.streamingAssetsPath, "gdpr_localisation/" + localFile);
+	    // A load still pending for the previous language is stopped, so its keys are not added too.
+	    this.StopCoroutine("ReadJSON");
 	    this.StartCoroutine("ReadJSON", filePath);
     }
     
@@ -201,6 +203,7 @@ public class SettingsScreen : BaseScreen
             WWW www = new WWW(filePath);
             yield return www;
             jsonData = www.text;
+            www.Dispose();
         }
         else
         {
