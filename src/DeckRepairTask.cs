@@ -72,6 +72,15 @@ public class DeckRepairTask : Task
         ShipScreen shipScreen = (ShipScreen)parentGame;
         shipScreen.LerpAmbientSceneAudioToTargetVolume(0.5f);
         shipScreen.SetAmbientBoatSFXVolume(1f);
+
+        // Left before every hole is plugged: the pending or playing task music gives way to the
+        // main music again, as on completion.
+        if (!IsComplete() && (IsInvoking("PlayTaskMusic") || AudioController.IsPlaying("music_tense")))
+        {
+            CancelInvoke("PlayTaskMusic");
+            StopTaskMusic();
+            parentGame.PlayMainSceneMusic();
+        }
     }
 
     private void PlayTaskMusic()

@@ -69,6 +69,15 @@ public class RocketRepairTask : Task
         StopWireTwoTextureOffsetAnimation();
         StopWireThreeTextureOffsetAnimation();
         StopWireFourTextureOffsetAnimation();
+
+        // Closed before the panel is done or before its completion timer ran out: the pending or
+        // playing task music gives way to the main music again; Complete does this itself.
+        if ((!isExiting || exitTimer > 0) && (IsInvoking("PlayTaskMusic") || AudioController.IsPlaying("music_electro")))
+        {
+            CancelInvoke("PlayTaskMusic");
+            StopTaskMusic();
+            parentGame.PlayMainSceneMusic();
+        }
     }
 
 

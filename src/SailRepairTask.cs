@@ -68,6 +68,15 @@ public class SailRepairTask : Task
         ShipScreen parentGame = (ShipScreen)this.parentGame;
         parentGame.LerpAmbientSceneAudioToTargetVolume(0.5f);
         parentGame.SetAmbientBoatSFXVolume(1f);
+
+        // Left before the last patch is stitched: the pending or playing task music gives way to
+        // the main music again, as on completion.
+        if (currentPuzzleIndex < hotspotPuzzles.Length && (IsInvoking("PlayTaskMusic") || AudioController.IsPlaying("music_menu_02")))
+        {
+            CancelInvoke("PlayTaskMusic");
+            StopTaskMusic();
+            this.parentGame.PlayMainSceneMusic();
+        }
     }
 
     void PlayTaskMusic()

@@ -472,6 +472,11 @@ namespace UnityEngine
         {
             EngineHost.CancelInvoke(this, methodName);
         }
+
+        public bool IsInvoking(string methodName)
+        {
+            return EngineHost.IsInvoking(this, methodName);
+        }
     }
 
     public class ScriptableObject : Object
