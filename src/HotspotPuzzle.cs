@@ -146,6 +146,8 @@ public class HotspotPuzzle : MonoBehaviour
         // start drawing line
         else if (MPInput.GetTouchBegan())
         {
+            // -1 until a hotspot starts a line: a touch begun away from them draws nothing.
+            activeLineHotspotStartIndex = -1;
             for (int i = 0; i < hotspots.Length; i++)
             {
                 SailPatchHotspot hotspot = hotspots[i];
@@ -174,7 +176,8 @@ public class HotspotPuzzle : MonoBehaviour
             for (int i = 0; i < hotspots.Length; i++)
             {
                 // Skipping the start hotspot stops a line connecting to itself.
-                if (i == activeLineHotspotStartIndex ||
+                if (activeLineHotspotStartIndex < 0 ||
+                    i == activeLineHotspotStartIndex ||
                     !CanConnectToHotspot(activeLineHotspotStartIndex, i))
                 {
                     continue;
@@ -288,6 +291,7 @@ public class HotspotPuzzle : MonoBehaviour
 
             // if the hotspot isn't fully connected to all other
             // potential hotspots, start dragging a spline
+            activeLineHotspotStartIndex = -1;
             if (!endHotspot.IsFullyConnected())
             {
                 // Chains drawing straight from the reached hotspot so the player can keep
