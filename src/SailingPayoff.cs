@@ -122,6 +122,10 @@ public class SailingPayoff : Payoff
 
         attractAnimator.gameObject.SetActive(false);
         shipMovementNodeTransform.gameObject.SetActive(false);
+        if (movementSpline != null)
+        {
+            movementSpline.Stop();
+        }
         if(AudioController.IsPlaying("music_manic"))
         {
             AudioController.Stop("music_manic", 0.2f);
@@ -218,7 +222,7 @@ public class SailingPayoff : Payoff
     {
         // Drives the first spline follower from 0 to 1 over sailDuration; arrival is only
         // signalled when this tween completes.
-        Tween.Value(0f, 1f, UpdateMovementRatio, sailDuration, 0f, Tween.EaseLinear, Tween.LoopType.None, null, ShipReachedIsland);
+        movementSpline = Tween.Value(0f, 1f, UpdateMovementRatio, sailDuration, 0f, Tween.EaseLinear, Tween.LoopType.None, null, ShipReachedIsland);
     }
 
     void UpdateMovementRatio(float ratio)
