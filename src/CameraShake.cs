@@ -21,11 +21,15 @@ public class CameraShake : MonoBehaviour
 
     public void ShakeCamera(float duration)
     {
+        bool wasShaking = shakeTimer > 0;
         shakeDuration = duration;
         shakeTimer = shakeDuration ;
         // The rest position is captured at the start, so moving the camera while it shakes is
-        // undone when the shake ends.
-        shakeStartPos = camTransform.localPosition;
+        // undone when the shake ends; a shake started during another keeps the first one's.
+        if (!wasShaking)
+        {
+            shakeStartPos = camTransform.localPosition;
+        }
     }
 
     private void Update()
