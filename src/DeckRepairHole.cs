@@ -84,6 +84,11 @@ public class DeckRepairHole : MonoBehaviour
         waterSpraySFX = AudioController.Play(sfxID, transform.position, transform, 0.1f, 0f, 0f);
         LerpSFXToTargetVolume(1f);
 
+        if (waterSpraySFX == null)
+        {
+            return;
+        }
+
         AudioSource source = waterSpraySFX.GetComponent<AudioSource>();
         source.minDistance = 5f;
         source.maxDistance = 10f;

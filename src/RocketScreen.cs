@@ -79,8 +79,10 @@ public class RocketScreen : GameScreen
     public override void PlayMainSceneMusic()
     {
         AudioObject musicAudioObject = AudioController.Play("music_menu_03");
-        // This has no null check, unlike the other music calls, so a failed play throws here.
-        musicAudioObject.transform.parent = transform;
+        if (musicAudioObject != null)
+        {
+            musicAudioObject.transform.parent = transform;
+        }
     }
 
 

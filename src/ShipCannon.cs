@@ -137,6 +137,10 @@ public class ShipCannon : MonoBehaviour
         }
 
         AudioObject splashAudio = AudioController.Play("pirate_cannon_splash", cannonBall.transform.position, transform, 1f, 0f, 0f);
+        if (splashAudio == null)
+        {
+            return;
+        }
         AudioSource source = splashAudio.GetComponent<AudioSource>();
         source.minDistance = 5f;
         source.maxDistance = 70f;
