@@ -96,7 +96,11 @@ public class DeckRepairPicker : MonoBehaviour
                     // Lift slightly so the part hovers above the deck instead of sinking into it.
                     hitPos.y += 0.1f;
                 }
-                UpdateRepairPartPos(activeDeckRepairPart, hitPos);
+                // A touch off both planes leaves the part where it is.
+                if (touchingCollider != null)
+                {
+                    UpdateRepairPartPos(activeDeckRepairPart, hitPos);
+                }
 
                 if (touchingCollider == backPlane)
                 {

@@ -14,7 +14,12 @@ public class WaterRipple : MonoBehaviour {
 		
 	}
 
+	// The inspector menu can only call a method without parameters.
 	[ContextMenu("PlayRipple")]
+	private void PlayRippleNow() {
+		PlayRipple(0f);
+	}
+
 	public void PlayRipple(float delay) {
 		for (int i = 0; i < sprites.Length; i++) {
 			SpriteRenderer sprite = sprites[i];
