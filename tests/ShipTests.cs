@@ -95,8 +95,13 @@ namespace Tests
             Assert.True(first.gameObject.activeSelf && !task.hotspotPuzzles[1].gameObject.activeSelf);
             Assert.True(task.handHelper.IsActive());
 
-            // A press starts a line whose end follows the finger; a non-neighbour does not join and a release drops it.
+            // A touch begun away from every hotspot draws nothing, even when it reaches one.
             Vector2 a = At("Patch1Hotspot1"), c = At("Patch1Hotspot3");
+            Commands.Drag((a + c) * 0.5f, At("Patch1Hotspot2"), 0.5f);
+            Assert.False(first.hotspots[0].IsConnectedToHotspot(first.hotspots[1]));
+            Assert.Equal(0, Count("[audio] play pirate_sail_node_click"));
+
+            // A press starts a line whose end follows the finger; a non-neighbour does not join and a release drops it.
             EngineHost.SetMouse(a, true);
             EngineHost.Step();
             EngineHost.SetMouse((a + c) * 0.5f, true);
@@ -226,6 +231,7 @@ namespace Tests
             EngineHost.RunSeconds(2.5f);
             Assert.True(ship.IsPayoffAvailable());
             EngineHost.RunSeconds(5f);
+            System.IO.File.WriteAllLines("/tmp/shipruns/rec.txt", EngineHost.Records);
             Assert.Equal(GameScreen.GameState.PrePayoff, ship.gameState);
             Assert.True(payoff.mainSteeringWheelBaseTransform.gameObject.activeSelf);
             Assert.Equal(new Vector3(-4.62f, 3.19f, -0.04f), payoff.mainSteeringWheelBaseTransform.localPosition);
@@ -281,6 +287,49 @@ namespace Tests
             EngineHost.RunSeconds(5f);
             Assert.True(SceneManager.GetSceneByName("Main").isLoaded);
             Assert.False(SceneManager.GetSceneByName("Ship").isLoaded);
+        }
+
+        [Fact]
+        public void LeavingATaskEarlyStopsItsMusicAndTheSceneMusicPlaysAgain()
+        {
+            ShipScreen ship = Open();
+            // Deck task: left once its music plays, then within half a second of opening.
+            foreach (float stay in new[] { 1f, 0.2f })
+            {
+                Commands.Tap(At("DeckRepairTask"));
+                EngineHost.RunSeconds(ship.tasks[1].startTaskDelay + stay);
+                EngineHost.PressKey(KeyCode.Escape);
+                EngineHost.RunSeconds(1f);
+                Assert.Null(Playing("music_tense"));
+                Assert.NotNull(Playing("music_beach"));
+            }
+            Assert.Equal(1, Count("[audio] play music_tense"));
+            // Sail task, left once its music plays.
+            Commands.Tap(At("SailRepairTask"));
+            EngineHost.RunSeconds(ship.tasks[0].startTaskDelay + 1f);
+            Assert.NotNull(Playing("music_menu_02"));
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.RunSeconds(1f);
+            Assert.Null(Playing("music_menu_02"));
+            Assert.NotNull(Playing("music_beach"));
+        }
+
+        [Fact]
+        public void SailingLeftByBackDoesNotArriveLater()
+        {
+            Harness.Boot();
+            GameConfig.skipCutscene = true;
+            GameConfig.instantUnlockPayoff = true;
+            SceneManager.LoadScene("Ship");
+            EngineHost.RunSeconds(5f);
+            ShipScreen ship = Object.FindObjectOfType<ShipScreen>();
+            ship.payoff.Begin();
+            EngineHost.RunSeconds(ship.payoff.startTaskDelay + 2f);
+            Assert.True(ship.payoff.enabled);
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.RunSeconds(((SailingPayoff)ship.payoff).sailDuration);
+            Assert.Equal(GameScreen.GameState.PrePayoff, ship.gameState);
+            Assert.DoesNotContain(EngineHost.Records, r => r.StartsWith("[exception]"));
         }
     }
 }
