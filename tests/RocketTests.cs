@@ -68,7 +68,10 @@ namespace Tests
             Assert.True(screen.rocketEnginePS.isPlaying);
             Assert.True(Harness.Logged("[audio] play rocket_lift_off"));
             Assert.NotEqual(1.2f, screen.mainCamera.transform.localPosition.y);
+            // A shake started during this one ends at the same rest position.
+            screen.cameraShake.ShakeCamera(0.5f);
             EngineHost.RunSeconds(3.5f);
+            Assert.Equal(1.2f, screen.mainCamera.transform.localPosition.y);
             Vector3 rocket = screen.launchRocket.transform.position;
             Assert.True(rocket.y > 1f && rocket.x == 2.5f && rocket.z == 2f);
             EngineHost.RunSeconds(2f);
@@ -245,6 +248,21 @@ namespace Tests
             Assert.Equal(new Vector3(rocket.x, rocket.y, -10f), task.taskCamera.transform.position);
             Tap("BackButton", 3f);
             Assert.True(SceneManager.GetSceneByName("Main").isLoaded);
+        }
+
+        [Fact]
+        public void LeavingTheRepairPanelEarlyStopsItsMusicAndTheSceneMusicPlaysAgain()
+        {
+            RocketScreen screen = Load();
+            // Left once its music plays, then within half a second of opening.
+            foreach (float stay in new[] { 1f, 0.2f })
+            {
+                Tap("RepairTask", screen.tasks[0].startTaskDelay + stay);
+                EngineHost.PressKey(KeyCode.Escape);
+                EngineHost.RunSeconds(1f);
+                Assert.False(AudioController.IsPlaying("music_electro"));
+                Assert.Contains(AudioController.GetPlayingAudioObjects("music_menu_03"), a => !a.IsStopping);
+            }
         }
     }
 }
