@@ -738,7 +738,7 @@ namespace UnityEngine
 
         internal static bool IsInvoking(MonoBehaviour owner, string method)
         {
-            return invokes.Any(i => i.owner == (object)owner && i.method == method);
+            return invokes.Exists(i => i.owner == (object)owner && i.method == method);
         }
 
         static void RunInvokes()
