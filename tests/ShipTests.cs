@@ -231,7 +231,6 @@ namespace Tests
             EngineHost.RunSeconds(2.5f);
             Assert.True(ship.IsPayoffAvailable());
             EngineHost.RunSeconds(5f);
-            System.IO.File.WriteAllLines("/tmp/shipruns/rec.txt", EngineHost.Records);
             Assert.Equal(GameScreen.GameState.PrePayoff, ship.gameState);
             Assert.True(payoff.mainSteeringWheelBaseTransform.gameObject.activeSelf);
             Assert.Equal(new Vector3(-4.62f, 3.19f, -0.04f), payoff.mainSteeringWheelBaseTransform.localPosition);
