@@ -316,7 +316,7 @@ public class FootballPayoff : Payoff {
 	/// <summary>
 	/// Inputs are clamped to the aimer's rotation range and to 0..1 power, then mapped to a target
 	/// point on the wall at z = -2.5. X spans ±2.5 and Y spans 0.22–1.45. With power 0.5, Y is
-	/// 0.835, the collider is 0.75 and the force is 300.
+	/// 0.835, the flight takes 0.75 s and the X spin is 300.
 	/// </summary>
 	public void UserInputReceived(float angle, float power) {
 		// The two game relevant inputs the user can make are the angle in which the ball is hit (-90f to 90f), and the speed/power of the kick (0-1f)
@@ -353,17 +353,17 @@ public class FootballPayoff : Payoff {
 		float touchPositionZ = -2.5f;	// The default collider for the basket is a wall
 
 
-		float newColliderMinRange = 0.9f;
-		// Min is larger than max, so harder shots get a smaller collider: 0.9 at power 0 and 0.6
-		// at power 1.
-		float newColliderMaxRange = 0.6f;
-		float newColliderRange = newColliderMaxRange - newColliderMinRange;
-		float colliderSize = (((power - minRange) * newColliderRange)/range) + newColliderMinRange; 
+		float newFlightDurationMinRange = 0.9f;
+		// Min is larger than max, so harder shots get a shorter flight: 0.9 s at power 0 and
+		// 0.6 s at power 1.
+		float newFlightDurationMaxRange = 0.6f;
+		float newFlightDurationRange = newFlightDurationMaxRange - newFlightDurationMinRange;
+		float flightDuration = (((power - minRange) * newFlightDurationRange)/range) + newFlightDurationMinRange; 
 
-		float newForceMinRange = 100f;
-		float newForceMaxRange = 500f;
-		float newForceRange = newForceMaxRange - newForceMinRange;
-		float forceValue = (((power - minRange) * newForceRange)/range) + newForceMinRange; 
+		float newSpinXMinRange = 100f;
+		float newSpinXMaxRange = 500f;
+		float newSpinXRange = newSpinXMaxRange - newSpinXMinRange;
+		float spinX = (((power - minRange) * newSpinXRange)/range) + newSpinXMinRange; 
 
 		float spinZ = 0f;
 		// Compared against the centre, as the kicking foot is below, so only a shot straight at the
@@ -374,9 +374,9 @@ public class FootballPayoff : Payoff {
 			spinZ = -150f;
 		}
 
-		float drag = 0.66f;
+		float shotDelay = 0.66f;
 
-		activeFootball.TakeShot(new Vector3(touchPositionX, touchPositionY, touchPositionZ), colliderSize, drag, forceValue, spinZ);
+		activeFootball.TakeShot(new Vector3(touchPositionX, touchPositionY, touchPositionZ), flightDuration, shotDelay, spinX, spinZ);
 		previouslyShotFootball = activeFootball;
 		// The ball is cleared so later input cannot shoot it again. previouslyShotFootball keeps
 		// it for the missed-reset check.
