@@ -90,9 +90,9 @@ public class FootballPayoff : Payoff {
 
 		// The capsule is added only when this component is present, so without it shots cannot hit
 		// the goalkeeper.
-		GoalkeeperColliderSetter collderSetter = taskHappoPrefabController.gameObject.GetComponent<GoalkeeperColliderSetter>();
-		if (collderSetter != null) {
-			collderSetter.ApplyColliderToHappo();
+		GoalkeeperColliderSetter colliderSetter = taskHappoPrefabController.gameObject.GetComponent<GoalkeeperColliderSetter>();
+		if (colliderSetter != null) {
+			colliderSetter.ApplyColliderToHappo();
 		}
 
 		taskHappoPrefabController.gameObject.SetActive(true);
