@@ -11,7 +11,7 @@ public class BeakerTask : Task
     /// <summary>
     /// Depth along the touch ray at which the holder floats while dragging.
     /// </summary>
-    private const float RaycastDistance = 1.9f;
+    private const float HolderRayDistance = 1.9f;
 
     public BeakerBeaker[] beakers;
     public BeakerAnchor[] anchors;
@@ -115,7 +115,7 @@ public class BeakerTask : Task
             // Remembers the dragged beaker's world position before the holder moves; it is put
             // back below so the beaker eases after the touch instead of jumping with its parent.
             Vector3 lastParentPosition = (activeBeaker != null) ? activeBeaker.transform.position : (holder.position);
-            holder.position = mousePositionRay.origin + mousePositionRay.direction * RaycastDistance;
+            holder.position = mousePositionRay.origin + mousePositionRay.direction * HolderRayDistance;
 
             if (activeBeaker != null)
             {
