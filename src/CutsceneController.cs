@@ -40,11 +40,11 @@ public class CutsceneController : MonoBehaviour
                     // The current binding is a child object; its parent carries the
                     // HappoPrefabController, so a binding without a parent throws here.
                     var happoGameObject = (GameObject)cutsceneDirector.GetGenericBinding(binding.sourceObject);
-                    var happoGameObjectActual = happoGameObject.transform.parent.GetComponent<HappoPrefabController>();
-                    if (happoGameObjectActual != null)
+                    var happoPrefabController = happoGameObject.transform.parent.GetComponent<HappoPrefabController>();
+                    if (happoPrefabController != null)
                     {
-                        happoGameObjectActual.SetOutfit(happoA);
-                        var animator = happoGameObjectActual.activePrefabChild.GetComponent<Animator>();
+                        happoPrefabController.SetOutfit(happoA);
+                        var animator = happoPrefabController.activePrefabChild.GetComponent<Animator>();
                         if (animator != null)
                         {
                             // Clearing the controller leaves the Animator to the Timeline's
@@ -55,7 +55,7 @@ public class CutsceneController : MonoBehaviour
                         // Rebinding to the active outfit child is needed because SetOutfit may
                         // swap which child is visible; the old binding would animate a hidden
                         // object.
-                        cutsceneDirector.SetGenericBinding(binding.sourceObject, happoGameObjectActual.activePrefabChild.gameObject);
+                        cutsceneDirector.SetGenericBinding(binding.sourceObject, happoPrefabController.activePrefabChild.gameObject);
                     }
                     // Runs even when no HappoPrefabController was found; the coroutine waits a
                     // frame so the outfit swap has settled before the prop is attached.
@@ -63,31 +63,31 @@ public class CutsceneController : MonoBehaviour
                     break;
                 case "Happo2":
                     happoGameObject = (GameObject)cutsceneDirector.GetGenericBinding(binding.sourceObject);
-                    happoGameObjectActual = happoGameObject.transform.parent.GetComponent<HappoPrefabController>();
-                    if (happoGameObjectActual != null)
+                    happoPrefabController = happoGameObject.transform.parent.GetComponent<HappoPrefabController>();
+                    if (happoPrefabController != null)
                     {
-                        happoGameObjectActual.SetOutfit(happoB);
-                        var animator = happoGameObjectActual.activePrefabChild.GetComponent<Animator>();
+                        happoPrefabController.SetOutfit(happoB);
+                        var animator = happoPrefabController.activePrefabChild.GetComponent<Animator>();
                         if(animator != null)
                         {
                             animator.runtimeAnimatorController = null;
                         }
-                        cutsceneDirector.SetGenericBinding(binding.sourceObject, happoGameObjectActual.activePrefabChild.gameObject);
+                        cutsceneDirector.SetGenericBinding(binding.sourceObject, happoPrefabController.activePrefabChild.gameObject);
                     }
                     StartCoroutine("AttachPropToCutsceneHappo", happoGameObject.transform.parent.gameObject);
                     break;
                 case "Happo3":
                     happoGameObject = (GameObject)cutsceneDirector.GetGenericBinding(binding.sourceObject);
-                    happoGameObjectActual = happoGameObject.transform.parent.GetComponent<HappoPrefabController>();
-                    if (happoGameObjectActual != null)
+                    happoPrefabController = happoGameObject.transform.parent.GetComponent<HappoPrefabController>();
+                    if (happoPrefabController != null)
                     {
-                        happoGameObjectActual.SetOutfit(happoC);
-                        var animator = happoGameObjectActual.activePrefabChild.GetComponent<Animator>();
+                        happoPrefabController.SetOutfit(happoC);
+                        var animator = happoPrefabController.activePrefabChild.GetComponent<Animator>();
                         if (animator != null)
                         {
                             animator.runtimeAnimatorController = null;
                         }
-                        cutsceneDirector.SetGenericBinding(binding.sourceObject, happoGameObjectActual.activePrefabChild.gameObject);
+                        cutsceneDirector.SetGenericBinding(binding.sourceObject, happoPrefabController.activePrefabChild.gameObject);
                     }
                     StartCoroutine("AttachPropToCutsceneHappo", happoGameObject.transform.parent.gameObject);
                     break;
