@@ -168,11 +168,11 @@ public class FixGoalTask : Task
             StopTaskMusic();
             parentGame.PlayMainSceneMusic();
 
-            AudioObject audioObject2 = AudioController.Play("music_building_sting");
+            AudioObject stingAudioObject = AudioController.Play("music_building_sting");
 
-            if (audioObject2 != null)
+            if (stingAudioObject != null)
             {
-                AudioSource audioSource = audioObject2.GetComponent<AudioSource>();
+                AudioSource audioSource = stingAudioObject.GetComponent<AudioSource>();
                 audioSource.spatialBlend = 0;
             }
         }
