@@ -215,13 +215,13 @@ public class CameraCanvasScroller : MonoBehaviour
     {
         float maxMinCameraDis = _maxCameraPosX - _minCameraPosX; // A
         // posX is a camera x position; values outside the camera limits clamp to the ends.
-        float normalizedStartPos = Mathf.Clamp01((posX - _minCameraPosX) / maxMinCameraDis); // B
+        float normalizedTargetPos = Mathf.Clamp01((posX - _minCameraPosX) / maxMinCameraDis); // B
 
         // A duration of -1 means the time comes from distance and speed: moving 0.5 of the range
         // at speed 0.5 takes 1 second.
-        if (duration == -1f) duration = Mathf.Abs(scrollRect.horizontalNormalizedPosition - normalizedStartPos) / autoScrollSpeed;
+        if (duration == -1f) duration = Mathf.Abs(scrollRect.horizontalNormalizedPosition - normalizedTargetPos) / autoScrollSpeed;
         if (easeType == null) easeType = Tween.EaseOut;
-        Tween.Value(scrollRect.horizontalNormalizedPosition, normalizedStartPos, HorizontalValueUpdated, duration, delay, easeType, Tween.LoopType.None, startCallback, completeCallback);
+        Tween.Value(scrollRect.horizontalNormalizedPosition, normalizedTargetPos, HorizontalValueUpdated, duration, delay, easeType, Tween.LoopType.None, startCallback, completeCallback);
     }
 
     public void PlayPanAcrossSceneSequence(Action completeCallback)
