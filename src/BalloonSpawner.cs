@@ -260,8 +260,7 @@ public class BalloonSpawner : MonoBehaviour
     {
         int prefabIndex = balloonPrefabIndex < 0 ? Random.Range(0, balloonPrefabs.Length) : balloonPrefabIndex;
 
-        PartyBalloon newBalloon = Instantiate(balloonPrefabs[prefabIndex], Vector3.zero, Quaternion.Euler(balloonDefaultRotations[prefabIndex]), pumpBalloonHolder.transform);
-        return newBalloon;
+        return Instantiate(balloonPrefabs[prefabIndex], Vector3.zero, Quaternion.Euler(balloonDefaultRotations[prefabIndex]), pumpBalloonHolder.transform);
     }
 
     void SetBalloonColour(PartyBalloon balloon, int colourIndex)

@@ -207,8 +207,7 @@ public class CameraCanvasScroller : MonoBehaviour
 
         // Near the end of the scroll range, speed falls linearly to zero at position 0 or 1. With
         // a pad of 0.2, position 0.1 scrolling left gives half speed.
-        float yValue2 = ((horizontalNormalizedPos - range03A) * range04Dif) / range03Dif + range04A;
-        return yValue2;
+        return ((horizontalNormalizedPos - range03A) * range04Dif) / range03Dif + range04A;
     }
 
     public void PlayMoveToHorizonalPos(float posX, float duration = -1f, float delay = 0f, AnimationCurve easeType = null, Action startCallback = null, Action completeCallback = null)

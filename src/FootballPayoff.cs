@@ -281,9 +281,7 @@ public class FootballPayoff : Payoff {
 		float differenceX = endPos.x - startPos.x;
 		float differenceY = endPos.y - startPos.y;
 
-		float swipeAngle = CalculateAngle(differenceX, differenceY);
-
-		return swipeAngle;
+		return CalculateAngle(differenceX, differenceY);
 	}
 
 	/// <summary>
