@@ -61,17 +61,15 @@ public class DeckRepairPart : MonoBehaviour
 
     public void SnapToTarget(Vector3 targetPos, Vector3 targetRot, bool instant)
     {
-        Vector3 thisTargetPos = targetPos;
-
         if (instant)
         {
-            transform.position = thisTargetPos;
+            transform.position = targetPos;
             transform.rotation = Quaternion.Euler(targetRot.x, targetRot.y, targetRot.z);
         }
         else
         {
-            float duration = GetDurationForMovement(transform.position, thisTargetPos);
-            PlayMoveToTarget(thisTargetPos, duration);
+            float duration = GetDurationForMovement(transform.position, targetPos);
+            PlayMoveToTarget(targetPos, duration);
             PlayRotateToTarget(Quaternion.Euler(targetRot.x, targetRot.y, targetRot.z), duration);
         }
 

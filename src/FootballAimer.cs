@@ -85,9 +85,6 @@ public class FootballAimer : MonoBehaviour
     ===============================================================*/
     private void UpdateArrowAngle()
     {
-        float minRotation = minRotationZ + 0;
-        float maxRotation = maxRotationZ + 0;
-
         rotationTimer += Time.deltaTime;
 
         // Maps the sine to 0..1; at 0.333 the full sweep from one end to the other takes about 3
@@ -95,7 +92,7 @@ public class FootballAimer : MonoBehaviour
         float t = 0.5f * (1.0f + Mathf.Sin(Mathf.PI * rotationTimer * rotationFrequency));
 
         Vector3 eulers = transform.localEulerAngles;
-        eulers.z = Mathf.Lerp(minRotation, maxRotation, t);
+        eulers.z = Mathf.Lerp(minRotationZ, maxRotationZ, t);
         transform.localEulerAngles = eulers;
     }
 

@@ -76,7 +76,7 @@ public class FootballAudio : MonoBehaviour
             velocityAverage += vel;
         }
 
-        return velocityAverage = velocityAverage / velocityHistory.Length;
+        return velocityAverage / velocityHistory.Length;
     }
 
     /// <summary>
