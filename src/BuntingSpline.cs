@@ -139,7 +139,7 @@ public class BuntingSpline : MonoBehaviour
 
 			// Flags are spread evenly inside the rope and never at its ends, e.g. with 4 flags t
 			// is 0.2, 0.4, 0.6 and 0.8.
-			float t = 1.0f / (float)(activeFlags.Count + 1) * (float)(i + 1);
+			float t = 1.0f / (activeFlags.Count + 1) * (i + 1);
 			Vector3 pos = spline.GetPosition(t);
 			pos.z += flagToRopeOffsetZ;
 			flag.transform.position = pos;

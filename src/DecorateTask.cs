@@ -86,7 +86,7 @@ public class DecorateTask : Task
 
     private void ProcessInput()
     {
-        var touchPos = (Vector3)MPInput.GetTouchLocation();
+        var touchPos = MPInput.GetTouchLocation();
         // A new touch stamps without gap filling so the stroke does not connect to the end of the
         // previous one.
         if (MPInput.GetTouchBegan())
