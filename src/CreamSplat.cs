@@ -51,9 +51,7 @@ public class CreamSplat : MonoBehaviour
 
     public void ScaleOutSplat()
     {
-        // The scale tween ignores scaleOutDuration, so changing that field alone has no effect on
-        // timing.
-        Tween.LocalScale(transform, Vector3.zero, 0.5f, 0, Pixelplacement.Tween.EaseIn, Tween.LoopType.None, null, ScaleOutComplete);
+        Tween.LocalScale(transform, Vector3.zero, scaleOutDuration, 0, Pixelplacement.Tween.EaseIn, Tween.LoopType.None, null, ScaleOutComplete);
 
         currentState = State.ScalingOut;
 
