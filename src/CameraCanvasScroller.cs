@@ -207,21 +207,20 @@ public class CameraCanvasScroller : MonoBehaviour
 
         // Near the end of the scroll range, speed falls linearly to zero at position 0 or 1. With
         // a pad of 0.2, position 0.1 scrolling left gives half speed.
-        float yValue2 = ((horizontalNormalizedPos - range03A) * range04Dif) / range03Dif + range04A;
-        return yValue2;
+        return ((horizontalNormalizedPos - range03A) * range04Dif) / range03Dif + range04A;
     }
 
     public void PlayMoveToHorizonalPos(float posX, float duration = -1f, float delay = 0f, AnimationCurve easeType = null, Action startCallback = null, Action completeCallback = null)
     {
         float maxMinCameraDis = _maxCameraPosX - _minCameraPosX; // A
         // posX is a camera x position; values outside the camera limits clamp to the ends.
-        float normalizedStartPos = Mathf.Clamp01((posX - _minCameraPosX) / maxMinCameraDis); // B
+        float normalizedTargetPos = Mathf.Clamp01((posX - _minCameraPosX) / maxMinCameraDis); // B
 
         // A duration of -1 means the time comes from distance and speed: moving 0.5 of the range
         // at speed 0.5 takes 1 second.
-        if (duration == -1f) duration = Mathf.Abs(scrollRect.horizontalNormalizedPosition - normalizedStartPos) / autoScrollSpeed;
+        if (duration == -1f) duration = Mathf.Abs(scrollRect.horizontalNormalizedPosition - normalizedTargetPos) / autoScrollSpeed;
         if (easeType == null) easeType = Tween.EaseOut;
-        Tween.Value(scrollRect.horizontalNormalizedPosition, normalizedStartPos, HorizontalValueUpdated, duration, delay, easeType, Tween.LoopType.None, startCallback, completeCallback);
+        Tween.Value(scrollRect.horizontalNormalizedPosition, normalizedTargetPos, HorizontalValueUpdated, duration, delay, easeType, Tween.LoopType.None, startCallback, completeCallback);
     }
 
     public void PlayPanAcrossSceneSequence(Action completeCallback)
