@@ -582,7 +582,7 @@ public class GameScreen : BaseScreen {
     private void UpdateIdleTimer() {
         idleTimer += Time.deltaTime;
         // Every 30 seconds without a tap, a random character yawns and the count starts again.
-        if(idleTimer >= 30.0f) {
+        if(idleTimer >= Happo.UserIdlePlayYawnWaitDuration) {
             idleTimer = 0.0f;
             Happo happo = GetRandomSceneHappo();
             happo.PlayYawn();
