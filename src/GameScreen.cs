@@ -291,13 +291,13 @@ public class GameScreen : BaseScreen {
             return;
         }
 
-        Vector2 t = MPInput.GetTouchEnded();
+        Vector2 touchEnd = MPInput.GetTouchEnded();
         // Vector2.zero means no release this frame, so a release exactly at the screen origin is
         // ignored.
-        if (t != Vector2.zero) {
+        if (touchEnd != Vector2.zero) {
             //Check for touch distance = tap
-            if (Vector2.Distance(touchStartPos, t) < Screen.dpi) {
-                Ray ray = mainCamera.ScreenPointToRay(t);
+            if (Vector2.Distance(touchStartPos, touchEnd) < Screen.dpi) {
+                Ray ray = mainCamera.ScreenPointToRay(touchEnd);
                 RaycastHit hit;
                 
                 if(includePayoff && payoff != null) {
