@@ -131,12 +131,12 @@ public class GameScreen : BaseScreen {
         }
 
         //Play some quick happy anims
-        Happo[] arr = new Happo[3] { happos[0], happos[1], happos[2] };
-        MPUtilities.Shuffle(arr);
+        Happo[] shuffledHappos = new Happo[3] { happos[0], happos[1], happos[2] };
+        MPUtilities.Shuffle(shuffledHappos);
 
-        arr[0].PlayWave();
-        arr[1].PlayThumbsUp();
-        arr[2].PlayWave();
+        shuffledHappos[0].PlayWave();
+        shuffledHappos[1].PlayThumbsUp();
+        shuffledHappos[2].PlayWave();
 
         // Runs after the 1.5 second wave so the characters keep facing the camera while they
         // greet.
