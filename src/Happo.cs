@@ -361,11 +361,11 @@ public class Happo : PickerObject
         }
     }
 
-    private IEnumerator PlayCelebrateWithDelay(float[] vals)
+    private IEnumerator PlayCelebrateWithDelay(float[] delayAndDuration)
     {
-        yield return new WaitForSeconds(vals[0]);
+        yield return new WaitForSeconds(delayAndDuration[0]);
         attractAnimator.SetBool("celebrate", true);
-        celebrateTimer = vals[1];
+        celebrateTimer = delayAndDuration[1];
         currentState = HappoState.Celebrating;
     }
 
