@@ -367,8 +367,8 @@ public class LevelSelectScreen : BaseScreen
 		while (t < this.wiggleDuration)
 		{
 			t += Time.deltaTime;
-			float intvl = t / this.wiggleDuration;
-			float ease = Easing.EaseInOut(intvl, EasingType.Quadratic);
+			float progress = t / this.wiggleDuration;
+			float ease = Easing.EaseInOut(progress, EasingType.Quadratic);
 			// One full sine period over the eased 0..1 range moves the camera 2 units right, then
 			// back left, then to the start. Velocity is cleared each frame so the carousel does
 			// not fight the motion.
