@@ -77,8 +77,8 @@ public class FootballScreen : GameScreen {
 	public void SetGrassRotation(float angle) {
 		grassRenderer.transform.localEulerAngles = new Vector3(0, angle, 0);
 		// Maps degrees to the shader range -1..1: 0° gives -1, 180° gives 0 and 270° gives 0.5.
-		float floatAngle = ((angle*Mathf.Deg2Rad)/Mathf.PI)-1;
-		grassRenderer.material.SetFloat("_Rotation", floatAngle);
+		float shaderRotation = ((angle*Mathf.Deg2Rad)/Mathf.PI)-1;
+		grassRenderer.material.SetFloat("_Rotation", shaderRotation);
 	}
 
 	public void SetSkyboxRotation(float angle) {
