@@ -168,9 +168,8 @@ public abstract class MPStateMachine : MonoBehaviour
             }
             methodsByType[methodRoot] = result;    // Store the result in the table
         }
-        var descendant = result as T;
         // Return null if result is not a descendant of T (meaning it's probably Default)
-        return descendant;
+        return result as T;
     }
 
     /// <summary>
