@@ -254,7 +254,6 @@ public class GoalPartPicker : MonoBehaviour
         var partPos = part.transform.position;
 
         var diff = stencilPos - partPos;
-        float sqrDist = Vector3.SqrMagnitude(diff);
 
         if (Vector3.SqrMagnitude(diff) < 0.4250f * 0.4250f)
         {
