@@ -131,12 +131,12 @@ public class GameScreen : BaseScreen {
         }
 
         //Play some quick happy anims
-        Happo[] arr = new Happo[3] { happos[0], happos[1], happos[2] };
-        MPUtilities.Shuffle(arr);
+        Happo[] shuffledHappos = new Happo[3] { happos[0], happos[1], happos[2] };
+        MPUtilities.Shuffle(shuffledHappos);
 
-        arr[0].PlayWave();
-        arr[1].PlayThumbsUp();
-        arr[2].PlayWave();
+        shuffledHappos[0].PlayWave();
+        shuffledHappos[1].PlayThumbsUp();
+        shuffledHappos[2].PlayWave();
 
         // Runs after the 1.5 second wave so the characters keep facing the camera while they
         // greet.
@@ -291,13 +291,13 @@ public class GameScreen : BaseScreen {
             return;
         }
 
-        Vector2 t = MPInput.GetTouchEnded();
+        Vector2 touchEnd = MPInput.GetTouchEnded();
         // Vector2.zero means no release this frame, so a release exactly at the screen origin is
         // ignored.
-        if (t != Vector2.zero) {
+        if (touchEnd != Vector2.zero) {
             //Check for touch distance = tap
-            if (Vector2.Distance(touchStartPos, t) < Screen.dpi) {
-                Ray ray = mainCamera.ScreenPointToRay(t);
+            if (Vector2.Distance(touchStartPos, touchEnd) < Screen.dpi) {
+                Ray ray = mainCamera.ScreenPointToRay(touchEnd);
                 RaycastHit hit;
                 
                 if(includePayoff && payoff != null) {
@@ -582,7 +582,7 @@ public class GameScreen : BaseScreen {
     private void UpdateIdleTimer() {
         idleTimer += Time.deltaTime;
         // Every 30 seconds without a tap, a random character yawns and the count starts again.
-        if(idleTimer >= 30.0f) {
+        if(idleTimer >= Happo.UserIdlePlayYawnWaitDuration) {
             idleTimer = 0.0f;
             Happo happo = GetRandomSceneHappo();
             happo.PlayYawn();
