@@ -200,17 +200,17 @@ public class MapCarousel : MonoBehaviour
         }
     }
 
-    protected int GetClosestSnapIndex(float num, float[] arr) 
+    protected int GetClosestSnapIndex(float position, float[] positions) 
     {
         int currentSnapDirectionIndex = 0;
-        float currentSnapDirectionValue = arr[currentSnapDirectionIndex];
-        float currentDiff = Mathf.Abs(num - currentSnapDirectionValue);
+        float currentSnapDirectionValue = positions[currentSnapDirectionIndex];
+        float currentDiff = Mathf.Abs(position - currentSnapDirectionValue);
         // Starts from 0 and keeps the first of equal distances.
-        for (int i = 0; i < arr.Length; i++) {
-            float newDiff = Mathf.Abs(num - arr[i]);
+        for (int i = 0; i < positions.Length; i++) {
+            float newDiff = Mathf.Abs(position - positions[i]);
             if (newDiff < currentDiff) {
                 currentDiff = newDiff;
-                currentSnapDirectionValue = arr[i];
+                currentSnapDirectionValue = positions[i];
                 currentSnapDirectionIndex = i;
             }
         }
