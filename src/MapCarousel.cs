@@ -111,18 +111,18 @@ public class MapCarousel : MonoBehaviour
             
             // find the snap position closest to distance - average*Multiplier
             float projectedDistance = distance - (dragAverage * swipeVelocityMultiplier);
-            float projectedIndex = snapPositions[0];
+            float projectedSnapPosition = snapPositions[0];
             // Stops at the first position that is not closer, so snapPositions must be sorted
             // ascending.
             for (int i = 1; i < snapPositions.Length; i++) {
                 if (Mathf.Abs(snapPositions[i] - projectedDistance) <
-                    Mathf.Abs(projectedIndex - projectedDistance)) 
+                    Mathf.Abs(projectedSnapPosition - projectedDistance)) 
                 {
-                    projectedIndex = snapPositions[i];
+                    projectedSnapPosition = snapPositions[i];
                 }
                 else {break;}
             }
-            pidController.target = projectedIndex;
+            pidController.target = projectedSnapPosition;
             foreach (GameObject entry in entries) {
                 // Buttons are re-enabled on release after being disabled during a drag.
                 EnableButton(entry.transform, true);
@@ -221,7 +221,7 @@ public class MapCarousel : MonoBehaviour
     protected void PostUpdate() 
     {
         distance = Vector2.Dot(parentCamera.transform.localPosition, entryDirection);
-        Plane[] replanedFrustumPlanes = GeometryUtility.CalculateFrustumPlanes(parentCamera);
+        Plane[] frustumPlanes = GeometryUtility.CalculateFrustumPlanes(parentCamera);
         for (int i = 0; i < entries.Length; i++) 
         {
             GameObject entry = entries[i];
@@ -231,7 +231,7 @@ public class MapCarousel : MonoBehaviour
             }
             if (disableOffscreenEntries)
             {
-                bool isOffscreen = !GeometryUtility.TestPlanesAABB(replanedFrustumPlanes, 
+                bool isOffscreen = !GeometryUtility.TestPlanesAABB(frustumPlanes, 
                     new Bounds( entry.transform.position, Vector3.one * entrySeparationDistance));
                 if (isOffscreen)
                 {
