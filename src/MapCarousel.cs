@@ -160,8 +160,7 @@ public class MapCarousel : MonoBehaviour
             // catches up.
             if (selectedIndex != lastIndex)
             {
-                float newIndex = snapPositions[selectedIndex];
-                pidController.target = newIndex;
+                pidController.target = snapPositions[selectedIndex];
             }
 
             pidController.input = distance;
