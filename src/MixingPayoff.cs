@@ -240,8 +240,7 @@ public class MixingPayoff : Payoff
             }
 
             // Happo react
-            HappoPrefabController happoPrefabController = taskHappoPrefabController;
-            happoPrefabController.GetAnimator().SetTrigger("examine_self");
+            taskHappoPrefabController.GetAnimator().SetTrigger("examine_self");
         }
 
         // The camera pulls back 1 s after the blast, and the game returns to the menu 4 s after
