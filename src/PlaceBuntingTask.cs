@@ -177,8 +177,7 @@ public class PlaceBuntingTask : Task {
 						// anchored to the start point, switching to drag mode.
 						if (Vector2.Distance(touchStartPos, currentTouchPos) > maxPixelMovementForTap)
 						{
-							BuntingSpline newSpline = CreateNewBuntingSpline();
-							currentBuntingSpline = newSpline;
+							currentBuntingSpline = CreateNewBuntingSpline();
 							currentBuntingSpline.SetStartSnapPoint(touchStartSnapPoint);
 							touchStartSnapPoint.AddAnchor(currentBuntingSpline.startAnchor);
 							currentBuntingSpline.gameObject.SetActive(true);
