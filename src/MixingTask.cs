@@ -311,10 +311,10 @@ public class MixingTask : Task
     {
         smokePS.Play();
 
-        AudioObject ao = AudioController.Play("science_beaker_puff");
-        if (ao != null)
+        AudioObject puffSFX = AudioController.Play("science_beaker_puff");
+        if (puffSFX != null)
         {
-            AudioSource audioSource = ao.GetComponent<AudioSource>();
+            AudioSource audioSource = puffSFX.GetComponent<AudioSource>();
             // The puff is 3D with a linear falloff from 5 to 9 units. The wrong-mix cue below is
             // 2D.
             audioSource.minDistance = 5.0f;
@@ -323,10 +323,10 @@ public class MixingTask : Task
             audioSource.spatialBlend = 1.0f;
         }
             
-        AudioObject ao2 = AudioController.Play("science_beaker_wrong_mix");
-        if (ao2 != null)
+        AudioObject wrongMixSFX = AudioController.Play("science_beaker_wrong_mix");
+        if (wrongMixSFX != null)
         {
-            AudioSource audioSource = ao2.GetComponent<AudioSource>();
+            AudioSource audioSource = wrongMixSFX.GetComponent<AudioSource>();
             audioSource.spatialBlend = 0.0f;
         }
     }

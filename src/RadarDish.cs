@@ -55,10 +55,10 @@ public class RadarDish : MonoBehaviour
 		
 		StartUFOMovementSpline();
 
-        AudioObject obj = AudioController.Play("rocket_dish", transform.position, transform);
-        if (obj != null)
+        AudioObject dishSFX = AudioController.Play("rocket_dish", transform.position, transform);
+        if (dishSFX != null)
         {
-            AudioSource audioSource = obj.GetComponent<AudioSource>();
+            AudioSource audioSource = dishSFX.GetComponent<AudioSource>();
             audioSource.minDistance = 8.0f;
             audioSource.maxDistance = 15.0f;
             audioSource.spatialBlend = 1.0f;

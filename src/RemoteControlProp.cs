@@ -20,10 +20,10 @@ public class RemoteControlProp : HappoProp
 		timer = loopDuration;
 		PlayRandomVehicleAnimation();
 
-        AudioObject obj = AudioController.Play("rocket_radio_control_on", transform.position, transform);
-        if (obj != null)
+        AudioObject remoteOnSFX = AudioController.Play("rocket_radio_control_on", transform.position, transform);
+        if (remoteOnSFX != null)
         {
-            AudioSource audioSource = obj.GetComponent<AudioSource>();
+            AudioSource audioSource = remoteOnSFX.GetComponent<AudioSource>();
             // Linear rolloff from 5 to 10 units keeps the remote's sound local to the prop.
             audioSource.minDistance = 5.0f;
             audioSource.maxDistance = 10.0f;
