@@ -155,8 +155,8 @@ public class MoveToPourContainer : MonoBehaviour
         {
             // At full raise the drain is (1 − 0.85) × 2 = 0.3 per second, so emptying from full
             // takes about 3.3 s.
-            float majorShake = (movementRatio - MovementRatioRequiredForPour) * ReduceFillRatioMultiplier * Time.deltaTime;
-            fillRatio = Mathf.Clamp01(fillRatio - majorShake);
+            float fillReduction = (movementRatio - MovementRatioRequiredForPour) * ReduceFillRatioMultiplier * Time.deltaTime;
+            fillRatio = Mathf.Clamp01(fillRatio - fillReduction);
 
             if(fillRatio < 0.1f && wobbleLiquid.enabled == true)
             {
