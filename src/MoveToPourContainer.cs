@@ -144,7 +144,7 @@ public class MoveToPourContainer : MonoBehaviour
     private void UpdateFillMinMax(float movementRatio)
     {
         shaderFillMax = Mathf.Lerp(StartPosShaderFillMax, EndPosShaderFillMax, movementRatio);
-        shaderFillMin = Mathf.Lerp(EndPosShaderFillMax, EndPosShaderFillMin, movementRatio);
+        shaderFillMin = Mathf.Lerp(StartPosShaderFillMin, EndPosShaderFillMin, movementRatio);
     }
 
     private void UpdateFillLevel(float movementRatio)
