@@ -41,8 +41,8 @@ public class MusicDeck : MonoBehaviour
 
 			// Compares squared distances so only touches inside radius start a drag, without a
 			// square root.
-			float danceFloorDist = diffX * diffX + diffZ * diffZ;
-			if (danceFloorDist < radius * radius)
+			float sqrDistance = diffX * diffX + diffZ * diffZ;
+			if (sqrDistance < radius * radius)
 			{
 				isDown = true;
 				lastAngle = Mathf.Atan2(diffZ, diffX) * Mathf.Rad2Deg;
