@@ -33,7 +33,7 @@ public class MusicSlider : MonoBehaviour
 		//mobile inputs
 		if (MPInput.GetTouchBegan())
 		{
-			Vector3 touchLocation = (Vector3)MPInput.GetTouchLocation();
+			Vector3 touchLocation = MPInput.GetTouchLocation();
 			Ray ray = touchCamera.ScreenPointToRay(touchLocation);
 			RaycastHit hit;
 			// A drag only starts on the slider's collider; after that the plane is used so the
@@ -51,7 +51,7 @@ public class MusicSlider : MonoBehaviour
 			if (MPInput.GetTouched())
 			{
 				//move handle
-				Vector3 touchLocation = (Vector3)MPInput.GetTouchLocation();
+				Vector3 touchLocation = MPInput.GetTouchLocation();
 				Ray ray = touchCamera.ScreenPointToRay(touchLocation);
 				// The hit is not checked; InverseLerp clamps the result to 0 to 1.
 				plane.Raycast(ray, out float t);

@@ -87,7 +87,7 @@ public class PieFilling : MonoBehaviour
     {
         if (MPInput.GetTouchBegan())
         {
-            Vector3 touch = (Vector3)MPInput.GetTouchLocation();
+            Vector3 touch = MPInput.GetTouchLocation();
             Ray ray = touchCamera.ScreenPointToRay(touch);
             RaycastHit hit;
 
@@ -156,7 +156,7 @@ public class PieFilling : MonoBehaviour
         }
         else if (MPInput.GetTouched())
         {
-            Vector3 touch = (Vector3)MPInput.GetTouchLocation();
+            Vector3 touch = MPInput.GetTouchLocation();
 
             if (heldCherry != null)
             {
