@@ -188,17 +188,17 @@ public class PaintRocketTask : Task
     {
 		MeshCollider meshCollider = hit.collider as MeshCollider;
 		Mesh mesh = meshCollider.sharedMesh;
-		int triangleIndex = hit.triangleIndex * 3;
+		int indexOffset = hit.triangleIndex * 3;
 		int i = 0;
         for (; i < mesh.subMeshCount; ++i)
         {
-			int triangleCount = mesh.GetTriangles(i).Length;
-			if (triangleCount > triangleIndex)
+			int indexCount = mesh.GetTriangles(i).Length;
+			if (indexCount > indexOffset)
 			{
 				break;
 			}
 
-			triangleIndex -= triangleCount;
+			indexOffset -= indexCount;
 		}
 		
         return meshCollider.GetComponent<MeshRenderer>().sharedMaterials[i];
