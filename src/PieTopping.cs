@@ -100,18 +100,18 @@ public class PieTopping : MonoBehaviour
 
     void TryCreateBlob(Vector3 pos)
     {
-        Transform check = CheckBlobs(pos);
+        Transform nearbyBlob = CheckBlobs(pos);
 
-        if (check != null)
+        if (nearbyBlob != null)
         {
-            Vector3 v = check.localPosition;
+            Vector3 blobPos = nearbyBlob.localPosition;
 
             // Each repeat raises a blob by maxLift/liftSteps, which is 0.0025 with the defaults;
             // the guard stops it before reaching maxLift.
-            if (v.y < maxLift - (maxLift / liftSteps))
+            if (blobPos.y < maxLift - (maxLift / liftSteps))
             {
-                v.y = Mathf.Min(v.y + (maxLift / liftSteps), maxLift);
-                Tween.LocalPosition(check.transform, v, 0.25f, 0f, Tween.EaseInOut);
+                blobPos.y = Mathf.Min(blobPos.y + (maxLift / liftSteps), maxLift);
+                Tween.LocalPosition(nearbyBlob.transform, blobPos, 0.25f, 0f, Tween.EaseInOut);
             }
         }
         else
@@ -129,26 +129,26 @@ public class PieTopping : MonoBehaviour
     /// </summary>
     Transform CheckBlobs(Vector3 pos)
     {
-        Transform ret = null;
+        Transform nearestBlob = null;
         float minSqrMagnitude = minSpawnDistance * minSpawnDistance;
 
         for (int i = 0; i < blobHolder.childCount; ++i)
         {
-            Transform c = blobHolder.GetChild(i);
-            Vector2 offset = new Vector2(c.position.x - pos.x, c.position.z - pos.z);    /// in world space
+            Transform blob = blobHolder.GetChild(i);
+            Vector2 offset = new Vector2(blob.position.x - pos.x, blob.position.z - pos.z);    /// in world space
 
             float sqrMagnitude = offset.sqrMagnitude;
             if (sqrMagnitude < minSpawnDistance * minSpawnDistance)
             {
                 if (sqrMagnitude < minSqrMagnitude)
                 {
-                    ret = c;
+                    nearestBlob = blob;
                     minSqrMagnitude = sqrMagnitude;
                 }
             }
         }
 
-        return ret;
+        return nearestBlob;
     }
 
     void SpawnTrail(Vector3 touch, Vector3 last)
