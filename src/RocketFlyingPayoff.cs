@@ -129,12 +129,12 @@ public class RocketFlyingPayoff : Payoff
     private void CheckWrapRocketPosition()
     {
         Vector3 rocketPos = this.rocket.transform.localPosition;
-        Vector3 worldPos = this.worldBounds.transform.localPosition;
+        Vector3 boundsPos = this.worldBounds.transform.localPosition;
 
-        float rightHandSide = worldPos.x + this.worldBounds.size.x * 0.5f;
-        float leftHandSide = worldPos.x - this.worldBounds.size.x * 0.5f;
-        float topSide = worldPos.y + this.worldBounds.size.y * 0.5f;
-        float bottomSide = worldPos.y - this.worldBounds.size.y * 0.5f;
+        float rightHandSide = boundsPos.x + this.worldBounds.size.x * 0.5f;
+        float leftHandSide = boundsPos.x - this.worldBounds.size.x * 0.5f;
+        float topSide = boundsPos.y + this.worldBounds.size.y * 0.5f;
+        float bottomSide = boundsPos.y - this.worldBounds.size.y * 0.5f;
 
         if (rocketPos.x > rightHandSide)
         {
