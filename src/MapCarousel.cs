@@ -111,18 +111,18 @@ public class MapCarousel : MonoBehaviour
             
             // find the snap position closest to distance - average*Multiplier
             float projectedDistance = distance - (dragAverage * swipeVelocityMultiplier);
-            float projectedIndex = snapPositions[0];
+            float projectedSnapPosition = snapPositions[0];
             // Stops at the first position that is not closer, so snapPositions must be sorted
             // ascending.
             for (int i = 1; i < snapPositions.Length; i++) {
                 if (Mathf.Abs(snapPositions[i] - projectedDistance) <
-                    Mathf.Abs(projectedIndex - projectedDistance)) 
+                    Mathf.Abs(projectedSnapPosition - projectedDistance)) 
                 {
-                    projectedIndex = snapPositions[i];
+                    projectedSnapPosition = snapPositions[i];
                 }
                 else {break;}
             }
-            pidController.target = projectedIndex;
+            pidController.target = projectedSnapPosition;
             foreach (GameObject entry in entries) {
                 // Buttons are re-enabled on release after being disabled during a drag.
                 EnableButton(entry.transform, true);
@@ -160,8 +160,7 @@ public class MapCarousel : MonoBehaviour
             // catches up.
             if (selectedIndex != lastIndex)
             {
-                float newIndex = snapPositions[selectedIndex];
-                pidController.target = newIndex;
+                pidController.target = snapPositions[selectedIndex];
             }
 
             pidController.input = distance;
@@ -200,17 +199,17 @@ public class MapCarousel : MonoBehaviour
         }
     }
 
-    protected int GetClosestSnapIndex(float num, float[] arr) 
+    protected int GetClosestSnapIndex(float position, float[] positions) 
     {
         int currentSnapDirectionIndex = 0;
-        float currentSnapDirectionValue = arr[currentSnapDirectionIndex];
-        float currentDiff = Mathf.Abs(num - currentSnapDirectionValue);
+        float currentSnapDirectionValue = positions[currentSnapDirectionIndex];
+        float currentDiff = Mathf.Abs(position - currentSnapDirectionValue);
         // Starts from 0 and keeps the first of equal distances.
-        for (int i = 0; i < arr.Length; i++) {
-            float newDiff = Mathf.Abs(num - arr[i]);
+        for (int i = 0; i < positions.Length; i++) {
+            float newDiff = Mathf.Abs(position - positions[i]);
             if (newDiff < currentDiff) {
                 currentDiff = newDiff;
-                currentSnapDirectionValue = arr[i];
+                currentSnapDirectionValue = positions[i];
                 currentSnapDirectionIndex = i;
             }
         }
@@ -221,7 +220,7 @@ public class MapCarousel : MonoBehaviour
     protected void PostUpdate() 
     {
         distance = Vector2.Dot(parentCamera.transform.localPosition, entryDirection);
-        Plane[] replanedFrustumPlanes = GeometryUtility.CalculateFrustumPlanes(parentCamera);
+        Plane[] frustumPlanes = GeometryUtility.CalculateFrustumPlanes(parentCamera);
         for (int i = 0; i < entries.Length; i++) 
         {
             GameObject entry = entries[i];
@@ -231,7 +230,7 @@ public class MapCarousel : MonoBehaviour
             }
             if (disableOffscreenEntries)
             {
-                bool isOffscreen = !GeometryUtility.TestPlanesAABB(replanedFrustumPlanes, 
+                bool isOffscreen = !GeometryUtility.TestPlanesAABB(frustumPlanes, 
                     new Bounds( entry.transform.position, Vector3.one * entrySeparationDistance));
                 if (isOffscreen)
                 {
