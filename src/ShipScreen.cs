@@ -52,12 +52,12 @@ public class ShipScreen : GameScreen
         // as seen.
         seenCutscene = true;
 
-        AudioObject m2 = AudioController.Play("music_game_mystery");
-        if (m2 != null) {
-            m2.GetComponent<AudioSource>().spatialBlend = 0.0f;
+        AudioObject musicAudioObject = AudioController.Play("music_game_mystery");
+        if (musicAudioObject != null) {
+            musicAudioObject.GetComponent<AudioSource>().spatialBlend = 0.0f;
             // Parented to the screen so the audio object goes with it when the screen is
             // destroyed.
-            m2.transform.parent = transform;
+            musicAudioObject.transform.parent = transform;
         }
     }
 
@@ -214,10 +214,10 @@ public class ShipScreen : GameScreen
         // Starts the camera pull-back one second in, and it runs for three seconds.
         Invoke("ZoomExitCutsceneCameraOut", 1.0f);
 
-        AudioObject m3 = AudioController.Play("music_epic_sting_short");
-        if (m3 != null)
+        AudioObject musicAudioObject = AudioController.Play("music_epic_sting_short");
+        if (musicAudioObject != null)
         {
-            m3.GetComponent<AudioSource>().spatialBlend = 0.0f;
+            musicAudioObject.GetComponent<AudioSource>().spatialBlend = 0.0f;
         }
     }
 
