@@ -22,12 +22,12 @@ public class SpinPipe : MonoBehaviour {
             Ray ray = touchCamera.ScreenPointToRay(MPInput.GetTouchEnded());
             RaycastHit hit;
             if (m_collider.Raycast(ray, out hit, Mathf.Infinity)) {
-                EngageRotors();
+                RotateToNextStep();
             }
         }
     }
 
-    private void EngageRotors () {
+    private void RotateToNextStep () {
         // Wraps 3 back to 0, so four taps return to the start.
         rotateIndex = (rotateIndex + 1) % 4;
         Tween.LocalRotation(transform, Vector3.forward * -90f * rotateIndex, 0.25f, 0f, Tween.EaseInOut);
