@@ -110,9 +110,9 @@ public class ShipCannon : MonoBehaviour
     void PlayMoveCannonBallAlongPath()
     {
         // The second anchor is pinned to sea level so the ball always lands on the water.
-        Vector3 panPos = cannonBallSplinePath.Anchors[1].transform.position;
-        panPos.y = seaPosY;
-        cannonBallSplinePath.Anchors[1].transform.position = panPos;
+        Vector3 anchorPos = cannonBallSplinePath.Anchors[1].transform.position;
+        anchorPos.y = seaPosY;
+        cannonBallSplinePath.Anchors[1].transform.position = anchorPos;
 
         cannonBall.SetActive(true);
         Tween.Spline(cannonBallSplinePath, cannonBall.transform, 0f, 1f, false, 1f, 0f, Tween.EaseLinear, Tween.LoopType.None, null, CannonBallMovementComplete);
