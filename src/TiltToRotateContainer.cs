@@ -109,10 +109,10 @@ public class TiltToRotateContainer : MonoBehaviour
     private void UpdateRatioFromTiltDelta()
     {
         Vector3 deltaRot = Input.acceleration - previousDeviceRotation;
-        float ratioRequired = deltaRot.magnitude;
+        float deltaMagnitude = deltaRot.magnitude;
         // For example, a per-frame change of magnitude 0.5 adds 0.01, which takes 100 such frames
         // to finish.
-        ratioComplete = Mathf.Clamp01(ratioComplete + ratioRequired * TiltToRatioDampener);
+        ratioComplete = Mathf.Clamp01(ratioComplete + deltaMagnitude * TiltToRatioDampener);
     }
 
     private void CheckShakingComplete()
