@@ -33,7 +33,7 @@ public class ShakeCreamCan : MonoBehaviour
             shakeCount = Mathf.Clamp(shakeCount, 0, ShakeCountMax);
             // Each shake in a row makes the bob fade faster, going in even steps from 7.5 (one
             // shake) to 15 (five shakes).
-            moveTimerDeceleration = (((float)(shakeCount - 1) * (MoveTimerDecelerationMax - MoveTimerDecelerationMin)) / 4.0f) + MoveTimerDecelerationMin;
+            moveTimerDeceleration = (((shakeCount - 1) * (MoveTimerDecelerationMax - MoveTimerDecelerationMin)) / 4.0f) + MoveTimerDecelerationMin;
 
             AudioController.Play("performance_cream_shake");
 

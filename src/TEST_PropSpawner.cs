@@ -29,7 +29,7 @@ public class TEST_PropSpawner : MonoBehaviour
     {
         if (MPInput.GetTouchBegan())
         {
-            Vector3 touch = (Vector3)MPInput.GetTouchLocation();
+            Vector3 touch = MPInput.GetTouchLocation();
             Ray ray = touchCamera.ScreenPointToRay(touch);
             if (m_collider.Raycast(ray, out RaycastHit hit, MaxRaycastDistance))
             {
@@ -40,7 +40,7 @@ public class TEST_PropSpawner : MonoBehaviour
         }
         else if (MPInput.GetTouched() && touchStart != Vector3.zero)
         {
-            Vector3 touch = (Vector3)MPInput.GetTouchLocation();
+            Vector3 touch = MPInput.GetTouchLocation();
             if ((!board.IsPropSet()) && ((touch - touchStart).sqrMagnitude >= spawnDistance))
             {
                 // A new prop is only made while the board holds none, so one drag spawns a single

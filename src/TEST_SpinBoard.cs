@@ -68,7 +68,7 @@ public class TEST_SpinBoard : MonoBehaviour
         {
             if (MPInput.GetTouched())
             {
-                Vector3 touch = (Vector3)MPInput.GetTouchLocation();
+                Vector3 touch = MPInput.GetTouchLocation();
                 // Depth from the camera to the board's plane, less propOffset, so the dragged prop
                 // sits just in front of the board.
                 touch.z = transform.position.z - touchCamera.transform.position.z - propOffset;
