@@ -76,8 +76,7 @@ public class SailPatchHotspot : MonoBehaviour
     public bool IsTouchingHotspot(Vector2 screenPoint)
     {
         // The screenPoint argument is not used; the check is against the current pointer.
-        bool result = MPUtilities.IsPointerOverUIGameObject(gameObject);
-        return result;
+        return MPUtilities.IsPointerOverUIGameObject(gameObject);
     }
 
     public void Reset()

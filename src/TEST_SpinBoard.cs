@@ -109,8 +109,7 @@ public class TEST_SpinBoard : MonoBehaviour
         {
             // Inside FixedUpdate, deltaTime gives the fixed step, so the spin speed is in degrees
             // per second.
-            float deltaSpeed = Time.deltaTime;
-            m_rigid2d.MoveRotation(transform.eulerAngles.z + (rotationSpeed * deltaSpeed));
+            m_rigid2d.MoveRotation(transform.eulerAngles.z + (rotationSpeed * Time.deltaTime));
         }
     }
 
