@@ -68,7 +68,7 @@ public class TEST_SpinBoard : MonoBehaviour
         {
             if (MPInput.GetTouched())
             {
-                Vector3 touch = (Vector3)MPInput.GetTouchLocation();
+                Vector3 touch = MPInput.GetTouchLocation();
                 // Depth from the camera to the board's plane, less propOffset, so the dragged prop
                 // sits just in front of the board.
                 touch.z = transform.position.z - touchCamera.transform.position.z - propOffset;
@@ -109,8 +109,7 @@ public class TEST_SpinBoard : MonoBehaviour
         {
             // Inside FixedUpdate, deltaTime gives the fixed step, so the spin speed is in degrees
             // per second.
-            float deltaSpeed = Time.deltaTime;
-            m_rigid2d.MoveRotation(transform.eulerAngles.z + (rotationSpeed * deltaSpeed));
+            m_rigid2d.MoveRotation(transform.eulerAngles.z + (rotationSpeed * Time.deltaTime));
         }
     }
 
