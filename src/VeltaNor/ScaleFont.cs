@@ -36,16 +36,16 @@ namespace VeltaNor
             {
                 if (localisationManager.countryCode.ToLower() == "th")
                 {
-                    textToScale.fontSize = (int)Mathf.RoundToInt(Mathf.Lerp(minFontSize, maxFontSize * 2, AspectRatioCalculator.normalisedAspectRatio));
+                    textToScale.fontSize = Mathf.RoundToInt(Mathf.Lerp(minFontSize, maxFontSize * 2, AspectRatioCalculator.normalisedAspectRatio));
                 }
                 else
                 {
-                    textToScale.fontSize = (int)Mathf.RoundToInt(Mathf.Lerp(minFontSize, maxFontSize, AspectRatioCalculator.normalisedAspectRatio));
+                    textToScale.fontSize = Mathf.RoundToInt(Mathf.Lerp(minFontSize, maxFontSize, AspectRatioCalculator.normalisedAspectRatio));
                 }
             }
             else
             {
-                textToScale.fontSize = (int)Mathf.RoundToInt(Mathf.Lerp(minFontSize, maxFontSize, AspectRatioCalculator.normalisedAspectRatio));
+                textToScale.fontSize = Mathf.RoundToInt(Mathf.Lerp(minFontSize, maxFontSize, AspectRatioCalculator.normalisedAspectRatio));
             }
         }
     }
