@@ -29,7 +29,7 @@ public class BubbleGunProp : HappoProp {
 
 	public override void PlayPropSFX () {
 		if (sfxID != string.Empty) {
-			// Played at half pitch, assuming the argument order volume, pitch, delay.
+			// Played at full volume after a half-second delay (the arguments are volume, delay, startTime).
 			AudioController.Play(sfxID, 1f, 0.5f, 0f);
 		}
 	}
